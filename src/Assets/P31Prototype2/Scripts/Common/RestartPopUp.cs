@@ -1,0 +1,8 @@
+public class RestartPopUp : PopUp
+{
+	protected override void CloseButtonClickHandler()
+	{
+		base.CloseButtonClickHandler();
+		MonoSingleton<GameManager>.Instance.RestartGame();
+	}
+}
