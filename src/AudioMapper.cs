@@ -1,9 +1,4 @@
 using UnityEngine;
-using UnityEngine.UI;
-
-#if UNITY_EDITOR
-using UnityEditor;
-#endif
 
 public class AudioMapper : MonoBehaviour {
 	static AudioMapper m_instance;

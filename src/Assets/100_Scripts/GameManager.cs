@@ -5,7 +5,6 @@ using System.Linq;
 using UnityEngine;
 using DG.Tweening;
 using Newtonsoft.Json;
-using anuniverse.util;
 using CloudResult = CloudSaveManager.CloudResult;
 using UnityEngine.SceneManagement;
 
@@ -232,7 +231,7 @@ public class GameManager : MonoSingleton<GameManager>
             InputManager.Instance.enabled = false;
 
             UIManager.Instance.uiCamera.enabled = false;
-            UIManager.Instance.ToggleUI(false, immediateEffect: true);
+            UIManager.Instance.ToggleUI(false, 0f);
             introductionController.Init();
             introductionController.Play(IntroCompletedHandler);
         }
@@ -256,7 +255,7 @@ public class GameManager : MonoSingleton<GameManager>
             .AppendCallback(() =>
             {
                 UIManager.Instance.uiCamera.enabled = true;
-                MonoSingleton<UIManager>.Instance.ToggleUI(true, immediateEffect:true);
+                MonoSingleton<UIManager>.Instance.ToggleUI(true, 0f);
 
                 InputManager.Instance.enabled = true;
                 tk2dUIManager.Instance.enabled = true;
@@ -434,7 +433,7 @@ public class GameManager : MonoSingleton<GameManager>
             {
                 Vector3 coinStartPosition = gameCamera.WorldToScreenPoint(monster.GetBodyPosition());
                 coinStartPosition = MonoSingleton<UIManager>.Instance.uiCamera.ScreenToWorldPoint(coinStartPosition);
-                CoinManager.Instance.CreateCoinParticleExplosion(monster.goldAmount, 10, coinStartPosition, power: 3500f);
+                CoinManager.Instance.CreateCoinParticleExplosion(monster.goldAmount, 10, coinStartPosition, 3500f, 0f);
             }
         }
 
@@ -1037,7 +1036,7 @@ public class GameManager : MonoSingleton<GameManager>
             CreatureSpawnManager.Instance.DisableAllAutoSpawns();
             InputManager.Instance.enabled = false;
 
-            EffectsManager.Instance.PlayEffect(EffectsManager.Effects.Prestige, callback: () =>
+            EffectsManager.Instance.PlayEffect(EffectsManager.Effects.Prestige, onCompleteHandler: () =>
             {
                 ObjectPool pool = ObjectPoolManager.Instance.GetPool("PrestigeRelicEffect");
                 int relicExplosionCount = 20;

@@ -199,7 +199,7 @@ public class ArtifactManager : MonoSingleton<ArtifactManager>, ISaveGameDataHand
             {
                 orderedOwnedArtifactSetsList.Insert(0, artifactSet);
             }
-            else if (artifactSet.data.family == ArtifactSetData.ArtifactFamily.None)
+            else if (artifactSet.data.family == ArtifactSetData.ArtifactFamily.General)
             {
                 orderedOwnedArtifactSetsList.Add(artifactSet);
             }

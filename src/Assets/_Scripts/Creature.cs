@@ -336,9 +336,9 @@ public class Creature : MonoBehaviour {
 		
 	/// <param name="key">Used to reference the effect. Can be used to remove effect.</param>
 	/// <param name="effect">ParticleSystem for effect.</param>
-	public void AttachEffect(string key, AttachedEffect effect, bool followRotation = false) {
+	public void AttachEffect(string key, AttachedEffect effect, bool isOnSamePosition = false) {
 		attachedEffects.Add(key, effect);
-		effect.AttachTo (thisTransform, followRotation);
+		effect.AttachTo (thisTransform, isOnSamePosition);
 	}
 
 	public void RemoveAllEffects() {

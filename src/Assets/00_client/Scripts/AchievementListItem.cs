@@ -42,8 +42,8 @@ public class AchievementListItem : MonoBehaviour {
 			gemEffect.gemAmount = currentAchievement.NextReward;
 			gemEffect.gemCount = 10;
 			Vector3 position = claimButton.transform.position + new Vector3(177, -37, -50);
-			MonoSingleton<EffectsManager>.Instance.PlayEffect(EffectsManager.Effects.Achievement_CollectGem, position, parentTransform: transform);
-			MonoSingleton<EffectsManager>.Instance.PlayEffect(EffectsManager.Effects.Achievement_CollectStar, starSprites[currentAchievement.CurrentLevel].transform.position, parentTransform: starSprites[currentAchievement.CurrentLevel].transform);
+			MonoSingleton<EffectsManager>.Instance.PlayEffect(EffectsManager.Effects.Achievement_CollectGem, position, parent: transform);
+			MonoSingleton<EffectsManager>.Instance.PlayEffect(EffectsManager.Effects.Achievement_CollectStar, starSprites[currentAchievement.CurrentLevel].transform.position, parent: starSprites[currentAchievement.CurrentLevel].transform);
 			MonoSingleton<AudioManager>.Instance.PlaySoundEffect(Audio.COLLECT_ACHIEVEMENT);
 			AnalyticsManager.SendResourceEvent(AnalyticsManager.ResourceFlowType.Source, "Pearl", currentAchievement.NextReward, "Achievements", currentAchievement.ShortKey);
 			currentAchievement.IncreaseLevel();

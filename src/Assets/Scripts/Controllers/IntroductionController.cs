@@ -1,7 +1,5 @@
 using UnityEngine;
 using DG.Tweening;
-using UnityExtensions;
-using Utils;
 
 public class IntroductionController : MonoBehaviour
 {

@@ -95,7 +95,7 @@ public class LoadingManager : MonoSingleton<LoadingManager>
                 case CloudSaveManager.CloudResult.REQUIRE_RESTART:
                     MonoSingleton<CloudSaveManager>.Instance.IsCloudSaveEnabled = true;
                     break;
-                case CloudSaveManager.CloudResult.SERVER_ERROR:
+                case CloudSaveManager.CloudResult.FAILED:
                     MonoSingleton<CloudSaveManager>.Instance.IsCloudSaveEnabled = false;
                     break;
                 default:

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using DG.Tweening;
 using UnityEngine;
-using UnityEngine.UI;
 using UnityRandom = UnityEngine.Random;
 
 public class CreatureSpawnManager : MonoSingleton<CreatureSpawnManager> {
@@ -192,7 +191,7 @@ public class CreatureSpawnManager : MonoSingleton<CreatureSpawnManager> {
 
         if (PowerUpManager.Instance.IsPowerUpActive(PowerUpManager.PowerUpType.Nuke)) {
             var nukePowerUp = (NukePowerUp) PowerUpManager.Instance.GetPowerUp(PowerUpManager.PowerUpType.Nuke);
-            if (nukePowerUp.selectedTalent == NukePowerUp.Talent.Commander) {
+            if (nukePowerUp.selectedTalent == NukePowerUp.TalentChoice.Commander) {
                 GameObject attachedCommanderAuraEffectObject = ObjectPoolManager.Instance.GetPool("ColossalCrab_CommanderAura").RequestObject();
                 creature.AttachEffect("ColossalCrab_CommanderAura", attachedCommanderAuraEffectObject.GetComponent<AttachedEffect>(), isOnSamePosition: true);
 
@@ -229,7 +228,7 @@ public class CreatureSpawnManager : MonoSingleton<CreatureSpawnManager> {
             
             if (PowerUpManager.Instance.IsPowerUpActive(PowerUpManager.PowerUpType.Nuke)) {
                 var nukePowerUp = (NukePowerUp) PowerUpManager.Instance.GetPowerUp(PowerUpManager.PowerUpType.Nuke);
-                if (nukePowerUp.selectedTalent == NukePowerUp.Talent.Commander) {
+                if (nukePowerUp.selectedTalent == NukePowerUp.TalentChoice.Commander) {
                     GameObject attachedCommanderAuraEffectObject = ObjectPoolManager.Instance.GetPool("ColossalCrab_CommanderAura_Queen").RequestObject();
                     creature.AttachEffect("ColossalCrab_CommanderAura", attachedCommanderAuraEffectObject.GetComponent<AttachedEffect>(), isOnSamePosition: true);
 
@@ -270,7 +269,7 @@ public class CreatureSpawnManager : MonoSingleton<CreatureSpawnManager> {
             
             if (PowerUpManager.Instance.IsPowerUpActive(PowerUpManager.PowerUpType.Nuke)) {
                 var nukePowerUp = (NukePowerUp) PowerUpManager.Instance.GetPowerUp(PowerUpManager.PowerUpType.Nuke);
-                if (nukePowerUp.selectedTalent == NukePowerUp.Talent.Commander) {
+                if (nukePowerUp.selectedTalent == NukePowerUp.TalentChoice.Commander) {
                     GameObject attachedCommanderAuraEffectObject = ObjectPoolManager.Instance.GetPool("ColossalCrab_CommanderAura_Queen").RequestObject();
                     creature.AttachEffect("ColossalCrab_CommanderAura", attachedCommanderAuraEffectObject.GetComponent<AttachedEffect>(), isOnSamePosition: true);
 
@@ -302,7 +301,7 @@ public class CreatureSpawnManager : MonoSingleton<CreatureSpawnManager> {
         
         if (PowerUpManager.Instance.IsPowerUpActive(PowerUpManager.PowerUpType.Nuke)) {
             var nukePowerUp = (NukePowerUp) PowerUpManager.Instance.GetPowerUp(PowerUpManager.PowerUpType.Nuke);
-            if (nukePowerUp.selectedTalent == NukePowerUp.Talent.Commander) {
+            if (nukePowerUp.selectedTalent == NukePowerUp.TalentChoice.Commander) {
                 GameObject attachedCommanderAuraEffectObject = ObjectPoolManager.Instance.GetPool("ColossalCrab_CommanderAura").RequestObject();
                 creature.AttachEffect("ColossalCrab_CommanderAura", attachedCommanderAuraEffectObject.GetComponent<AttachedEffect>(), isOnSamePosition: true);
 
@@ -486,7 +485,7 @@ public class CreatureSpawnManager : MonoSingleton<CreatureSpawnManager> {
                 break;
         }
 
-        EffectsManager.Instance.PlayEffect(queenUnlockEffect, position, onFinished: () => {
+        EffectsManager.Instance.PlayEffect(queenUnlockEffect, position, onCompleteHandler: () => {
             Creature newAutoCreature = SpawnAutoCreature(position, autoSpawnList[slot].objectPool);
             newAutoCreature.DisableMovement();
             newAutoCreature.isInvincible = true;
@@ -508,7 +507,7 @@ public class CreatureSpawnManager : MonoSingleton<CreatureSpawnManager> {
 
         EffectsManager.Effects queenUnlockEffect = EffectsManager.Effects.QueenUnlock_A;
 
-        EffectsManager.Instance.PlayEffect(queenUnlockEffect, position, onFinished: () => {
+        EffectsManager.Instance.PlayEffect(queenUnlockEffect, position, onCompleteHandler: () => {
             Creature newAutoCreature = SpawnAutoCreature(position, specialSpawnList[slot].objectPool);
             newAutoCreature.DisableMovement();
             newAutoCreature.isInvincible = true;

@@ -83,7 +83,7 @@ public class PowerUpDetailsPopUp : PopUp
 	{
 		if (PlayerSystem.Instance.DisplayedGems >= 50 && PlayerSystem.Instance.Gems >= 50.0)
 		{
-			PlayerSystem.Instance.AddGems(-50.0);
+			PlayerSystem.Instance.AddGems(-50);
 			PlayerSystem.Instance.AddDisplayedGems(-50);
 			string arg = currentPowerUp.ResetTalent();
 			GameAnalytics.NewDesignEvent($"Abilities:TalentReset:{arg}");

@@ -45,7 +45,7 @@ public class PrestigePopUp : PopUp
 
 	private void PrestigeButtonClickHandler()
 	{
-		MonoSingleton<GameManager>.Instance.Prestige(includeMutation: true);
+		MonoSingleton<GameManager>.Instance.Prestige(isReset: true);
 	}
 
 	private void CancelButtonClickHandler()
@@ -57,9 +57,9 @@ public class PrestigePopUp : PopUp
 	{
 		if (PlayerSystem.Instance.DisplayedGems >= 500 && PlayerSystem.Instance.Gems >= 500.0)
 		{
-			PlayerSystem.Instance.AddGems(-500.0);
+			PlayerSystem.Instance.AddGems(-500);
 			PlayerSystem.Instance.AddDisplayedGems(-500);
-			MonoSingleton<GameManager>.Instance.Prestige(includeMutation: false);
+			MonoSingleton<GameManager>.Instance.Prestige(isReset: false);
 			AnalyticsManager.SendResourceEvent(AnalyticsManager.ResourceFlowType.Sink, "Pearl", 500f, "SuperEcdysis", "SuperEcdysis");
 		}
 		else

@@ -566,7 +566,7 @@ public class UIManager : MonoSingleton<UIManager> {
 				.SetId(bossObstacle);
 	}
 	
-	public void HideBossObstacle(float tweenDuration) {
+	public void HideBossObstacle(float tweenDuration = 0.5f) {
 		bossObstacle.DOKill(false);
 		bossObstacle.SetLocalPositionY(800);
 	}

@@ -143,7 +143,7 @@ public class Monster : MonoBehaviour
             Creature creature = coll.gameObject.GetComponent<Creature>();
             if (creature != null)
             {
-                if (creature.currentState == Creature.State.Active)
+                if (creature.currentState == Creature.State.Alive)
                 {
                     if (coll.transform.position.x > 0f)
                     {

@@ -1,6 +1,5 @@
 using DG.Tweening;
 using UnityEngine;
-using Utils;
 
 public class MonsterDeathExplosion : MonoBehaviour
 {
@@ -66,7 +65,7 @@ public class MonsterDeathExplosion : MonoBehaviour
                 bloodStainEffect = EffectsManager.Effects.AutoCreature_BloodStain;
                 bloodStainScale = Vector3.one * Random.Range(0.6f, 0.8f);
             }
-            else if (creature.OriginCreatureSlot.CreatureType == UpgradeSystem.CreatureUpgradeType.Creature)
+            else if (creature.OriginCreatureSlot.CreatureType == UpgradeSystem.CreatureUpgradeType.PlayerCreature)
             {
                 bloodStainEffect = EffectsManager.Effects.Creature_BloodStain;
                 bloodStainScale = Vector3.one * Random.Range(0.3f, 0.5f);

@@ -58,4 +58,8 @@ public static class ListExtensions {
 		newIndex = (newIndex > originalIndex ? newIndex - 1 : newIndex);
 		list.Insert(newIndex, item);
 	}
+
+	public static List<T> Shuffle<T>(this List<T> list) {
+		return new List<T>(RandomEx.Shuffle(list.ToArray()));
+	}
 }

@@ -1,5 +1,4 @@
 using DG.Tweening;
-using TorsaRex.UI;
 using UnityEngine;
 
 /// <summary>

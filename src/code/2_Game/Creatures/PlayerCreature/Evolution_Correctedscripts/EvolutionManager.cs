@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using GameAnalyticsSDK;
 using Newtonsoft.Json;
-using DratemexCore.Collections;
 
 public class EvolutionManager : MonoSingleton<EvolutionManager>, ISaveGameDataHandler
 {

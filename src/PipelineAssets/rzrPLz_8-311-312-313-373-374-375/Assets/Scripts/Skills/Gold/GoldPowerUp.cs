@@ -100,7 +100,7 @@ public class GoldPowerUp : PowerUp
         }
 
         PlayerSystem.Instance.AddGold(totalGold);
-        MonoSingleton<CoinManager>.Instance.CreateCoinExplosion(totalGold);
+        MonoSingleton<CoinManager>.Instance.CreateCoinExplosion(totalGold, 20);
         goldCreature.Deactivate();
         MonoSingleton<EffectsManager>.Instance.PlayEffect(EffectsManager.Effects.GoldenLeech_Explode,
             goldenLeechTransform.position);

@@ -1,0 +1,5 @@
+public class ArtifactSaveData
+{
+    public int Lvl;
+    public int Relics;
+}

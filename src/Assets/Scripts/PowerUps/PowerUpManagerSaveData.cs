@@ -1,0 +1,5 @@
+public class PowerUpManagerSaveData
+{
+    public string[] BasicDatas;
+    public string BoostData;
+}

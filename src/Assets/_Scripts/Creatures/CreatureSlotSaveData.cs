@@ -1,0 +1,4 @@
+public class CreatureSlotSaveData
+{
+	public int Lvl;
+}

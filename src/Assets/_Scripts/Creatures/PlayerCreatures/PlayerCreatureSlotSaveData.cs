@@ -1,0 +1,6 @@
+using System.Collections.Generic;
+
+public class PlayerCreatureSlotSaveData : CreatureSlotSaveData
+{
+	public List<int> Evols = new List<int>();
+}

@@ -1,0 +1,6 @@
+public interface ISaveGameDataHandler
+{
+    string GetSaveGameData();
+
+    void LoadSaveGameData(int versionNumber, string dataString);
+}

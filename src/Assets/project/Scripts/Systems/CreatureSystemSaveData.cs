@@ -1,0 +1,4 @@
+public class CreatureSystemSaveData
+{
+	public string[] Slots;
+}

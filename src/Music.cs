@@ -1,0 +1,4 @@
+public enum Music {
+	BGM_INTRO,
+	BGM_LOOP
+}

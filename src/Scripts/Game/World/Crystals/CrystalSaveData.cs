@@ -1,0 +1,5 @@
+public class CrystalSaveData
+{
+	public int Count;
+	public bool New;
+}

@@ -1,0 +1,17 @@
+using DG.Tweening;
+using UnityEngine;
+
+// Bought gems fly to the gem counter, which counts them in as they arrive.
+public class ReceiveGemEffect : VisualEffect
+{
+	public int gemAmount;
+	public int gemCount;
+
+	protected override float Duration { get { return 1.5f; } }
+
+	protected override void AddTweens(Sequence sequence)
+	{
+		LaunchParticles(gemAmount, gemCount, MonoSingleton<CoinManager>.Instance.gemIcon, 0f, 360f, amount => PlayerSystem.Instance.AddDisplayedGems(amount));
+		gemAmount = 0;
+	}
+}

@@ -1,0 +1,9 @@
+// Unity layer numbers of the project.
+public enum ObjectLayer
+{
+    Default = 0,
+    TransparentFX = 1,
+    IgnoreRaycast = 2,
+    Water = 4,
+    UI = 5
+}

@@ -1,0 +1,4 @@
+public class SpecialCreatureSlotSaveData : CreatureSlotSaveData
+{
+    public bool Lock;
+}

@@ -1,0 +1,6 @@
+using System;
+
+public class FairyManagerSaveData
+{
+    public DateTime OfferFairy;
+}

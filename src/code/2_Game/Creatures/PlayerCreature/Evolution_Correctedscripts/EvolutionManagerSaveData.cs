@@ -1,0 +1,6 @@
+using System.Collections.Generic;
+
+public class EvolutionManagerSaveData
+{
+    public Dictionary<string, EvolutionSaveData> Evolutions;
+}

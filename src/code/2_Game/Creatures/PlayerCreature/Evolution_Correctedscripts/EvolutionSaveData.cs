@@ -1,0 +1,5 @@
+public class EvolutionSaveData
+{
+    public int Count;
+    public bool New;
+}

@@ -1,0 +1,28 @@
+// Replacement for DOTween (DG.Tweening): enums and the callback delegate.
+namespace DG.Tweening
+{
+	public delegate void TweenCallback();
+
+	public enum Ease
+	{
+		Unset, Linear,
+		InSine, OutSine, InOutSine,
+		InQuad, OutQuad, InOutQuad,
+		InCubic, OutCubic, InOutCubic,
+		InQuart, OutQuart, InOutQuart,
+		InQuint, OutQuint, InOutQuint,
+		InExpo, OutExpo, InOutExpo,
+		InCirc, OutCirc, InOutCirc,
+		InElastic, OutElastic, InOutElastic,
+		InBack, OutBack, InOutBack,
+		InBounce, OutBounce, InOutBounce
+	}
+
+	public enum LoopType { Restart, Yoyo, Incremental }
+
+	public enum PathType { Linear, CatmullRom }
+
+	public enum PathMode { Ignore, Full3D, TopDown2D, Sidescroller2D }
+
+	public enum RotateMode { Fast, FastBeyond360, WorldAxisAdd, LocalAxisAdd }
+}
