@@ -48,6 +48,9 @@ namespace UnityEngine
             if (!SceneManager.builders.ContainsKey(name)) SceneManager.builderOrder.Add(name);
             SceneManager.builders[name] = builder;
         }
+        // Objects built between these calls get Awake/OnEnable only at the end (scene builders get this automatically).
+        public static void BeginDeferredActivation() { Engine.deferActivation++; }
+        public static void EndDeferredActivation() { Engine.EndDeferredActivation(); }
         public static void LoadScene(string name) { SceneManager.LoadScene(name, SceneManagement.LoadSceneMode.Single); }
 
         public static Transform PrefabRoot { get { return Engine.PrefabRoot.transform; } }

@@ -135,8 +135,8 @@ namespace UnityEngine
                 }
                 return m.Invoke(target, args);
             }
-            catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e); }
-            catch (Exception e) { Debug.LogException(e); }
+            catch (TargetInvocationException e) { Debug.LogError(e.InnerException ?? e); }
+            catch (Exception e) { Debug.LogError(e); }
             return null;
         }
 
@@ -192,13 +192,17 @@ namespace UnityEngine
         }
         internal static void RegisterScriptable(ScriptableObject so) { scriptables.Add(so); }
 
+        static readonly Dictionary<string, Type> typesByName = new Dictionary<string, Type>();
         internal static Type FindType(string name)
         {
+            if (typesByName.TryGetValue(name, out var cached) && cached != null) return cached;
             foreach (var a in AppDomain.CurrentDomain.GetAssemblies())
             {
-                Type t = null;
-                try { t = a.GetType(name) ?? a.GetTypes().FirstOrDefault(x => x.Name == name); } catch { }
-                if (t != null) return t;
+                Type[] types;
+                try { types = a.GetTypes(); }
+                catch (ReflectionTypeLoadException e) { types = e.Types.Where(x => x != null).ToArray(); }
+                var t = types.FirstOrDefault(x => x.FullName == name) ?? types.FirstOrDefault(x => x.Name == name);
+                if (t != null) return typesByName[name] = t;
             }
             return null;
         }
@@ -217,12 +221,12 @@ namespace UnityEngine
             }
             Component c;
             try { c = (Component)Activator.CreateInstance(type, true); }
-            catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e); return null; }
+            catch (TargetInvocationException e) { Debug.LogError(e.InnerException ?? e); return null; }
             c.gameObjectValue = go;
             go.components.Add(c);
             if (c is MonoBehaviour mb) behaviours.Add(mb);
             if (c is Collider2D || c is Collider || c is Camera || c is Animation) specials.Add(c);
-            if (live && go.activeInHierarchy) ActivateComponent(c);
+            if (live && go.activeInHierarchy && deferActivation == 0) ActivateComponent(c);
             return c;
         }
 
@@ -279,19 +283,28 @@ namespace UnityEngine
             ActiveMaybeChanged(go, was);
         }
 
+        // While a scene is being built, Awake/OnEnable wait until the whole scene exists (as when Unity loads a scene).
+        internal static int deferActivation;
+        internal static void EndDeferredActivation()
+        {
+            if (deferActivation == 0 || --deferActivation > 0) return;
+            foreach (var g in objects.ToArray())
+                if (!g.destroyed && g.transform.parentValue == null && g.activeInHierarchy) ActivateTree(g);
+        }
+
         internal static void ActiveMaybeChanged(GameObject go, bool was)
         {
             bool now = go.activeInHierarchy;
-            if (!was && now) ActivateTree(go);
+            if (!was && now) { if (deferActivation == 0) ActivateTree(go); }
             else if (was && !now) DeactivateTree(go);
         }
 
-        internal static void Activate(GameObject go) { if (go.activeInHierarchy) ActivateTree(go); }
+        internal static void Activate(GameObject go) { if (go.activeInHierarchy && deferActivation == 0) ActivateTree(go); }
 
         internal static void EnabledChanged(Behaviour b)
         {
             if (b.destroyed || b.gameObjectValue == null || !b.gameObjectValue.activeInHierarchy) return;
-            if (b.enabledField) ActivateComponent(b);
+            if (b.enabledField) { if (deferActivation == 0) ActivateComponent(b); }
             else DisableComponent(b);
         }
 
@@ -462,9 +475,9 @@ namespace UnityEngine
         {
             if (routine == null) throw new NullReferenceException("routine is null");
             if (owner.destroyed) return null;
-            if (!owner.gameObjectValue.activeInHierarchy)
+            if (owner.gameObjectValue == null || !owner.gameObjectValue.activeInHierarchy)
             {
-                Debug.LogError("Coroutine couldn't be started because the the game object '" + owner.name + "' is inactive!");
+                Debug.LogError("Coroutine couldn't be started because the game object '" + owner.name + "' is inactive!");
                 return null;
             }
             return Begin(owner, routine);
@@ -495,7 +508,7 @@ namespace UnityEngine
             catch (Exception e)
             {
                 c.running = false;
-                Debug.LogException(e);
+                Debug.LogError(e);
                 Finish(c);
                 return;
             }
@@ -541,7 +554,7 @@ namespace UnityEngine
                 case Coroutine.Wait.Custom:
                     if (endOfFrame || !nextFrame) return false;
                     try { return !((CustomYieldInstruction)c.waitObject).keepWaiting; }
-                    catch (Exception e) { Debug.LogException(e); return true; }
+                    catch (Exception e) { Debug.LogError(e); return true; }
                 case Coroutine.Wait.Async: return !endOfFrame && nextFrame && ((AsyncOperation)c.waitObject).isDone;
                 default: return false;
             }
@@ -596,7 +609,7 @@ namespace UnityEngine
         // 2D triggers
         static void RunTriggers()
         {
-            var cols = specials.OfType<Collider2D>().Where(c => !c.destroyed && c.enabledState && c.gameObjectValue.activeInHierarchy).ToList();
+            var cols = specials.OfType<Collider2D>().Where(c => c.isActiveAndEnabled).ToList();
             var now = new Dictionary<(int, int), (Collider2D, Collider2D)>();
             for (int i = 0; i < cols.Count; i++)
                 for (int j = i + 1; j < cols.Count; j++)
@@ -664,7 +677,7 @@ namespace UnityEngine
                 Time.unscaledValue += dt;
                 Time.timeValue += Time.delta;
                 Input.BeginFrame();
-                foreach (var a in nextFrameActions.ToArray()) { nextFrameActions.Remove(a); try { a(); } catch (Exception e) { Debug.LogException(e); } }
+                foreach (var a in nextFrameActions.ToArray()) { nextFrameActions.Remove(a); try { a(); } catch (Exception e) { Debug.LogError(e); } }
                 SceneManagement.SceneManager.ProcessPending();
                 RunStarts();
                 ForBehaviours("Update", b => b.started && b.enabledState);
@@ -725,6 +738,7 @@ namespace UnityEngine
             nextFrameActions.Clear();
             activeScene = "";
             loadingScene = null;
+            deferActivation = 0;
             inFrame = false;
             Time.frames = 0;
             Time.timeValue = Time.unscaledValue = Time.delta = Time.unscaledDelta = Time.levelLoadTime = 0f;

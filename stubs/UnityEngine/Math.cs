@@ -474,7 +474,10 @@ namespace UnityEngine
     [Serializable]
     public struct Rect : IEquatable<Rect>
     {
-        [SerializeField] float m_XMin, m_YMin, m_Width, m_Height;
+        [SerializeField, Serialization.FormerlySerializedAs("x")] float m_XMin;
+        [SerializeField, Serialization.FormerlySerializedAs("y")] float m_YMin;
+        [SerializeField, Serialization.FormerlySerializedAs("width")] float m_Width;
+        [SerializeField, Serialization.FormerlySerializedAs("height")] float m_Height;
         public Rect(float x, float y, float width, float height) { m_XMin = x; m_YMin = y; m_Width = width; m_Height = height; }
         public Rect(Vector2 position, Vector2 size) : this(position.x, position.y, size.x, size.y) { }
         public static Rect zero { get { return new Rect(0, 0, 0, 0); } }
@@ -507,7 +510,8 @@ namespace UnityEngine
     [Serializable]
     public struct Bounds : IEquatable<Bounds>
     {
-        [SerializeField] Vector3 m_Center, m_Extents;
+        [SerializeField, Serialization.FormerlySerializedAs("center")] Vector3 m_Center;
+        [SerializeField, Serialization.FormerlySerializedAs("extents")] Vector3 m_Extents;
         public Bounds(Vector3 center, Vector3 size) { m_Center = center; m_Extents = size * 0.5f; }
         public Vector3 center { get { return m_Center; } set { m_Center = value; } }
         public Vector3 extents { get { return m_Extents; } set { m_Extents = value; } }
@@ -586,7 +590,7 @@ namespace UnityEngine
     [Serializable]
     public class AnimationCurve
     {
-        [SerializeField] List<Keyframe> m_Keys = new List<Keyframe>();
+        [SerializeField, Serialization.FormerlySerializedAs("keys")] List<Keyframe> m_Keys = new List<Keyframe>();
         public WrapMode preWrapMode = WrapMode.ClampForever, postWrapMode = WrapMode.ClampForever;
         public AnimationCurve() { }
         public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }

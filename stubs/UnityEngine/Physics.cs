@@ -233,7 +233,7 @@ namespace UnityEngine
         {
             foreach (var c in Engine.specials.OfType<Collider2D>().ToArray())
             {
-                if (c.destroyed || !c.enabledState || !c.gameObject.activeInHierarchy) continue;
+                if (c.destroyed || !c.isActiveAndEnabled) continue;
                 if ((layerMask & (1 << c.gameObject.layer)) == 0) continue;
                 if (c.isTrigger && !queriesHitTriggers) continue;
                 float z = c.transform.position.z;
@@ -303,11 +303,11 @@ namespace UnityEngine
         {
             get
             {
-                return Engine.specials.OfType<Camera>().FirstOrDefault(c => !c.destroyed && c.enabledState && c.gameObject.activeInHierarchy && c.CompareTag("MainCamera"));
+                return Engine.specials.OfType<Camera>().FirstOrDefault(c => c.isActiveAndEnabled && c.CompareTag("MainCamera"));
             }
         }
         public static Camera current { get { return main; } }
-        public static Camera[] allCameras { get { return Engine.specials.OfType<Camera>().Where(c => !c.destroyed && c.enabledState && c.gameObject.activeInHierarchy).ToArray(); } }
+        public static Camera[] allCameras { get { return Engine.specials.OfType<Camera>().Where(c => c.isActiveAndEnabled).ToArray(); } }
         public static int allCamerasCount { get { return allCameras.Length; } }
 
         public int pixelWidth { get { return Mathf.RoundToInt(Screen.width * rect.width); } }

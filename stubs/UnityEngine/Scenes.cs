@@ -112,9 +112,11 @@ namespace UnityEngine.SceneManagement
             if (string.IsNullOrEmpty(Engine.activeScene)) Engine.activeScene = sceneName;
             var previous = Engine.loadingScene;
             Engine.loadingScene = sceneName;
+            Engine.deferActivation++;
             try { builders[sceneName](); }
-            catch (Exception e) { Debug.LogException(e); }
+            catch (Exception e) { Debug.LogError(e); }
             finally { Engine.loadingScene = previous; }
+            Engine.EndDeferredActivation();
             sceneLoaded?.Invoke(new Scene(sceneName), mode);
         }
 

@@ -296,11 +296,17 @@ namespace UnityEngine
                 if (go != null && typeof(Component).IsAssignableFrom(type)) return go.GetComponent(type);
             }
             if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type)) return null;
-            string key = type.FullName + ":" + path;
-            if (cache.TryGetValue(key, out var hit) && hit != null) return hit;
+            string key = CacheKey(path, type);
+            if (cache.TryGetValue(key, out var hit) && hit != null) return type.IsInstanceOfType(hit) ? hit : null;
             var loaded = LoadAsset(path, type);
             if (loaded != null) cache[key] = loaded;
             return loaded;
+        }
+
+        static string CacheKey(string path, Type type)
+        {
+            if (type == typeof(Object) || typeof(ScriptableObject).IsAssignableFrom(type)) return "data:" + path;
+            return type.FullName + ":" + path;
         }
 
         static Object LoadAsset(string path, Type type)
@@ -329,7 +335,7 @@ namespace UnityEngine
                 if (soType == null || !typeof(ScriptableObject).IsAssignableFrom(soType) || !type.IsAssignableFrom(soType)) return null;
                 var so = (ScriptableObject)Activator.CreateInstance(soType, true);
                 so.name = shortName;
-                cache[type.FullName + ":" + path] = so;
+                cache[CacheKey(path, type)] = so;
                 try { Json.Populate(json, so); }
                 catch (Exception e) { Debug.LogError("Resources.Load: could not read " + file + ".json: " + e.Message); }
                 Engine.CallScriptableAwake(so);

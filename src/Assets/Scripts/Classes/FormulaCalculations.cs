@@ -52,7 +52,7 @@ public static class FormulaCalculations
         GlobalStatSystem stats = Stats;
 
         double gold = vars.x * Math.Pow(vars.y, level - 1);
-        int bonus = stats.GoldDropped + stats.AllGoldReceivedIncrease;
+        int bonus = stats.GoldDropped + stats.AllGoldReceivedIncrease + stats.MonsterGoldBoost;
 
         if (IsBoss(type))
         {

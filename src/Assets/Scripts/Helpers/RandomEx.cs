@@ -19,21 +19,25 @@ public static class RandomEx {
 		return items[Random.Range(0, items.Count)];
 	}
 
-	// Picks items[i] with a probability of weights[i] / sum(weights).
+	// Picks items[i] with a probability of weights[i] / sum(weights); items without a weight are never picked.
 	public static T WeightedChoice<T>(IList<T> items, int[] weights) {
+		int count = Mathf.Min(items.Count, weights.Length);
 		int totalWeight = 0;
-		for (int i = 0; i < items.Count; i++) {
+		for (int i = 0; i < count; i++) {
 			totalWeight += weights[i];
+		}
+		if (totalWeight <= 0) {
+			return Choice(items);
 		}
 
 		int roll = Random.Range(0, totalWeight);
-		for (int i = 0; i < items.Count; i++) {
+		for (int i = 0; i < count; i++) {
 			if (roll < weights[i]) {
 				return items[i];
 			}
 			roll -= weights[i];
 		}
-		return items[items.Count - 1];
+		return items[count - 1];
 	}
 
 	public static T[] Shuffle<T>(T[] array) {

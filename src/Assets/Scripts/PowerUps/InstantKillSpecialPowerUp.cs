@@ -1,0 +1,16 @@
+using UnityEngine;
+
+// Shop item: kills the monster being fought
+public class InstantKillSpecialPowerUp : PowerUp
+{
+    protected override void ActivateInternal()
+    {
+        base.ActivateInternal();
+
+        Monster monster = MonsterSystem.Instance.ActiveMonster;
+        if (monster != null)
+        {
+            monster.Kill();
+        }
+    }
+}

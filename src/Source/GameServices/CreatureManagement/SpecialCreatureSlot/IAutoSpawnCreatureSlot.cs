@@ -1,0 +1,6 @@
+public interface IAutoSpawnCreatureSlot
+{
+    float AutoSpawnInterval { get; }
+
+    bool IsAutoSpawnEnabled { get; }
+}
