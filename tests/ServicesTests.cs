@@ -1,0 +1,72 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+public class ServicesTests
+{
+	static void FreshEngine()
+	{
+		EngineHost.Reset();
+		EngineHost.SetInternetReachable(true);
+		EngineHost.SetPersistentDataPath(Path.Combine(Path.GetTempPath(), "crabtest-" + Guid.NewGuid().ToString("N")));
+	}
+
+	[Fact]
+	public void TimeManagerSyncsServerTimeOnlyWhenOnline()
+	{
+		FreshEngine();
+		new GameObject("timeout").AddComponent<TimeoutHelper>();
+		var time = new GameObject("time").AddComponent<TimeManager>();
+		int synced = 0;
+		time.OnServerTimeSynced += () => synced++;
+		EngineHost.RunFor(0.5f);
+		Assert.True(time.IsServerTimeSync);
+		Assert.Equal(1, synced);
+		Assert.True(Math.Abs((time.ServerUtcTime - DateTime.UtcNow).TotalSeconds) < 60);
+
+		FreshEngine();
+		EngineHost.SetInternetReachable(false);
+		new GameObject("timeout").AddComponent<TimeoutHelper>();
+		time = new GameObject("time").AddComponent<TimeManager>();
+		EngineHost.RunFor(0.5f);
+		Assert.False(time.IsServerTimeSync);
+		EngineHost.SetInternetReachable(true);
+	}
+
+	[Fact]
+	public void StatisticsKeepTheirRulesThroughASave()
+	{
+		FreshEngine();
+		new GameObject("time").AddComponent<TimeManager>();
+		var stats = new GameObject("stats").AddComponent<StatisticsManager>();
+		stats.UpdateStatistic(StatisticsManager.AllTimeStatisticsType.AccumulatedGold, 100);
+		stats.UpdateStatistic(StatisticsManager.AllTimeStatisticsType.AccumulatedGold, 50);
+		Assert.True(stats.UpdateStatistic(StatisticsManager.AllTimeStatisticsType.HighestDistanceReached, 30));
+		Assert.False(stats.UpdateStatistic(StatisticsManager.AllTimeStatisticsType.HighestDistanceReached, 20));
+		SaveGameSystem.Instance.SaveGame();
+
+		EngineHost.Reset();
+		EngineHost.SetPersistentDataPath(EngineHost.PersistentDataPath);
+		SaveGameSystem.Instance.LoadGame();
+		stats = new GameObject("stats").AddComponent<StatisticsManager>();
+		Assert.Equal(150, stats.GetStatistic(StatisticsManager.AllTimeStatisticsType.AccumulatedGold));
+		Assert.Equal(30, stats.GetStatistic(StatisticsManager.AllTimeStatisticsType.HighestDistanceReached));
+	}
+
+	[Fact]
+	public void GlobalStatSystemAppliesAStatOnce()
+	{
+		FreshEngine();
+		var global = new GameObject("global").AddComponent<GlobalStatSystem>();
+		int changes = 0;
+		global.OnStatsChanged += () => changes++;
+		var stat = new Stat(Stat.Type.AllCreatureDamageIncrease, 25);
+		global.AddStat(stat);
+		global.AddStat(stat);
+		Assert.Equal(25, global.AllCreatureDamageIncrease);
+		global.RemoveStat(stat);
+		Assert.Equal(0, global.AllCreatureDamageIncrease);
+		Assert.Equal(2, changes);
+	}
+}
