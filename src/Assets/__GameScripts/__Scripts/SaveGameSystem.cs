@@ -47,6 +47,11 @@ public class SaveGameSystem
         }
     }
 
+    public static void DestroyInstance()
+    {
+        instance = null;
+    }
+
     public bool IsSaveEnabled { get; set; }
 
     public bool IsGameDataLoaded { get; private set; }

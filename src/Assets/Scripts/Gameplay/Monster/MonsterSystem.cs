@@ -40,6 +40,11 @@ public class MonsterSystem
         }
     }
 
+    public static void DestroyInstance()
+    {
+        instance = null;
+    }
+
     public event Action<Monster> OnMonsterSpawned;
     public event Action<Monster> OnMonsterSettled;
     public event Action<Monster, double> OnMonsterDamaged;

@@ -20,6 +20,11 @@ public class SpecialCreatureSystem : CreatureSystem
 		}
 	}
 
+	public static void DestroyInstance()
+	{
+		instance = null;
+	}
+
 	public static void Init()
 	{
 		if (instance == null)
