@@ -6,24 +6,10 @@ using Xunit;
 
 public class StartTests
 {
-	static GameHost BootFresh()
-	{
-		var host = new GameHost();
-		host.Boot(Path.Combine(Path.GetTempPath(), "crabtest-" + Guid.NewGuid().ToString("N")));
-		return host;
-	}
-
-	static double Number(string look, string pathEnd)
-	{
-		var m = Regex.Match(look, Regex.Escape(pathEnd) + @": ([0-9.]+)");
-		Assert.True(m.Success, pathEnd + " not shown in:\n" + look);
-		return double.Parse(m.Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture);
-	}
-
 	[Fact]
 	public void FirstRunGetsPastTheIntroFightsAndRestartKeepsTheSave()
 	{
-		using var host = BootFresh();
+		using var host = TestGame.Boot();
 		host.Run("wait 8");
 		Assert.Contains("LoadingManager/loadingText: Touch Screen to Start", host.Run("look"));
 
@@ -36,7 +22,7 @@ public class StartTests
 		var look = host.Run("look");
 		Assert.Contains("pop-ups: none", look);
 		Assert.Contains("UIManager/playerNameText: Crabby", look);
-		Assert.Equal(0, Number(look, "playerGoldText/textMesh"));
+		Assert.Equal(0, TestGame.Number(look, "playerGoldText/textMesh"));
 
 		host.Run("tap");
 		Assert.Contains(CreatureSpawnManager.Instance.allActiveCreatures, c => c.OriginCreatureSlot != null && c.gameObject.activeInHierarchy);
@@ -47,7 +33,7 @@ public class StartTests
 		}
 		host.Run("wait 5");
 		look = host.Run("look");
-		Assert.True(Number(look, "playerGoldText/textMesh") > 0, look);
+		Assert.True(TestGame.Number(look, "playerGoldText/textMesh") > 0, look);
 		Assert.True(PlayerSystem.Instance.Progress > 2, "monsters killed: progress " + PlayerSystem.Instance.Progress);
 		Assert.Contains("ProgressRulerText: " + PlayerSystem.Instance.Progress + "M", look);
 
@@ -62,7 +48,7 @@ public class StartTests
 		look = host.Run("look");
 		Assert.Contains("pop-ups: none", look);
 		Assert.Contains("UIManager/playerNameText: Crabby", look);
-		Assert.Equal(gold, Number(look, "playerGoldText/textMesh"));
+		Assert.Equal(gold, TestGame.Number(look, "playerGoldText/textMesh"));
 		Assert.Equal(progress, PlayerSystem.Instance.Progress);
 	}
 }
