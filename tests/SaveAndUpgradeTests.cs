@@ -1,0 +1,73 @@
+using System.Linq;
+using Xunit;
+
+public class SaveAndUpgradeTests
+{
+	const string Button = "allItemsUpgradeLayout/upgradeButton";
+
+	// One boot for both: the upgrade a player pays for is what the restart must bring back.
+	[Fact]
+	public void CrabUpgradeIsPaidFromGoldAndComesBackWithGoldAndProgressAfterARestart()
+	{
+		string folder, shown;
+		double gold, cost;
+		int progress;
+		using (var host = TestGame.StartPlaying())
+		{
+			for (int i = 0; i < 30; i++)
+			{
+				host.Run("tap");
+				host.Run("wait 0.3");
+			}
+			host.Run("wait 5");
+			host.Run("click upgradeMenuButton");
+			host.Run("wait 1");
+			var look = host.Run("look UIManager");
+			gold = TestGame.Number(look, "playerGoldText/textMesh");
+			cost = TestGame.Number(look, Button + "/goldIconText/textMesh");
+			double damage = TestGame.Number(look, "crabDamageText: Crab damage");
+			Assert.True(gold >= cost && cost > 0, look);
+			Assert.Contains("allItemsUpgradeLayout/levelText: Level 1", look);
+
+			Assert.Contains("clicked", host.Run("click " + Button));
+			host.Run("wait 1");
+			look = host.Run("look UIManager");
+			gold -= cost;
+			Assert.Contains("allItemsUpgradeLayout/levelText: Level 2", look);
+			Assert.Equal(gold, TestGame.Number(look, "playerGoldText/textMesh"));
+			Assert.Equal(gold, (double)PlayerSystem.Instance.Gold);
+			Assert.True(TestGame.Number(look, "crabDamageText: Crab damage") > damage, look);
+			Assert.All(PlayerCreatureSystem.Instance.CreatureSlots, s => Assert.Equal(2, s.Level));
+
+			// The next level costs more than the gold left: neither the button nor the payment behind it upgrades.
+			Assert.True(TestGame.Number(look, Button + "/goldIconText/textMesh") > gold, look);
+			host.Run("click " + Button);
+			UpgradeSystem.UpdatePlayerCreatures(1);
+			host.Run("wait 1");
+			Assert.Equal(look, host.Run("look UIManager"));
+			Assert.Equal(gold, (double)PlayerSystem.Instance.Gold);
+			Assert.All(PlayerCreatureSystem.Instance.CreatureSlots, s => Assert.Equal(2, s.Level));
+
+			host.Run("key Escape"); // closes the menu
+			host.Run("key Escape"); // asks to quit: the device dialog answers yes, the game saves and quits
+			Assert.True(host.Quit);
+			folder = host.DataFolder;
+			progress = PlayerSystem.Instance.Progress;
+			shown = host.Run("look crabDamageText");
+			Assert.True(progress > 0, "progress " + progress);
+		}
+
+		using (var host = TestGame.Boot(folder))
+		{
+			host.Run("wait 8");
+			host.Run("tap");
+			host.Run("wait 3");
+			var look = host.Run("look UIManager");
+			Assert.Contains("pop-ups: none", look);
+			Assert.Equal(gold, TestGame.Number(look, "playerGoldText/textMesh"));
+			Assert.Equal(progress, PlayerSystem.Instance.Progress);
+			Assert.All(PlayerCreatureSystem.Instance.CreatureSlots, s => Assert.Equal(2, s.Level));
+			Assert.Equal(shown, host.Run("look crabDamageText"));
+		}
+	}
+}
