@@ -1,0 +1,68 @@
+using Xunit;
+
+// Issue 11: buying in the shop tab (gem perks, the not-enough-gems path, real money) and claiming achievements.
+public class ShopAndAchievementTests
+{
+	[Fact]
+	public void ShopTakesGemsForPerksAsksForMoreAndGrantsRealMoneyItemsOnlyWhenPaid()
+	{
+		using var host = TestGame.StartPlaying();
+		host.Run("click upgradeMenuButton");
+		Assert.Contains("clicked", host.Run("click uiMenuTabButtons4"));
+		host.Run("wait 1");
+		var look = host.Run("look uiShop");
+		Assert.Contains("nameText: Golden Ray", look);
+		Assert.Contains("buyWithGemButton/costIconText/textMesh: 50", look);
+		Assert.Contains("buyWithRealMoneyButton/costIconText/textMesh: $0.99", look);
+
+		// Golden Ray (50 gems) with no gems: the not-enough-gems pop-up offers pearls, nothing is bought.
+		host.Run("click buyWithGemButton");
+		look = host.Run("look");
+		Assert.Contains("pop-ups: NotEnoughGemPopUp", look);
+		Assert.Contains("NOT_ENOUGH_GEM(Clone)/items0/descriptionText: Handful of Pearls", look);
+		Assert.Equal(0, PlayerSystem.Instance.Gold);
+		host.Run("key Escape");
+		Assert.Contains("pop-ups: none", host.Run("look"));
+
+		// 100 pearls for $0.99: the store answers unpaid, so nothing comes; once paid, the pearls come.
+		Assert.Contains("not paid", host.Run("click buyWithRealMoneyButton") + host.Run("wait 2"));
+		Assert.Equal(0, (int)PlayerSystem.Instance.Gems);
+		BillingStore.MarkPaidForTest("com.evmevan.crabwar.gems1");
+		host.Run("click buyWithRealMoneyButton");
+		host.Run("wait 5");
+		Assert.Equal(100, (int)PlayerSystem.Instance.Gems);
+		Assert.Equal(100, TestGame.Number(host.Run("look"), "playerGemText2/textMesh"));
+
+		// With the 100 pearls it is bought: 50 go, the ray's 500 gold comes down as coins.
+		host.Run("click buyWithGemButton");
+		host.Run("wait 10");
+		look = host.Run("look");
+		Assert.Contains("pop-ups: none", look);
+		Assert.Equal(50, (int)PlayerSystem.Instance.Gems);
+		Assert.Equal(50, TestGame.Number(look, "playerGemText2/textMesh"));
+		Assert.Equal(500, TestGame.Number(look, "playerGoldText/textMesh"));
+	}
+
+	[Fact]
+	public void AchievementReachedFromAStatisticIsClaimedForItsGems()
+	{
+		using var host = TestGame.StartPlaying();
+		StatisticsManager.Instance.UpdateStatistic(StatisticsManager.AllTimeStatisticsType.AccumulatedMonsterKills, 10);
+		host.Run("click settingsMenuButton");
+		Assert.Contains("clicked", host.Run("click achievementsButton"));
+		host.Run("wait 1");
+		var look = host.Run("look achievementList");
+		Assert.Contains("pop-ups: MenuPopUp, AchievementsPopUp", look);
+		Assert.Matches(@"nameText: Monster Hunter\n.*descriptionText: Defeat 10 monsters\n.*progressBarText: Claim\n.*rewardText: 5\n", look);
+		Assert.Contains("progressBarText: 0 / 1\n", look);
+
+		Assert.Contains("clicked", host.Run("click claimButton"));
+		host.Run("wait 3");
+		Assert.Equal(5, (int)PlayerSystem.Instance.Gems);
+		look = host.Run("look ACHIEVEMENTS(Clone)");
+		Assert.Contains("achievementsPopUpGemText/textMesh: 5", look);
+		Assert.Matches(@"descriptionText: Defeat 100 monsters\n.*progressBarText: 10 / 100\n", look);
+		host.Run("click claimButton"); // a claimed level gives nothing more
+		Assert.Equal(5, (int)PlayerSystem.Instance.Gems);
+	}
+}
