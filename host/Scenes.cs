@@ -26,8 +26,19 @@ static class Scenes
 	static void BuildLoading()
 	{
 		shared["LoadingCamera"] = NewCamera("LoadingCamera", Vector3.zero, false);
-		if (Object.FindObjectOfType<AudioMapper>() == null) new GameObject("AudioMapper").AddComponent<AudioMapper>();
+		if (Object.FindObjectOfType<AudioMapper>() == null) MapAudio(new GameObject("AudioMapper").AddComponent<AudioMapper>());
 		foreach (var type in loadingSceneSingletons) Wiring.Add(new GameObject(type.Name), type, 0);
+	}
+
+	// The clip of every Audio, Music and LoopAudio id, as the editor fills AudioMapper (clips are placeholders).
+	static void MapAudio(AudioMapper mapper)
+	{
+		mapper.m_audioIds = (Audio[])Enum.GetValues(typeof(Audio));
+		mapper.m_audioPaths = mapper.m_audioIds.Select(id => "Audio/" + id + ".wav").ToArray();
+		mapper.m_musicIds = (Music[])Enum.GetValues(typeof(Music));
+		mapper.m_musicPaths = mapper.m_musicIds.Select(id => "Music/" + id + ".ogg").ToArray();
+		mapper.m_loopAudioIds = (LoopAudio[])Enum.GetValues(typeof(LoopAudio));
+		mapper.m_loopAudioPaths = mapper.m_loopAudioIds.Select(id => "Audio/" + id + ".wav").ToArray();
 	}
 
 	static void BuildMain()
