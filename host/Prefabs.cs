@@ -186,6 +186,7 @@ static class Prefabs
 	static PopUp PopUpPrefab(string name, Type type)
 	{
 		var go = EngineHost.NewPrefab(name);
+		go.SetActive(false); // saved inactive: PopUpManager's Init is then their only one (Awake waits for the first show)
 		var popUp = (PopUp)Wiring.Add(go, type, 0);
 		if (messageButtons.TryGetValue(type, out var buttons))
 			foreach (var (button, method) in buttons) MessageButton(popUp, button, method);

@@ -75,6 +75,13 @@ static class Table
 		{ "PowerUpManager.refreshSkillSpecialPowerUp", typeof(RefreshSkillSpecialPowerUp) },
 		{ "NukePowerUp.crabTransform", new[] { typeof(SpecialCreature), typeof(tk2dSpriteAnimator) } },
 		{ "NukePowerUp.crabClawTransform", typeof(tk2dSpriteAnimator) },
+		// Skill durations and cooldowns in seconds (prefab values)
+		{ "NukePowerUp.defaultDuration", V(c => 3f) }, { "NukePowerUp.defaultCooldown", V(c => 60f) },
+		{ "AutoSpawnPowerUp.defaultDuration", V(c => 30f) }, { "AutoSpawnPowerUp.defaultCooldown", V(c => 600f) },
+		{ "CriticalPowerUp.defaultDuration", V(c => 30f) }, { "CriticalPowerUp.defaultCooldown", V(c => 900f) },
+		{ "ExtraAutoCreaturePowerUp.defaultDuration", V(c => 30f) }, { "ExtraAutoCreaturePowerUp.defaultCooldown", V(c => 1200f) },
+		{ "ExtraPlayerCreaturePowerUp.defaultDuration", V(c => 30f) }, { "ExtraPlayerCreaturePowerUp.defaultCooldown", V(c => 1800f) },
+		{ "GoldPowerUp.defaultDuration", V(c => 30f) }, { "GoldPowerUp.defaultCooldown", V(c => 3600f) },
 
 		// HUD and menus
 		{ "UIManager.uiMenuTabButtons", 5 },
