@@ -82,6 +82,46 @@ static class Table
 		{ "ExtraAutoCreaturePowerUp.defaultDuration", V(c => 30f) }, { "ExtraAutoCreaturePowerUp.defaultCooldown", V(c => 1200f) },
 		{ "ExtraPlayerCreaturePowerUp.defaultDuration", V(c => 30f) }, { "ExtraPlayerCreaturePowerUp.defaultCooldown", V(c => 1800f) },
 		{ "GoldPowerUp.defaultDuration", V(c => 30f) }, { "GoldPowerUp.defaultCooldown", V(c => 3600f) },
+		// Skill strengths (prefab values): percentages are whole numbers for int fields and fractions (0.5 = +50%) for float fields
+		{ "NukePowerUp.damageMultiplierBase", V(c => 10) }, // the giant crab hits for 10x the average crab damage
+		{ "NukePowerUp.damageMultiplierIncreasePerLevel", V(c => 2) },
+		{ "NukePowerUp.talentMotherCrablingCount", V(c => 10) }, // crablings over 0.75 s (a divisor)
+		{ "NukePowerUp.talentCommanderSpeedIncrease", V(c => 0.5f) },
+		{ "NukePowerUp.talentCommanderDamageIncrease", V(c => 0.5f) },
+		{ "NukePowerUp.talentGuardianDodgeIncrease", V(c => 0.2f) },
+		{ "NukePowerUp.talentGuardianDamageMultiplier", V(c => 5) }, // added to the damage multiplier
+		{ "AutoSpawnPowerUp.spawnsPerSecondBase", V(c => 5) }, // shadow crabs a second (the per-level step stays 0: levels raise their damage)
+		{ "AutoSpawnPowerUp.damageIncreaseBase", V(c => 50) }, // % damage of the shadow crabs
+		{ "AutoSpawnPowerUp.damageIncreasePerLevel", V(c => 10) },
+		{ "CriticalPowerUp.criticalRateBase", V(c => 10) }, // % critical chance
+		{ "CriticalPowerUp.criticalRateIncreasePerLevel", V(c => 1) },
+		{ "CriticalPowerUp.talentConstantDamagePerSecond", V(c => 1f) }, // average crab damages a second on the monster
+		{ "CriticalPowerUp.talentSlowAttackCooldownSpeed", V(c => 0.5f) }, // boss timer speed while the cloud lasts (0 would stop it)
+		{ "CriticalPowerUp.talentCriticalDamageIncreaseAmount", V(c => 1f) },
+		{ "ExtraAutoCreaturePowerUp.damageIncreaseBase", V(c => 2) }, // critical hits add this many times the queens' DPS
+		{ "ExtraAutoCreaturePowerUp.damageIncreasePerLevel", V(c => 1) },
+		{ "ExtraAutoCreaturePowerUp.talentIncreasedSpawnSpeedMultiplier", V(c => 0.5f) },
+		{ "ExtraAutoCreaturePowerUp.talentIncreasedDurationMultiplier", V(c => 0.5f) },
+		{ "ExtraAutoCreaturePowerUp.talentIncreasedVsBossMultiplier", V(c => 0.5f) },
+		{ "ExtraPlayerCreaturePowerUp.damageIncreaseBase", V(c => 20) }, // % damage of the crabs while doubled
+		{ "ExtraPlayerCreaturePowerUp.damageIncreasePerLevel", V(c => 5) },
+		{ "ExtraPlayerCreaturePowerUp.talentIncreasedDurationMultiplier", V(c => 0.5f) },
+		{ "ExtraPlayerCreaturePowerUp.talentSpeedMultiplier", V(c => 50) }, // % speed
+		{ "GoldPowerUp.goldMultiplierBase", V(c => 0.1f) }, // a tap gives 10% of a monster's gold
+		{ "GoldPowerUp.goldMultiplierIncreasePerLevel", V(c => 0.02f) },
+		{ "GoldPowerUp.tapCooldown", V(c => 0.1f) }, // seconds between taps that count
+		{ "GoldPowerUp.activateSpecialMinimumMultiplier", V(c => 0.25f) }, // a fairy's leech gives at least this
+		{ "GoldPowerUp.talentIncreasedGoldMultiplier", V(c => 0.5f) },
+		{ "GoldPowerUp.talentGoldOnMonsterDieMultiplier", V(c => 1f) }, // monsters' gold per monster killed
+		{ "GoldPowerUp.talentDamageByGoldMultiplier", V(c => 1f) }, // damage per gold gathered
+		// Special power-ups: fairy bonuses and shop items last a while; the instant ones stay at 0 (a longer activation would swallow a second purchase)
+		{ "SpeedBoostPowerUp.defaultDuration", V(c => 30f) },
+		{ "GoldenMonsterBoostPowerUp.defaultDuration", V(c => 60f) },
+		{ "AutoTapSpecialPowerUp.defaultDuration", V(c => 30f) },
+		{ "MonsterGoldBoostSpecialPowerUp.defaultDuration", V(c => 3600f) }, // after a watched ad (bought: superDuration, a day)
+		{ "MassiveGoldSpecialPowerUp.defaultDuration", V(c => 0f) },
+		{ "InstantKillSpecialPowerUp.defaultDuration", V(c => 0f) },
+		{ "RefreshSkillSpecialPowerUp.defaultDuration", V(c => 0f) },
 
 		// HUD and menus
 		{ "UIManager.uiMenuTabButtons", 5 },
@@ -103,6 +143,11 @@ static class Table
 		{ "EffectsManager.achievementCollectGemEffect", typeof(ClaimAchievementGemEffect) },
 		{ "EffectsManager.prestigeEffect", typeof(PrestigeEffect) },
 		{ "UpgradeButton.upgradeLevels", V(c => 1) },
+		{ "UIManager.showFloatingText", V(c => true) }, // damage, dodge and gold numbers
+		{ "UIManager.playerGemTextShowDuration", V(c => 3f) }, // seconds the pearl count stays after a change
+		{ "UIManager.menuHeight", V(c => 600f) }, // the open menu's height in pixels
+		{ "DisplayTextWithTimer.fadeOutTime", V(c => 3f) }, // a message without a timer fades over this many seconds (0 hides it at once)
+		{ "Creature.moveSpeed", V(c => c.name.StartsWith("evolvedCreatures") ? 200f : 0f) }, // only creatures without a slot use it: the intro's evolved crabs run up
 		{ "AllPlayerCreatureUpgradeListItem.extraUpgradeButtons", 3 },
 		{ "AutoCreatureUpgradeListItem.extraUpgradeButtons", 3 },
 		{ "CrystalManager.amethystCrystalSprites", 10 },
