@@ -9,7 +9,7 @@ public class MonsterAndQueenTests
 {
 	const string QueenItem = "contentLayoutContainer/listItemTemplate(Clone)";
 
-	// Taps crabs at the active monster until progress passes the given step.
+	// Taps crabs at the active monster until progress reaches the given step.
 	static void TapUntilProgress(GameHost host, int progress)
 	{
 		for (int i = 0; i < 200 && PlayerSystem.Instance.Progress < progress; i++)
