@@ -120,6 +120,7 @@ static class Table
 		{ "EvolutionPopUp.tabButtons", 3 },
 		{ "EvolutionPopUp.tabs", 3 },
 		{ "NotEnoughGemPopUp.items", 3 },
+		{ "AchievementListItem.starSprites", 5 },
 		{ "HelpPopUp.bannerPrefabPath", V(c => "UI/HelpBanner") },
 		{ "CreditsPopUp.logoPrefabPath", V(c => "UI/CreditsLogo") },
 	};

@@ -1,0 +1,105 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+public class PrestigeAndCloudTests
+{
+	static int OpenPrestigeAndReadRelics(GameHost host)
+	{
+		host.Run("click prestigeLayout/prestigeButton");
+		var look = host.Run("look PRESTIGE(Clone)");
+		Assert.Contains("pop-ups: PrestigePopUp", look);
+		return (int)TestGame.Number(look, "totalDnaText/textMesh");
+	}
+
+	[Fact]
+	public void PremiumPrestigeKeepsTheProgressThePlainOneResetsItBothGiveRelics()
+	{
+		using var host = TestGame.StartPlaying();
+		var player = PlayerSystem.Instance;
+		host.Run("click upgradeMenuButton");
+		host.Run("click prestigeLayout/prestigeButton");
+		Assert.Contains("pop-ups: none", host.Run("look")); // shut below the crab level requirement (60)
+
+		player.AddGold(1e15);
+		player.SyncDisplayedGold();
+		var crabs = PlayerCreatureSystem.Instance;
+		for (int i = 0; i < 80 && crabs.GetCrabUpgradeLevel() < 60; i++) host.Run("click allItemsUpgradeLayout/upgradeButton");
+		for (int i = 0; i < 100 && player.Progress < 12; i++) { host.Run("tap"); host.Run("wait 0.3"); }
+		int progress = player.Progress;
+		Assert.True(progress >= 12, "progress " + progress);
+
+		int relics = OpenPrestigeAndReadRelics(host);
+		Assert.True(relics > 0);
+		player.AddGems(600);
+		player.AddDisplayedGems(600);
+		host.Run("click premiumPrestigeButton");
+		host.Run("wait 10");
+		var look = host.Run("look");
+		Assert.Contains("pop-ups: none", look);
+		Assert.Contains("UIManager/prestigeText: Prestige rank 1", look);
+		Assert.Equal(relics, TestGame.Number(look, "playerRelicsText2/textMesh"));
+		Assert.Equal(100, TestGame.Number(look, "playerGemText2/textMesh")); // 500 paid once
+		Assert.True(player.Progress >= progress, "progress " + player.Progress);
+		Assert.Equal(60, crabs.GetCrabUpgradeLevel());
+
+		host.Run("click uiMenuTabButtons0"); // the first relic's tutorial left the menu open on the artifacts
+		int more = OpenPrestigeAndReadRelics(host);
+		host.Run("click PRESTIGE(Clone)/prestigeButton");
+		host.Run("wait 12");
+		look = host.Run("look");
+		Assert.Contains("pop-ups: none", look);
+		Assert.Contains("UIManager/prestigeText: Prestige rank 2", look);
+		Assert.Equal(relics + more, TestGame.Number(look, "playerRelicsText2/textMesh"));
+		Assert.Equal(relics + more, (int)player.Relics);
+		Assert.Equal(1, player.Progress);
+		Assert.Equal(1, crabs.GetCrabUpgradeLevel());
+	}
+
+	static string LogInWithGooglePlay(GameHost host)
+	{
+		host.Run("click settingsMenuButton");
+		host.Run("click settingsButton");
+		host.Run("click googlePlayLoginButton");
+		host.Run("wait 1");
+		return host.Run("look PopUpManager");
+	}
+
+	[Fact]
+	public void LoggingInUploadsTheSaveAndAnotherDeviceGetsItBack()
+	{
+		string server, folder = Path.Combine(Path.GetTempPath(), "crabtest-" + Guid.NewGuid().ToString("N"));
+		int progress;
+		using (var host = TestGame.StartPlaying())
+		{
+			EngineHost.SetInternetReachable(true);
+			for (int i = 0; i < 20; i++) { host.Run("tap"); host.Run("wait 0.3"); }
+			host.Run("wait 3");
+			var look = LogInWithGooglePlay(host);
+			Assert.Contains("googlePlayLoginButton/textMesh: Logged in", look);
+			progress = PlayerSystem.Instance.Progress;
+			Assert.True(progress > 1);
+			server = File.ReadAllText(Path.Combine(host.DataFolder, "parse_server.json"));
+		}
+
+		// Another device: the same server, no save and nobody signed in.
+		Directory.CreateDirectory(folder);
+		File.WriteAllText(Path.Combine(folder, "parse_server.json"), server);
+		using (var host = TestGame.Boot(folder))
+		{
+			EngineHost.SetInternetReachable(true);
+			foreach (var command in new[] { "wait 8", "tap", "wait 50", "key Other", "click closeButton", "wait 3" }) host.Run(command);
+			Assert.Equal(1, PlayerSystem.Instance.Progress);
+			Assert.Contains("pop-ups: MenuPopUp, SettingsPopUp, RestartPopUp", LogInWithGooglePlay(host));
+			host.Run("click RESTART(Clone)/closeButton");
+			host.Run("wait 8");
+			host.Run("tap");
+			host.Run("wait 3");
+			var look = host.Run("look");
+			Assert.Contains("pop-ups: none", look);
+			Assert.Contains("UIManager/playerNameText: Crabby", look);
+			Assert.Equal(progress, PlayerSystem.Instance.Progress);
+		}
+	}
+}
