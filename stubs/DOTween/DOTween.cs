@@ -51,7 +51,7 @@ namespace DG.Tweening
 		{
 			int n = 0;
 			foreach (Tween t in Matching(targetOrId)) {
-				t.Kill(complete);
+				t.KillTween(complete);
 				n++;
 			}
 			return n;
@@ -62,7 +62,7 @@ namespace DG.Tweening
 			CheckRunner();
 			Tween[] all = tweens.ToArray();
 			foreach (Tween t in all) {
-				if (t.active && t.parent == null) t.Kill(complete);
+				if (t.active && t.parent == null) t.KillTween(complete);
 			}
 			tweens.Clear();
 			return all.Length;

@@ -67,7 +67,7 @@ namespace DG.Tweening
 			if (!active || !done) return;
 			complete = true;
 			if (callbacks) DOTween.Fire(onComplete);
-			if (parent == null) Kill();
+			if (parent == null) KillTween();
 		}
 
 		internal virtual void KillNow()
@@ -76,7 +76,7 @@ namespace DG.Tweening
 			playing = false;
 		}
 
-		public void Kill(bool complete = false)
+		internal void KillTween(bool complete = false)
 		{
 			if (!active) return;
 			if (complete) Complete();

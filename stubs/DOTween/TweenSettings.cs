@@ -5,6 +5,12 @@ namespace DG.Tweening
 {
 	public static class TweenSettingsExtensions
 	{
+		// Like DOTween's own, killing a null tween does nothing.
+		public static void Kill(this Tween t, bool complete = false)
+		{
+			if (t != null) t.KillTween(complete);
+		}
+
 		public static T SetEase<T>(this T t, Ease ease) where T : Tween
 		{
 			t.ease = ease;
