@@ -178,9 +178,18 @@ public class GameHost : IDisposable
 		if (items.Count == 0) { writer.WriteLine("Nothing to click named " + name); return; }
 		var item = items[0];
 		string path = EngineHost.PathOf(item.gameObject);
-		if (!item.SimulateClick()) { writer.WriteLine(path + " does not react now"); return; }
+		if (!item.CanReact) { writer.WriteLine(path + " does not react now"); return; }
+		// Inside a frame, as tk2dUIManager's Update would press it: a scene load it asks for waits for the frame's end.
+		new GameObject("HostClick").AddComponent<HostClick>().item = item;
+		EngineHost.RunFrame();
 		writer.WriteLine("clicked " + path);
 		EngineHost.RunFrame();
+	}
+
+	class HostClick : MonoBehaviour
+	{
+		public tk2dUIItem item;
+		void Update() { item.SimulateClick(); Destroy(gameObject); }
 	}
 
 	void Look(string name)

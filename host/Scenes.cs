@@ -116,11 +116,29 @@ static class Scenes
 			animation.AddClip(new AnimationClip("TongueAttack" + i, 1.5f, AnimationClip.Event("TongueAttackEnd", 1.5f)), "TongueAttack" + i);
 	}
 
+	public static void Trigger(Component c, Vector2 size, Vector2 offset)
+	{
+		var box = c.gameObject.AddComponent<BoxCollider2D>();
+		box.isTrigger = true;
+		box.size = size;
+		box.offset = offset;
+	}
+
 	public static void AddMonsterClips(Animation animation)
 	{
 		if (animation == null) return;
 		foreach (var name in new[] { "idle", "hit_left", "hit_right" })
 			animation.AddClip(new AnimationClip(name, name == "idle" ? 2f : 0.3f), name);
+	}
+}
+
+// The tongue's animation would swing the catch areas out over the crabs during an attack only (clips here have no curves).
+public class TongueReach : MonoBehaviour
+{
+	void LateUpdate()
+	{
+		var tongue = GetComponent<Tongue>();
+		foreach (var detector in tongue.detectors) detector.GetComponent<Collider2D>().enabled = tongue.IsAttacking;
 	}
 }
 

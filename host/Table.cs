@@ -40,6 +40,8 @@ static class Table
 		{ "GameManager.bossHeight", V(c => 400f) },
 		{ "GameManager.bossSpawnPosition", V(c => Scenes.Child(c, "bossSpawnPosition", new Vector3(0f, 250f, 0f))) },
 		{ "GameManager.monsterDeathExplosionEffect", typeof(MonsterDeathExplosion) },
+		// The monster's tongue stays with the play field, at the settled monster's mouth (250 px above the camera's middle)
+		{ "GameManager.tongue", V(c => Wiring.Add(Scenes.Child((Transform)Scenes.Shared("GameCameraContainer"), "tongue", new Vector3(0f, 250f, 0f)).gameObject, typeof(Tongue), 1)) },
 		{ "GameManager.testCreature", typeof(SpecialCreature) },
 		{ "BackgroundManager.tileSize", V(c => 256f) },
 		{ "BackgroundManager.backgroundTilePrefab", typeof(SpriteRenderer) },
@@ -210,7 +212,7 @@ static class Table
 		{ typeof(EvolutionPopUpItem), new[] { typeof(tk2dUIItem) } },
 		{ typeof(PowerUpTalentChoiceItem), new[] { typeof(tk2dUIItem), typeof(BoxCollider) } },
 		{ typeof(PrestigeListItem), new[] { typeof(tk2dUILayout) } },
-		{ typeof(Tongue), new[] { typeof(Animation) } },
+		{ typeof(Tongue), new[] { typeof(Animation), typeof(TongueReach) } },
 		{ typeof(tk2dTextMesh), new[] { typeof(MeshRenderer) } },
 		{ typeof(tk2dUIScrollableArea), new[] { typeof(tk2dUILayout) } },
 	};
@@ -222,6 +224,12 @@ static class Table
 	public static readonly Dictionary<Type, Action<Component>> Setup = new Dictionary<Type, Action<Component>>
 	{
 		{ typeof(Tongue), c => Scenes.AddTongueClips(c.GetComponent<Animation>()) },
+		// The tongue's catch area: 200 px wide, from the mouth 500 px down over the crabs' way up
+		{ typeof(TongueColliderDetection), c => Scenes.Trigger(c, new Vector2(200f, 500f), new Vector2(0f, -250f)) },
+		// The blast grows (scale 0 to 1) to 250 px around the dead monster's body
+		{ typeof(MonsterDeathExplosion), c => { var blast = c.gameObject.AddComponent<CircleCollider2D>(); blast.isTrigger = true; blast.radius = 250f; } },
+		// Effects are saved inactive: VisualEffect.PlayEffect shows them, OnFinished and Hide hide them again
+		{ typeof(VisualEffect), c => c.gameObject.SetActive(false) },
 		{ typeof(UIManager), c => Scenes.Nest(((UIManager)c).layoutMenuContent, "uiPlayerCreatureList", "uiAutoCreatureList", "uiPowerUpList", "uiArtifactList", "uiShop") },
 		{ typeof(MonsterAnimationController), c => Scenes.AddMonsterClips(((MonsterAnimationController)c).thisAnimation) },
 	};

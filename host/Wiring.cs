@@ -22,7 +22,8 @@ static class Wiring
 		foreach (var companion in Table.CompanionsOf(type))
 			if (go.GetComponent(companion) == null) Add(go, companion, depth);
 		Wire(c, depth);
-		if (Table.Setup.TryGetValue(type, out var setup)) setup(c);
+		for (var t = type; t != null; t = t.BaseType)
+			if (Table.Setup.TryGetValue(t, out var setup)) setup(c);
 		return c;
 	}
 
