@@ -44,7 +44,9 @@ public class SaveAndUpgradeTests
 			host.Run("click " + Button);
 			UpgradeSystem.UpdatePlayerCreatures(1);
 			host.Run("wait 1");
-			Assert.Equal(look, host.Run("look UIManager"));
+			look = host.Run("look UIManager");
+			Assert.Contains("allItemsUpgradeLayout/levelText: Level 2", look);
+			Assert.Equal(gold, TestGame.Number(look, "playerGoldText/textMesh"));
 			Assert.Equal(gold, (double)PlayerSystem.Instance.Gold);
 			Assert.All(PlayerCreatureSystem.Instance.CreatureSlots, s => Assert.Equal(2, s.Level));
 
