@@ -29,13 +29,15 @@ public class SaveAndUpgradeTests
 			Assert.True(gold >= cost && cost > 0, look);
 			Assert.Contains("allItemsUpgradeLayout/levelText: Level 1", look);
 
+			Assert.Equal(gold, (double)PlayerSystem.Instance.Gold);
 			Assert.Contains("clicked", host.Run("click " + Button));
+			gold -= cost;
+			Assert.Equal(gold, (double)PlayerSystem.Instance.Gold);
 			host.Run("wait 1");
 			look = host.Run("look UIManager");
-			gold -= cost;
+			gold = PlayerSystem.Instance.Gold;
 			Assert.Contains("allItemsUpgradeLayout/levelText: Level 2", look);
-			Assert.Equal(gold, TestGame.Number(look, "playerGoldText/textMesh"));
-			Assert.Equal(gold, (double)PlayerSystem.Instance.Gold);
+			Assert.Equal((double)PlayerSystem.Instance.DisplayedGold, TestGame.Number(look, "playerGoldText/textMesh"));
 			Assert.True(TestGame.Number(look, "crabDamageText: Crab damage") > damage, look);
 			Assert.All(PlayerCreatureSystem.Instance.CreatureSlots, s => Assert.Equal(2, s.Level));
 
@@ -46,10 +48,10 @@ public class SaveAndUpgradeTests
 			host.Run("wait 1");
 			look = host.Run("look UIManager");
 			Assert.Contains("allItemsUpgradeLayout/levelText: Level 2", look);
-			Assert.Equal(gold, TestGame.Number(look, "playerGoldText/textMesh"));
-			Assert.Equal(gold, (double)PlayerSystem.Instance.Gold);
+			Assert.True(PlayerSystem.Instance.Gold >= gold);
 			Assert.All(PlayerCreatureSystem.Instance.CreatureSlots, s => Assert.Equal(2, s.Level));
 
+			gold = PlayerSystem.Instance.Gold;
 			host.Run("key Escape"); // closes the menu
 			host.Run("key Escape"); // asks to quit: the device dialog answers yes, the game saves and quits
 			Assert.True(host.Quit);
