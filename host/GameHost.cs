@@ -42,7 +42,7 @@ public class GameHost : IDisposable
 		string resources = FindSourceResources();
 		if (resources != null) EngineHost.ResourcesRoot = resources;
 		EngineHost.SetScreenSize(ScreenWidth, ScreenHeight);
-		EngineHost.SetInternetReachable(false);
+		EngineHost.SetInternetReachable(true);
 		EngineHost.DefineLayer(Prefabs.DropsLayer, "Drops");
 		if (!prefabsRegistered)
 		{

@@ -79,7 +79,7 @@ static class Prefabs
 		go.layer = DropsLayer;
 		go.AddComponent<CircleCollider2D>().radius = radius;
 		New(go, typeof(tk2dSprite), typeof(ExplosionParticle), drop);
-		if (radius == 60f) ((Drop)go.GetComponent(drop)).autoPickupTime = 0f; // fairies fly their 25 s path until tapped
+		if (drop == typeof(Fairy) || drop == typeof(OfferFairy)) ((Drop)go.GetComponent(drop)).autoPickupTime = 0f; // fairies fly their 25 s path until tapped
 		return go;
 	}
 

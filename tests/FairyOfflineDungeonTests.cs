@@ -43,6 +43,12 @@ public class FairyOfflineDungeonTests
 		Assert.Contains("pop-ups: FairyAdPopUp", look);
 		Assert.Contains("descriptionText: Watch a video for", look);
 		Assert.Contains("clicked", host.Run("click yesButton"));
+		host.Run("wait 3");
+		Assert.Contains("clicked", host.Run("click collectRewardButton"));
+		host.Run("wait 0.5");
+		look = host.Run("look");
+		Assert.Contains("pop-ups: none", look);
+		Assert.Contains("DisplayText/mainTextMesh: ", look);
 	}
 
 }
