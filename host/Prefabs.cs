@@ -69,7 +69,7 @@ static class Prefabs
 	// An effect that CFX_SpawnSystem clones: a VisualEffect switches the clone off when it has played.
 	public static GameObject Effect(string name)
 	{
-		if (!effects.TryGetValue(name, out var go) || go == null) effects[name] = go = New(name, typeof(VisualEffect));
+		if (!effects.TryGetValue(name, out var go) || go == null) effects[name] = go = New(name, name.StartsWith("evolveEffect") ? typeof(EvolveEffect) : typeof(VisualEffect));
 		return go;
 	}
 

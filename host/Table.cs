@@ -150,9 +150,14 @@ static class Table
 		{ "Creature.moveSpeed", V(c => c.name.StartsWith("evolvedCreatures") ? 200f : 0f) }, // only creatures without a slot use it: the intro's evolved crabs run up
 		{ "AllPlayerCreatureUpgradeListItem.extraUpgradeButtons", 3 },
 		{ "AutoCreatureUpgradeListItem.extraUpgradeButtons", 3 },
+		{ "PlayerCreatureUpgradeListItem.evolutionChoices", 2 },
+		{ "PlayerCreatureEvolutionChoiceItem.evolutionBonusStats", 2 },
 		{ "CrystalManager.amethystCrystalSprites", 10 },
 		{ "CrystalManager.emeraldCrystalSprites", 10 },
 		{ "CrystalManager.garnetCrystalSprites", 10 },
+		{ "CrystalsPopUp.set1Items", 10 },
+		{ "CrystalsPopUp.set2Items", 10 },
+		{ "CrystalsPopUp.set3Items", 10 },
 		{ "CoinManager.randomCoinSprite", 3 },
 		{ "Tongue.tongueTextures", 4 },
 		{ "Tongue.detectors", 1 },
@@ -169,6 +174,8 @@ static class Table
 		{ "PowerUpDetailsPopUp.talentItemPrefab", new[] { typeof(PowerUpDetailsPopUpTalentItem), typeof(tk2dUIItem) } },
 		{ "AutoCreatureDetailsPopUp.skillItemPrefab", typeof(AutoCreatureDetailsPopUpSkillItem) },
 		{ "TournamentPopUp.leaderboardItemPrefab", typeof(TournamentLeaderboardItem) },
+		{ "ArtifactItem.enabledLayerLayout", new[] { typeof(tk2dUILayout) } },
+		{ "ArtifactItem.disabledLayerLayout", new[] { typeof(tk2dUILayout) } },
 		{ "EvolutionPopUp.tabButtons", 3 },
 		{ "EvolutionPopUp.tabs", 3 },
 		{ "NotEnoughGemPopUp.items", 3 },
@@ -223,6 +230,7 @@ static class Table
 	{
 		{ typeof(Tongue), c => Scenes.AddTongueClips(c.GetComponent<Animation>()) },
 		{ typeof(UIManager), c => Scenes.Nest(((UIManager)c).layoutMenuContent, "uiPlayerCreatureList", "uiAutoCreatureList", "uiPowerUpList", "uiArtifactList", "uiShop") },
+		{ typeof(ArtifactItem), c => { Scenes.Nest(((ArtifactItem)c).enabledLayerLayout, "thumbnailIcon", "nameText", "levelText", "upgradeButton"); Scenes.Nest(((ArtifactItem)c).disabledLayerLayout, "nameTextDisabled"); } },
 		{ typeof(MonsterAnimationController), c => Scenes.AddMonsterClips(((MonsterAnimationController)c).thisAnimation) },
 	};
 

@@ -240,7 +240,7 @@ public static class FormulaCalculations
             + FamilyStat(slot, stats.AllKrillCrystalBonusDamageIncrease, stats.AllCrabCrystalBonusDamageIncrease, stats.AllLobsterCrystalBonusDamageIncrease);
         int setMultiplier = FamilyStat(slot, stats.AllKrillCrystalSetDamageMultiplierIncrease, stats.AllCrabCrystalSetDamageMultiplierIncrease, stats.AllLobsterCrystalSetDamageMultiplierIncrease);
 
-        damage *= (1d + bonus / 100d) * (1d + setMultiplier / 100d) * (1d + stats.AllCreatureCrystalFullSetDamageMultiplierIncrease / 100d);
+        damage *= (1d + bonus / 100d) * Math.Max(setMultiplier, 1) * Math.Max(stats.AllCreatureCrystalFullSetDamageMultiplierIncrease, 1);
 
         // Evolutions turn a share of the queens' DPS into crab damage
         if (stats.AllPlayerCreatureBonusFromAutoDamage != 0)
@@ -279,7 +279,7 @@ public static class FormulaCalculations
 
         int bonus = slot.DamageIncrease + stats.AllCreatureDamageIncrease + stats.AllAutoCreatureDamageIncrease
             + stats.AllCreatureArtifactDamageIncrease + stats.AllAutoCreatureArtifactDamageIncrease;
-        damage *= (1d + bonus / 100d) * (1d + stats.AllCreatureCrystalFullSetDamageMultiplierIncrease / 100d);
+        damage *= (1d + bonus / 100d) * Math.Max(stats.AllCreatureCrystalFullSetDamageMultiplierIncrease, 1);
 
         if (includeSkillBonus)
         {
