@@ -109,7 +109,9 @@ static class Prefabs
 			"ColossalCrab_CommanderAura_Queen", "QueenFrenzy", "ShadowSwarm_AmethystSwarm", "ShadowSwarm_EmeraldSwarm", "ShadowSwarm_GarnetSwarm" })
 			pools[name] = New(name, typeof(AttachedEffect));
 		Replace(pools.Values);
-		return pools.Select(p => new ObjectPoolManager.PoolDefinition { name = p.Key, prefab = p.Value, initialSize = 3 }).ToArray();
+		// Fairies fly their path around the top of the screen, so their pools move with the camera.
+		var fairyArea = Scenes.Child((Transform)Scenes.Shared("GameCameraContainer"), "fairyArea", new Vector3(0f, GameHost.ScreenHeight / 2, 0f));
+		return pools.Select(p => new ObjectPoolManager.PoolDefinition { name = p.Key, prefab = p.Value, initialSize = 3, parent = p.Key.EndsWith("Fairy") ? fairyArea : null }).ToArray();
 	}
 
 	static GameObject NukeChild()

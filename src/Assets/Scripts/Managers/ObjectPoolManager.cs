@@ -11,6 +11,7 @@ public class ObjectPoolManager : MonoSingleton<ObjectPoolManager> {
         public GameObject prefab;
         public int initialSize = 5;
         public ObjectPool.GrowMode growMode = ObjectPool.GrowMode.AutoGrow;
+        public Transform parent;
     }
 
     // The named pools (Coin, Gem, DamageNumber, ...), filled in the inspector.
@@ -40,7 +41,7 @@ public class ObjectPoolManager : MonoSingleton<ObjectPoolManager> {
             }
 
             Transform container = new GameObject(definition.name).transform;
-            container.SetParent(transform, false);
+            container.SetParent(definition.parent != null ? definition.parent : transform, false);
 
             ObjectPool pool = new ObjectPool(definition.name, definition.prefab, container, inactiveHolder, definition.growMode, false, null);
             pools[definition.name] = pool;
