@@ -46,6 +46,7 @@ static class Table
 		{ "BackgroundManager.tileSize", V(c => 256f) },
 		{ "BackgroundManager.backgroundTilePrefab", typeof(SpriteRenderer) },
 		{ "ProgressRuler.numberOfMetrics", V(c => 5) },
+		{ "GameVersion.versionNumber", V(c => Application.version) },
 		{ "CoinManager.coinSpawnArea", V(c => Scenes.Area(c, "coinSpawnArea", new Vector3(0f, 250f, 0f), 300f, 200f)) },
 		{ "CoinManager.coinDropArea", V(c => Scenes.Area(c, "coinDropArea", new Vector3(0f, -200f, 0f), 500f, 300f)) },
 		{ "CreatureSpawnManager.autoSpawnArea", V(c => Scenes.Area(c, "autoSpawnArea", new Vector3(0f, -450f, 0f), 500f, 100f)) },
