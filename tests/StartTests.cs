@@ -24,13 +24,14 @@ public class StartTests
 		Assert.Contains("UIManager/playerNameText: Crabby", look);
 		Assert.Equal(0, TestGame.Number(look, "playerGoldText/textMesh"));
 
-		host.Run("tap");
-		Assert.Contains(CreatureSpawnManager.Instance.allActiveCreatures, c => c.OriginCreatureSlot != null && c.gameObject.activeInHierarchy);
+		int spawned = 0;
+		CreatureSpawnManager.Instance.OnPlayerCreatureSpawn += c => spawned++;
 		for (int i = 0; i < 30; i++)
 		{
 			host.Run("tap");
 			host.Run("wait 0.3");
 		}
+		Assert.True(spawned >= 25, "crabs spawned by 30 taps: " + spawned);
 		host.Run("wait 5");
 		look = host.Run("look");
 		Assert.True(TestGame.Number(look, "playerGoldText/textMesh") > 0, look);

@@ -11,6 +11,7 @@ public static class TestGame
 	{
 		var host = new GameHost();
 		host.Boot(dataFolder ?? Path.Combine(Path.GetTempPath(), "crabtest-" + Guid.NewGuid().ToString("N")));
+		UnityEngine.Random.InitState(7); // the same game every run: drops, fairies and golden monsters come alike
 		return host;
 	}
 
