@@ -8,7 +8,7 @@ using System.Text;
 using UnityEngine;
 
 // The command interpreter of the start: boots the engine stand-in with the game's scenes and runs the
-// commands of DESIGN.md ("The start"), for the console (Program) and for the tests alike.
+// commands listed in README.md, for the console (Program) and for the tests alike.
 public class GameHost : IDisposable
 {
 	public const string FirstScene = "Loading";

@@ -83,7 +83,7 @@ static class Prefabs
 		return go;
 	}
 
-	// ObjectPoolManager.poolDefinitions (inventory scene.md 4.2).
+	// ObjectPoolManager.poolDefinitions: the named pools the game takes its texts, drops and effects from.
 	public static ObjectPoolManager.PoolDefinition[] PoolDefinitions()
 	{
 		var pools = new Dictionary<string, GameObject>

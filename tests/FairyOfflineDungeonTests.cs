@@ -3,7 +3,7 @@ using System.Globalization;
 using UnityEngine;
 using Xunit;
 
-// Fairies (J29).
+// Fairies.
 public class FairyOfflineDungeonTests
 {
 	static void TapAt(GameHost host, Vector3 world)

@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// The monster fights back (jobs.md J5): its tongue catches crabs during an attack, a boss's death blast kills crabs near it.
+// The monster fights back: its tongue catches crabs during an attack, a boss's death blast kills crabs near it.
 public class FightTests
 {
 	static int BloodStains() { return Object.FindObjectsOfType<VisualEffect>().Count(v => v.gameObject.activeInHierarchy && v.name.Contains("BloodStain")); }

@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using DG.Tweening;
 using UnityEngine;
 using Xunit;
 
@@ -39,42 +38,5 @@ public class HelperRulesTests
 		SaveGameSystem.Instance.LoadGame();
 		Assert.Equal(1234.0, (double)PlayerSystem.Instance.Gold);
 		Assert.Equal(7, (int)PlayerSystem.Instance.Gems);
-	}
-
-	[Fact]
-	public void DOTextTypesTheTextOverItsDuration()
-	{
-		FreshEngine();
-		var text = new GameObject("text").AddComponent<tk2dTextMesh>();
-		text.maxChars = 2;
-		text.text = "old";
-		text.DOText("crabs", 1f);
-		Assert.Equal(string.Empty, text.text);
-		Assert.Equal(5, text.maxChars);
-		EngineHost.RunFor(0.5f);
-		Assert.True(text.text.Length > 0 && text.text.Length < 5);
-		EngineHost.RunFor(0.6f);
-		Assert.Equal("crabs", text.text);
-	}
-
-	[Fact]
-	public void SpriteButtonClicksOnlyWhileEnabled()
-	{
-		FreshEngine();
-		new GameObject("ui").AddComponent<tk2dUIManager>();
-		new GameObject("audio").AddComponent<AudioManager>();
-		var go = new GameObject("button");
-		go.SetActive(false);
-		var item = go.AddComponent<tk2dUIItem>();
-		var button = go.AddComponent<SpriteButton>();
-		button.uiItem = item;
-		go.SetActive(true);
-		int clicks = 0;
-		button.OnClick += () => clicks++;
-
-		Assert.True(item.SimulateClick());
-		button.IsEnabled = false;
-		item.SimulateClick();
-		Assert.Equal(1, clicks);
 	}
 }

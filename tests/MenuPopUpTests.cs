@@ -2,7 +2,7 @@ using System;
 using UnityEngine;
 using Xunit;
 
-// HUD menu and back key (J11), the menu pop-up's settings texts (J40), help (J47), credits (J48), follow us (J49), rate the app (J50).
+// HUD menu and back key, the menu pop-up's settings texts, help, credits, follow us, rate the app.
 public class MenuPopUpTests
 {
 	[Fact]

@@ -4,7 +4,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Monsters, bosses and queens, played through the host (issue 8).
+// Monsters, bosses and queens, played through the host.
 public class MonsterAndQueenTests
 {
 	const string QueenItem = "contentLayoutContainer/listItemTemplate(Clone)";

@@ -3,7 +3,7 @@ using System.IO;
 using System.Text.RegularExpressions;
 using Xunit;
 
-// Offline gold (J34), daily dungeon (J33), Claw of Midas monster gold boost (J35).
+// Offline gold, daily dungeon, Claw of Midas monster gold boost.
 public class OfflineGoldDungeonBoostTests
 {
 	[Fact]

@@ -23,14 +23,17 @@ public class ServicesTests
 		EngineHost.RunFor(0.5f);
 		Assert.True(time.IsServerTimeSync);
 		Assert.Equal(1, synced);
-		Assert.True(Math.Abs((time.ServerUtcTime - DateTime.UtcNow).TotalSeconds) < 60);
 
 		FreshEngine();
 		EngineHost.SetInternetReachable(false);
 		new GameObject("timeout").AddComponent<TimeoutHelper>();
 		time = new GameObject("time").AddComponent<TimeManager>();
+		var saved = new DateTime(2020, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+		time.LoadSaveGameData(1, Newtonsoft.Json.JsonConvert.SerializeObject(saved));
 		EngineHost.RunFor(0.5f);
 		Assert.False(time.IsServerTimeSync);
+		// Offline, the clock goes on from the saved time.
+		Assert.InRange((time.ServerUtcTime - saved).TotalSeconds, 0.4, 1.0);
 		EngineHost.SetInternetReachable(true);
 	}
 

@@ -1,6 +1,6 @@
 using Xunit;
 
-// Issue 11: buying in the shop tab (gem perks, the not-enough-gems path, real money) and claiming achievements.
+// Buying in the shop tab (gem perks, the not-enough-gems path, real money) and claiming achievements.
 public class ShopAndAchievementTests
 {
 	[Fact]

@@ -12,8 +12,6 @@ namespace Parse {
   public sealed class ParseServer {
     const string FileName = "parse_server.json";
     const int RoomSize = 20;
-    const int BotsPerRoom = 5;
-    static readonly string[] BotNames = { "Hermit", "Coconut", "Fiddler", "Red Crab", "King Crab", "Snow Crab", "Sandy", "Pinchy" };
 
     static ParseServer current;
     static readonly System.Random random = new System.Random();
@@ -371,16 +369,6 @@ namespace Parse {
       var joined = rooms.FirstOrDefault(room => (int)room["bracket"] == bracket && (int)room["playerCount"] < RoomSize);
       if (joined == null) {
         joined = Insert("TournamentRooms", new JObject { ["week"] = week, ["bracket"] = bracket, ["playerCount"] = 0 });
-        string roomId = (string)joined["objectId"];
-        // Rows without a user stand for other players (they have no _User here): visible in the ranking like real players.
-        for (int i = 0; i < BotsPerRoom; i++) {
-          Insert("TournamentRoomPlayers", new JObject {
-            ["tournamentRoom"] = Pointer("TournamentRooms", roomId),
-            ["isGhost"] = false,
-            ["playerName"] = BotNames[random.Next(BotNames.Length)] + " " + random.Next(10, 100),
-            ["progress"] = random.Next(1, 20 + 10 * (bracket + 1))
-          });
-        }
       }
       Insert("TournamentRoomPlayers", new JObject {
         ["tournamentRoom"] = Pointer("TournamentRooms", (string)joined["objectId"]),

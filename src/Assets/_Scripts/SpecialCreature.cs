@@ -1,9 +1,5 @@
 using UnityEngine;
 
-///
-/// A scripted crab that is not a Creature: the Colossal Crab (and its crablings) and the charger crab.
-/// It hits each monster it meets once; a damage of zero kills the monster outright.
-///
 public class SpecialCreature : MonoBehaviour {
 	public double damage;
 	public bool disableAfterCollision = true;

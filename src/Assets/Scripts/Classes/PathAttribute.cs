@@ -1,6 +1,5 @@
 using UnityEngine;
 
-// Marks a string field that holds a path relative to a preset root folder.
 public class PathAttribute : PropertyAttribute
 {
     public enum PresetPath

@@ -1,6 +1,5 @@
 using UnityEngine;
 
-// Spawns the creature of one auto-spawning slot (a queen or a special creature) on the slot's interval.
 public class AutoSpawnCreature : MonoBehaviour {
 
     public IAutoSpawnCreatureSlot slot;

@@ -1,6 +1,5 @@
 using UnityEngine;
 
-// Shop item 'Tapper Crab': holding a finger on the screen taps by itself while active
 public class AutoTapSpecialPowerUp : PowerUp
 {
     public float autoTapsPerSecond = 10f;

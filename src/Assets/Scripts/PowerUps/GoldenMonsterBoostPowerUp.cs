@@ -1,6 +1,5 @@
 using UnityEngine;
 
-// Fairy bonus: golden monsters appear more often for a while
 public class GoldenMonsterBoostPowerUp : PowerUp
 {
     public int goldenMonsterChanceIncrease = 30;

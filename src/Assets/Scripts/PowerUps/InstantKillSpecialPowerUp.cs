@@ -1,6 +1,5 @@
 using UnityEngine;
 
-// Shop item: kills the monster being fought
 public class InstantKillSpecialPowerUp : PowerUp
 {
     protected override void ActivateInternal()

@@ -1,6 +1,5 @@
 using UnityEngine;
 
-// Shop item 'Golden Ray': an instant pile of gold worth many normal monsters
 public class MassiveGoldSpecialPowerUp : PowerUp
 {
     public double goldMultiplier = 500;

@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using Newtonsoft.Json;
 
-// Long monster gold boost: level 1 after a watched ad, level 2 ('super') when bought. It outlives restarts.
 public class MonsterGoldBoostSpecialPowerUp : PowerUp
 {
     class BoostSaveData

@@ -1,6 +1,5 @@
 using UnityEngine;
 
-// Shop item: ends the cooldown of every skill
 public class RefreshSkillSpecialPowerUp : PowerUp
 {
     protected override void ActivateInternal()

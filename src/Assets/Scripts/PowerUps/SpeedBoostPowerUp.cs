@@ -1,6 +1,5 @@
 using UnityEngine;
 
-// Fairy bonus: all creatures move faster for a while
 public class SpeedBoostPowerUp : PowerUp
 {
     public int speedIncrease = 50;

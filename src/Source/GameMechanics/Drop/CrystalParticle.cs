@@ -1,6 +1,5 @@
 using UnityEngine;
 
-// A flying crystal reward.
 public class CrystalParticle : MonoBehaviour
 {
     public tk2dSprite crystalSprite;

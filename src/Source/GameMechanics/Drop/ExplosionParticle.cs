@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 
-// Flung out by SetExplosion, slowed by drag; once the burst is over it homes in on its target and reports arrival.
 public class ExplosionParticle : MonoBehaviour
 {
     private const float EXPLOSION_TIME = 0.4f;

@@ -1,4 +1,3 @@
-// Unity layer numbers of the project.
 public enum ObjectLayer
 {
     Default = 0,

@@ -1,6 +1,5 @@
 using UnityEngine;
 
-// A flying relic; carries the relics it is worth.
 public class RelicParticle : MonoBehaviour
 {
     public int amount;

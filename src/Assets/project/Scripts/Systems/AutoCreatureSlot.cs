@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using Newtonsoft.Json;
 
-// A queen: spawns her crabs on an interval, learns skills at level steps, evolves once at EvolveLevel and digs for rewards.
 public class AutoCreatureSlot : CreatureSlot, IAutoSpawnCreatureSlot
 {
 	public enum DiggingState

@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 
-// Special creatures bought outside the upgrade lists (the Evmevan crab); they auto-spawn once unlocked and survive prestige.
 public class SpecialCreatureSystem : CreatureSystem
 {
 	public enum CreatureType

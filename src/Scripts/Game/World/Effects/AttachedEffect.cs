@@ -1,6 +1,5 @@
 using UnityEngine;
 
-// An aura or shield that rides on a creature until removed, then goes back to its pool.
 public class AttachedEffect : MonoBehaviour
 {
 	private Transform poolParent;

@@ -1,7 +1,6 @@
 using DG.Tweening;
 using UnityEngine;
 
-// A burst of gems flying to the gem counter; starts when its object is activated.
 public class ClaimAchievementGemEffect : VisualEffect
 {
 	public int gemAmount;

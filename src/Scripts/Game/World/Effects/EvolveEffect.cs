@@ -1,7 +1,6 @@
 using DG.Tweening;
 using UnityEngine;
 
-// Shows the old creature, morphs it at the trigger into the new one.
 public class EvolveEffect : VisualEffect
 {
 	public tk2dSprite creatureSprite;

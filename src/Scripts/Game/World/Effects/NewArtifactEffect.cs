@@ -1,7 +1,6 @@
 using DG.Tweening;
 using UnityEngine;
 
-// Presents a newly bought artifact for a moment; starts when its object is activated.
 public class NewArtifactEffect : VisualEffect
 {
 	public tk2dTextMesh nameText;

@@ -1,7 +1,6 @@
 using DG.Tweening;
 using UnityEngine;
 
-// The collected offline gold bursts into coins that fly to the gold counter.
 public class OfflineGoldEffect : VisualEffect
 {
 	private const int COIN_COUNT = 20;

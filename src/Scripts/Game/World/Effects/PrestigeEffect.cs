@@ -1,7 +1,6 @@
 using DG.Tweening;
 using UnityEngine;
 
-// The prestige burst: grows, flashes at the trigger and shrinks away.
 public class PrestigeEffect : VisualEffect
 {
 	protected override float Duration { get { return 3f; } }

@@ -1,7 +1,6 @@
 using DG.Tweening;
 using UnityEngine;
 
-// The queen digging: bobs until stopped.
 public class QueenDigEffect : VisualEffect
 {
 	private Sequence digTween;

@@ -1,7 +1,6 @@
 using DG.Tweening;
 using UnityEngine;
 
-// Bought gems fly to the gem counter, which counts them in as they arrive.
 public class ReceiveGemEffect : VisualEffect
 {
 	public int gemAmount;

@@ -1,7 +1,6 @@
 using DG.Tweening;
 using UnityEngine;
 
-// Shows a dig reward; its amount reaches the counters at the trigger. Stays until stopped.
 public class ReceiveRewardEffect : VisualEffect
 {
 	public RewardData rewardData;

@@ -1,7 +1,6 @@
 using DG.Tweening;
 using UnityEngine;
 
-// A quick flash over a skill button; the button comes back at the trigger.
 public class RefreshSkillEffect : VisualEffect
 {
 	protected override float Duration { get { return 0.8f; } }

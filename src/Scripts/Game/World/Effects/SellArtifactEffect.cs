@@ -1,7 +1,6 @@
 using DG.Tweening;
 using UnityEngine;
 
-// Relics from a sold artifact fly to the relic counter; starts when its object is activated.
 public class SellArtifactEffect : VisualEffect
 {
 	public Transform relicIcon;

@@ -1,7 +1,6 @@
 using DG.Tweening;
 using UnityEngine;
 
-// The "tap here" hint: pulses until the player taps the play field.
 public class WaitForTapEffect : VisualEffect
 {
 	private Sequence pulseTween;
