@@ -135,13 +135,17 @@ public class GameHost : IDisposable
 			case "gui":
 				EngineHost.PressGuiButton(rest);
 				EngineHost.RunFrame();
+				// A label the press sets is drawn by the next frame's OnGUI.
+				EngineHost.RunFrame();
 				writer.WriteLine("buttons: " + string.Join(", ", EngineHost.GuiItems));
 				break;
 			case "quit":
+				// Leaving the game as on a phone: it goes to the background, then quits.
+				if (!Quit) EngineHost.SendApplicationPause(true);
 				Application.Quit();
 				break;
 			default:
-				writer.WriteLine("Unknown command: " + command + " (wait S, tap [X Y], hold S [X Y], click NAME, key NAME, look [NAME], gui LABEL, quit)");
+				writer.WriteLine("Unknown command: " + command + " (wait S, tap [X Y], hold S [X Y], click NAME [K] [at F], key NAME, look [NAME], gui LABEL, quit)");
 				break;
 		}
 	}
@@ -170,16 +174,24 @@ public class GameHost : IDisposable
 
 	void Click(string name)
 	{
+		// "NAME K at F": the K-th match (from 1), pressed at F along it (0 its start, 1 its end).
+		var parts = name.Split((char[])null, StringSplitOptions.RemoveEmptyEntries).ToList();
+		float at = 0.5f, f;
+		if (parts.Count > 2 && parts[parts.Count - 2] == "at" && float.TryParse(parts[parts.Count - 1], NumberStyles.Float, CultureInfo.InvariantCulture, out f)) { at = f; parts.RemoveRange(parts.Count - 2, 2); }
+		int k = 1, number;
+		if (parts.Count > 1 && int.TryParse(parts[parts.Count - 1], NumberStyles.None, CultureInfo.InvariantCulture, out number) && number > 0) { k = number; parts.RemoveAt(parts.Count - 1); }
+		name = string.Join(" ", parts);
 		// Items on the topmost open pop-up come first.
 		var popUps = OpenPopUpObjects();
 		var items = UnityEngine.Object.FindObjectsOfType<tk2dUIItem>()
 			.Where(i => i.isActiveAndEnabled && PathEndsWith(EngineHost.PathOf(i.gameObject), name))
 			.OrderBy(i => { int n = popUps.FindLastIndex(p => i.transform.IsChildOf(p.transform)); return n < 0 ? int.MaxValue : popUps.Count - n; }).ToList();
-		if (items.Count == 0) { writer.WriteLine("Nothing to click named " + name); return; }
-		var item = items[0];
+		if (items.Count < k) { writer.WriteLine("Nothing to click named " + name + (k > 1 ? " (" + items.Count + " found)" : "")); return; }
+		var item = items[k - 1];
 		string path = EngineHost.PathOf(item.gameObject);
 		if (!item.CanReact) { writer.WriteLine(path + " does not react now"); return; }
 		// Inside a frame, as tk2dUIManager's Update would press it: a scene load it asks for waits for the frame's end.
+		item.TouchPoint = at;
 		new GameObject("HostClick").AddComponent<HostClick>().item = item;
 		EngineHost.RunFrame();
 		writer.WriteLine("clicked " + path);
@@ -189,7 +201,7 @@ public class GameHost : IDisposable
 	class HostClick : MonoBehaviour
 	{
 		public tk2dUIItem item;
-		void Update() { item.SimulateClick(); Destroy(gameObject); }
+		void Update() { Destroy(gameObject); item.SimulateClick(); }
 	}
 
 	void Look(string name)

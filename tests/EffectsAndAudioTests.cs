@@ -82,13 +82,11 @@ public class EffectsAndAudioTests
 		{
 			host.Run("click settingsMenuButton");
 			Assert.Contains("clicked", host.Run("click settingsButton"));
-			var settings = UnityEngine.Object.FindObjectOfType<SettingsPopUp>();
-			settings.bgmVolumeSlider.Value = 0.25f; // the thumb dragged, then released
-			Assert.Contains("clicked", host.Run("click bgmVolumeSlider/thumbBtn"));
-			settings.sfxVolumeSlider.Value = 0.6f;
-			Assert.Contains("clicked", host.Run("click sfxVolumeSlider/thumbBtn"));
+			Assert.Contains("clicked", host.Run("click bgmVolumeSlider/barUIItem at 0.25"));
+			Assert.Contains("clicked", host.Run("click sfxVolumeSlider/barUIItem at 0.6"));
 			Assert.Equal(0.25f, AudioManager.Instance.m_bgmVolume);
 			Assert.Equal(0.6f, AudioManager.Instance.m_sfxVolume);
+			Assert.DoesNotContain("Exception", host.Output);
 		}
 
 		// A new start on the same data folder: the loading screen already plays the music at the saved volume.

@@ -84,8 +84,6 @@ public class MenuPopUpTests
 		host.Run("click followUsButton");
 		Assert.Contains("OpenURL: https://facebook.example/game", host.Run("click facebookButton"));
 		Assert.Equal(10, (int)player.Gems);
-		var popUp = UnityEngine.Object.FindObjectOfType<FollowUsPopUp>();
-		popUp.gameObject.SendMessage("OnApplicationPause", false); // back from the browser
 		host.Run("wait 3");
 		var look = host.Run("look");
 		Assert.DoesNotContain("facebookFreeGemText", look);
@@ -96,9 +94,9 @@ public class MenuPopUpTests
 		foreach (var link in new[] { "twitterButton", "youtubeButton", "instagramButton" })
 		{
 			host.Run("click " + link);
-			popUp.gameObject.SendMessage("OnApplicationPause", false);
 		}
 		Assert.Equal(40, (int)player.Gems);
+		Assert.DoesNotContain("Exception", host.Output);
 		host.Run("key Escape");
 		host.Run("key Escape");
 		host.Run("click settingsMenuButton");

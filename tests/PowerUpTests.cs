@@ -106,4 +106,25 @@ public class PowerUpTests
 			Assert.True(Nuke.IsActive);
 		}
 	}
+
+	[Fact]
+	public void CommanderAndGuardianTalentsAreChosenFromTheSecondAndThirdRows()
+	{
+		using var host = TestGame.StartPlaying();
+		UnlockNuke(host, 10);
+		host.Run("click talentButton");
+		Assert.Matches(@"talentItemPrefab\(Clone\)/nameText: Mother\n(.*\n)*.*talentItemPrefab\(Clone\)/nameText: Commander\n(.*\n)*.*talentItemPrefab\(Clone\)/nameText: Guardian", host.Run("look POWERUP_DETAILS(Clone)"));
+		Assert.Contains("clicked", host.Run("click talentItemPrefab(Clone) 2"));
+		host.Run("click applyTalentButton");
+		Assert.Equal(NukePowerUp.TalentChoice.Commander, ((NukePowerUp)Nuke).selectedTalent);
+
+		PlayerSystem.Instance.AddGems(50);
+		PlayerSystem.Instance.AddDisplayedGems(50);
+		host.Run("click resetTalentButton");
+		host.Run("click resetTalentButton");
+		Assert.Contains("clicked", host.Run("click talentItemPrefab(Clone) 3"));
+		host.Run("click applyTalentButton");
+		Assert.Equal(NukePowerUp.TalentChoice.Guardian, ((NukePowerUp)Nuke).selectedTalent);
+		Assert.DoesNotContain("Exception", host.Output);
+	}
 }

@@ -44,6 +44,24 @@ public class ShopAndAchievementTests
 	}
 
 	[Fact]
+	public void KillerCrabInTheThirdShopRowKillsTheMonsterForItsGems()
+	{
+		using var host = TestGame.StartPlaying();
+		PlayerSystem.Instance.AddGems(100);
+		PlayerSystem.Instance.AddDisplayedGems(100);
+		host.Run("click upgradeMenuButton");
+		host.Run("click uiMenuTabButtons4");
+		host.Run("wait 1");
+		int progress = PlayerSystem.Instance.Progress;
+		Assert.Contains("clicked", host.Run("click buyWithGemButton 3"));
+		host.Run("wait 3");
+		var look = host.Run("look");
+		Assert.Equal(70, TestGame.Number(look, "playerGemText2/textMesh"));
+		Assert.Equal(progress + 1, PlayerSystem.Instance.Progress);
+		Assert.DoesNotContain("Exception", host.Output);
+	}
+
+	[Fact]
 	public void AchievementReachedFromAStatisticIsClaimedForItsGems()
 	{
 		using var host = TestGame.StartPlaying();

@@ -52,4 +52,28 @@ public class StartTests
 		Assert.Equal(gold, TestGame.Number(look, "playerGoldText/textMesh"));
 		Assert.Equal(progress, PlayerSystem.Instance.Progress);
 	}
+
+	[Fact]
+	public void SessionEndedByQuitAfterTheWelcomeStartsAgainWithItsNameAndGold()
+	{
+		string folder;
+		using (var host = TestGame.StartPlaying())
+		{
+			folder = host.DataFolder;
+			PlayerSystem.Instance.AddGold(500);
+			host.Run("quit");
+			Assert.DoesNotContain("Exception", host.Output);
+		}
+
+		using (var host = TestGame.Boot(folder))
+		{
+			host.Run("wait 8");
+			host.Run("tap");
+			host.Run("wait 5");
+			var look = host.Run("look");
+			Assert.Contains("pop-ups: none", look);
+			Assert.Contains("UIManager/playerNameText: Crabby", look);
+			Assert.Equal(500, TestGame.Number(look, "playerGoldText/textMesh"));
+		}
+	}
 }

@@ -102,6 +102,8 @@ namespace UnityEngine
             if (held || down) f.mouse.Add(button);
             if (up) f.mouseUp.Add(button);
         }
+        // The game goes to the background (true: OnApplicationPause(true), OnApplicationFocus(false)) or comes back (false).
+        public static void SendApplicationPause(bool paused) { Application.SendPause(paused); }
         public static void PressGuiButton(string label) { Input.Frame(0).guiButton = label; }
         public static IList<string> GuiItems { get { return GUI.lastDrawn.AsReadOnly(); } }
         public static void SetInternetReachable(bool reachable) { Application.internetReachability = reachable ? NetworkReachability.ReachableViaLocalAreaNetwork : NetworkReachability.NotReachable; }

@@ -91,7 +91,18 @@ namespace UnityEngine
         public static string companyName { get; set; } = "Program";
         public static string unityVersion { get { return "5.6.0f3"; } }
         public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
-        public static void OpenURL(string url) { Console.Out.WriteLine("OpenURL: " + url); }
+        public static void OpenURL(string url)
+        {
+            Console.Out.WriteLine("OpenURL: " + url);
+            // As on a phone: the browser takes the screen once this frame ends, and the game comes back from it.
+            Engine.nextFrameActions.Add(() => { SendPause(true); SendPause(false); });
+        }
+        internal static void SendPause(bool paused)
+        {
+            foreach (var message in new[] { "OnApplicationPause", "OnApplicationFocus" })
+                foreach (var b in Engine.behaviours.ToArray())
+                    if (!b.destroyed && b.gameObject.activeInHierarchy) Messages.Call(b, message, message == "OnApplicationPause" ? paused : !paused);
+        }
         public static void Quit()
         {
             if (quitRequested) return;

@@ -1,4 +1,4 @@
-// Replacement for 2D Toolkit: UI controls keeping their values (tk2dUIScrollableArea, tk2dUIScrollbar, tk2dUIProgressBar, tk2dUITextInput).
+// Replacement for 2D Toolkit: UI controls keeping their values (tk2dUIScrollableArea, tk2dUIScrollbar, which moves to where its bar is pressed and follows its held thumb, tk2dUIProgressBar, tk2dUITextInput).
 using System;
 using UnityEngine;
 
@@ -94,6 +94,24 @@ public class tk2dUIScrollbar : MonoBehaviour {
 			percent = v;
 			if (OnScroll != null) OnScroll(this);
 		}
+	}
+
+	void OnEnable() {
+		if (barUIItem != null) barUIItem.OnDown += BarPressed;
+	}
+
+	void OnDisable() {
+		if (barUIItem != null) barUIItem.OnDown -= BarPressed;
+	}
+
+	void BarPressed() {
+		Value = barUIItem.TouchPoint;
+	}
+
+	// While held, the value follows the touch along the bar (the thumb's touch counts along the bar too).
+	void Update() {
+		if (barUIItem != null && barUIItem.IsPressed) Value = barUIItem.TouchPoint;
+		else if (thumbBtn != null && thumbBtn.IsPressed) Value = thumbBtn.TouchPoint;
 	}
 }
 

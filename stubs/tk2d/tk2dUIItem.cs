@@ -21,6 +21,9 @@ public class tk2dUIItem : MonoBehaviour {
 
 	bool isPressed;
 
+	// Where along the item the touch is (0 its start, 1 its end); the host sets it before a press.
+	public float TouchPoint { get; set; }
+
 	public bool IsPressed {
 		get { return isPressed; }
 	}
