@@ -76,6 +76,7 @@ static class Table
 		{ "PowerUpManager.massiveGoldSpecialPowerUp", typeof(MassiveGoldSpecialPowerUp) },
 		{ "PowerUpManager.instantKillSpecialPowerUp", typeof(InstantKillSpecialPowerUp) },
 		{ "PowerUpManager.refreshSkillSpecialPowerUp", typeof(RefreshSkillSpecialPowerUp) },
+		{ "PowerUpManager.monsterGoldBoostSpecialPowerUp", V(c => ((MonsterGoldBoostButton)UI.monsterGoldBoostButton).powerUp) }, // the HUD button's own
 		{ "NukePowerUp.crabTransform", new[] { typeof(SpecialCreature), typeof(tk2dSpriteAnimator) } },
 		{ "NukePowerUp.crabClawTransform", typeof(tk2dSpriteAnimator) },
 		// Skill durations and cooldowns in seconds (prefab values)
@@ -136,6 +137,8 @@ static class Table
 		{ "UIManager.offlineGoldButton", typeof(SpriteButton) },
 		{ "UIManager.upgradeMenuButton", new[] { typeof(SpriteButton), typeof(tk2dUILayout) } },
 		{ "UIManager.dailyDungeonButton", typeof(SpriteButton) },
+		{ "UIManager.monsterGoldBoostButton", typeof(MonsterGoldBoostButton) },
+		{ "EffectsManager.offlineGoldEffect", V(c => UI.offlineGoldEffect.gameObject) }, // the one UIManager gives the amount to
 		{ "TutorialManager.openUpgradeMenuButton", V(c => UI.upgradeMenuButton.transform) },
 		{ "TutorialManager.openSettingsMenuButton", V(c => UI.settingsMenuButton.transform) },
 		{ "TutorialManager.openQueenTabButton", V(c => UI.uiMenuTabButtons[1].transform) },
@@ -181,7 +184,8 @@ static class Table
 		{ "ArtifactItem.disabledLayerLayout", new[] { typeof(tk2dUILayout) } },
 		{ "EvolutionPopUp.tabButtons", 3 },
 		{ "EvolutionPopUp.tabs", 3 },
-		{ "NotEnoughGemPopUp.items", 3 },
+		{ "NotEnoughGemPopUp.items", 2 },
+		{ "DailyDungeonRewardsPopUp.crystalParticles", 2 },
 		{ "AchievementListItem.starSprites", 5 },
 		{ "HelpPopUp.bannerPrefabPath", V(c => "UI/HelpBanner") },
 		{ "CreditsPopUp.logoPrefabPath", V(c => "UI/CreditsLogo") },
@@ -220,6 +224,8 @@ static class Table
 		{ typeof(EvolutionPopUpItem), new[] { typeof(tk2dUIItem) } },
 		{ typeof(PowerUpTalentChoiceItem), new[] { typeof(tk2dUIItem), typeof(BoxCollider) } },
 		{ typeof(PrestigeListItem), new[] { typeof(tk2dUILayout) } },
+		{ typeof(CrystalParticle), new[] { typeof(tk2dSprite), typeof(ExplosionParticle) } },
+		{ typeof(RestorePurchasesListItem), new[] { typeof(tk2dUILayout) } },
 		{ typeof(Tongue), new[] { typeof(Animation), typeof(TongueReach) } },
 		{ typeof(tk2dTextMesh), new[] { typeof(MeshRenderer) } },
 		{ typeof(tk2dUIScrollableArea), new[] { typeof(tk2dUILayout) } },
@@ -239,6 +245,10 @@ static class Table
 		// Effects are saved inactive: VisualEffect.PlayEffect shows them, OnFinished and Hide hide them again
 		{ typeof(VisualEffect), c => c.gameObject.SetActive(false) },
 		{ typeof(UIManager), c => Scenes.Nest(((UIManager)c).layoutMenuContent, "uiPlayerCreatureList", "uiAutoCreatureList", "uiPowerUpList", "uiArtifactList", "uiShop") },
+		// The artifact tab shows the family damage summary; the shop list holds the restore purchases row (ShopMenuList.InitListItems keeps it)
+		{ typeof(ArtifactUpgradeList), c => Wiring.Add(Scenes.Child(c, "artifactDamageListItem", Vector3.zero).gameObject, typeof(ArtifactDamageListItem), 1) },
+		{ typeof(ShopMenuList), c => ((ShopMenuList)c).scrollableArea.ContentLayoutContainer.AddLayout(
+			Wiring.Add(Scenes.Child(c, "restorePurchasesListItem", Vector3.zero).gameObject, typeof(RestorePurchasesListItem), 1).GetComponent<tk2dUILayout>(), tk2dUILayoutItem.FixedSizeLayoutItem()) },
 		{ typeof(ArtifactItem), c => { Scenes.Nest(((ArtifactItem)c).enabledLayerLayout, "thumbnailIcon", "nameText", "levelText", "upgradeButton"); Scenes.Nest(((ArtifactItem)c).disabledLayerLayout, "nameTextDisabled"); } },
 		{ typeof(MonsterAnimationController), c => Scenes.AddMonsterClips(((MonsterAnimationController)c).thisAnimation) },
 	};

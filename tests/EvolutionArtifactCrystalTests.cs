@@ -77,6 +77,23 @@ public class EvolutionArtifactCrystalTests
 	}
 
 	[Fact]
+	public void ArtifactTabShowsEachFamilysArtifactDamage()
+	{
+		using var host = TestGame.StartPlaying();
+		OpenArtifactTab(host, 1000);
+		host.Run("wait 1");
+		Assert.Contains("artifactDamageText1: Krill : +0%", host.Run("look artifactDamageListItem"));
+		for (int i = 0; i < 8; i++) { host.Run("click buyArtifactButton"); host.Run("wait 3"); }
+		Assert.Equal(8, ArtifactManager.Instance.ArtifactsCount);
+		// each family has its shell and pearl, +10% each
+		var look = host.Run("look artifactDamageListItem");
+		Assert.Contains("artifactDamageText1: Krill : +20%", look);
+		Assert.Contains("artifactDamageText2: Crab : +20%", look);
+		Assert.Contains("artifactDamageText3: Lobster : +20%", look);
+		Assert.DoesNotContain("Exception", host.Output);
+	}
+
+	[Fact]
 	public void ArtifactUpgradesFromTheListAndItsPopUpAndSellsForPearlsRefundingItsRelics()
 	{
 		using var host = TestGame.StartPlaying();

@@ -36,7 +36,7 @@ public class OfflineGoldDungeonBoostTests
 			host.Run("wait 10");
 			double offline = PlayerSystem.Instance.UncollectedOfflineGold;
 			Assert.True(offline >= 1, "offline gold " + offline);
-			double gold = PlayerSystem.Instance.Gold;
+			double gold = PlayerSystem.Instance.Gold, shown = PlayerSystem.Instance.DisplayedGold;
 			Assert.Contains("clicked", host.Run("click offlineGoldButton"));
 			var look = host.Run("look OFFLINE_GOLD(Clone)");
 			Assert.Contains("pop-ups: OfflineGoldPopUp", look);
@@ -47,6 +47,7 @@ public class OfflineGoldDungeonBoostTests
 			Assert.Equal(0d, PlayerSystem.Instance.UncollectedOfflineGold);
 			Assert.True(PlayerSystem.Instance.Gold >= gold + offline * (1 + FormulaSettings.Instance.monsterGoldVars.offlineGoldBonusMultiplier) - 1,
 				"gold " + gold + " -> " + PlayerSystem.Instance.Gold + ", offline " + offline);
+			Assert.True(PlayerSystem.Instance.DisplayedGold >= shown + offline, "gold counter " + shown + " -> " + PlayerSystem.Instance.DisplayedGold);
 		}
 	}
 
@@ -78,6 +79,43 @@ public class OfflineGoldDungeonBoostTests
 	}
 
 	[Fact]
+	public void CrystalDayPaysItsCrystalIntoTheCrystalBook()
+	{
+		string folder;
+		using (var host = TestGame.StartPlaying())
+		{
+			folder = host.DataFolder;
+			PlayerSystem.Instance.IncreaseProgress(40);
+			GameManager.Instance.SaveGame(false);
+		}
+		// Three days cleared, the last one yesterday: today is day 4, a crystal day
+		var prefs = Path.Combine(folder, "PlayerPrefs.json");
+		var text = Regex.Replace(File.ReadAllText(prefs), @"(DailyDgnDays\\+"":)0", "${1}3");
+		File.WriteAllText(prefs, Regex.Replace(text, @"(LastDailyDgn\\+"":\\+"")[^\\""]+", "${1}" + DateTime.UtcNow.AddDays(-1).ToString("o")));
+
+		using (var host = TestGame.Boot(folder))
+		{
+			host.Run("wait 8");
+			host.Run("tap");
+			host.Run("wait 5");
+			Assert.Contains("clicked", host.Run("click dailyDungeonButton"));
+			Assert.Contains("dayText: Day 4", host.Run("look DAILY_DUNGEON(Clone)"));
+			host.Run("click fightButton");
+			host.Run("wait 3");
+			var boss = MonsterSystem.Instance.ActiveMonster;
+			boss.ReceiveDamage(boss.CurrentHealth - 1);
+			for (int i = 0; i < 20 && !host.Run("look").Contains("pop-ups: DailyDungeonRewardsPopUp"); i++) host.Run("hold 0.5");
+			Assert.Contains("crystalRewardAmountText: 1", host.Run("look DAILY_DUNGEON_REWARD(Clone)"));
+			Assert.Contains("clicked", host.Run("click collectRewardButton"));
+			host.Run("wait 3");
+			host.Run("click settingsMenuButton");
+			host.Run("click crystalsButton");
+			Assert.Single(Regex.Matches(host.Run("look CRYSTAL(Clone)"), @"Items\d/amountText: 1\n"));
+			Assert.DoesNotContain("Exception", host.Output);
+		}
+	}
+
+	[Fact]
 	public void ClawOfMidasAfterTheAdRaisesMonsterGoldForAnHour()
 	{
 		using var host = TestGame.StartPlaying();
@@ -90,6 +128,9 @@ public class OfflineGoldDungeonBoostTests
 		host.Run("wait 3");
 		Assert.True(PowerUpManager.Instance.monsterGoldBoostSpecialPowerUp.IsActive);
 		Assert.Matches(@"MONSTER_GOLD_BOOST\(Clone\)/timeText: 59:5\d", host.Run("look MONSTER_GOLD_BOOST(Clone)"));
+		host.Run("click closeButton");
+		Assert.Matches(@"UIManager/monsterGoldBoostButton/timeText: 59:5\d", host.Run("look monsterGoldBoostButton"));
+		Assert.DoesNotContain("Exception", host.Output);
 		Assert.True(FormulaCalculations.CalculateMonsterGold(41, Monster.Type.Normal) >= before * 2);
 	}
 }

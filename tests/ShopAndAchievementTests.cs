@@ -20,6 +20,8 @@ public class ShopAndAchievementTests
 		look = host.Run("look");
 		Assert.Contains("pop-ups: NotEnoughGemPopUp", look);
 		Assert.Contains("NOT_ENOUGH_GEM(Clone)/items0/descriptionText: Handful of Pearls", look);
+		Assert.Contains("NOT_ENOUGH_GEM(Clone)/items1/descriptionText: Treasury of Pearls", look);
+		Assert.Contains("Nothing to click", host.Run("click NOT_ENOUGH_GEM(Clone)/items2/buyButton")); // two offers only
 		Assert.Equal(0, PlayerSystem.Instance.Gold);
 		host.Run("key Escape");
 		Assert.Contains("pop-ups: none", host.Run("look"));
@@ -41,6 +43,19 @@ public class ShopAndAchievementTests
 		Assert.Equal(50, (int)PlayerSystem.Instance.Gems);
 		Assert.Equal(50, TestGame.Number(look, "playerGemText2/textMesh"));
 		Assert.Equal(500, TestGame.Number(look, "playerGoldText/textMesh"));
+	}
+
+	[Fact]
+	public void RestorePurchasesAsksTheStoreWhichFindsNothing()
+	{
+		using var host = TestGame.StartPlaying();
+		host.Run("click upgradeMenuButton");
+		host.Run("click uiMenuTabButtons4");
+		Assert.Contains("nothing to restore", host.Run("click restorePurchasesListItem/restoreButton"));
+		host.Run("wait 1");
+		Assert.Contains("pop-ups: GeneralMessagePopUp", host.Run("look"));
+		Assert.Equal(0, (int)PlayerSystem.Instance.Gems);
+		Assert.DoesNotContain("Exception", host.Output);
 	}
 
 	[Fact]
