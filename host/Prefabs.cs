@@ -91,7 +91,7 @@ static class Prefabs
 			{ "DisplayText", New("DisplayText", typeof(DisplayTextWithTimer)) },
 			{ "DamageNumber", New("DamageNumber", typeof(tk2dTextMesh), typeof(FloatingText)) },
 			{ "CriticalDamageNumber", New("CriticalDamageNumber", typeof(tk2dTextMesh), typeof(FloatingText)) },
-			{ "DodgeText", New("DodgeText", typeof(tk2dTextMesh), typeof(FloatingText)) },
+			{ "DodgeText", DodgeText() },
 			{ "CoinAmount", New("CoinAmount", typeof(tk2dTextMesh), typeof(FloatingText)) },
 			{ "ProgressRulerText", New("ProgressRulerText", typeof(tk2dTextMesh)) },
 			{ "Coin", DropPrefab("Coin", typeof(Coin), 30f) },
@@ -109,9 +109,9 @@ static class Prefabs
 			"ColossalCrab_CommanderAura_Queen", "QueenFrenzy", "ShadowSwarm_AmethystSwarm", "ShadowSwarm_EmeraldSwarm", "ShadowSwarm_GarnetSwarm" })
 			pools[name] = New(name, typeof(AttachedEffect));
 		Replace(pools.Values);
-		// Fairies fly their path around the top of the screen, so their pools move with the camera.
+		// Fairies fly their path around the top of the screen and the Colossal Crab's crablings run up the play field, so their pools move with the camera.
 		var fairyArea = Scenes.Child((Transform)Scenes.Shared("GameCameraContainer"), "fairyArea", new Vector3(0f, GameHost.ScreenHeight / 2, 0f));
-		return pools.Select(p => new ObjectPoolManager.PoolDefinition { name = p.Key, prefab = p.Value, initialSize = 3, parent = p.Key.EndsWith("Fairy") ? fairyArea : null }).ToArray();
+		return pools.Select(p => new ObjectPoolManager.PoolDefinition { name = p.Key, prefab = p.Value, initialSize = 3, parent = p.Key.EndsWith("Fairy") ? fairyArea : p.Key == "NukePowerUp_Child" ? (Transform)Scenes.Shared("GameCameraContainer") : null }).ToArray();
 	}
 
 	static GameObject NukeChild()
@@ -120,6 +120,25 @@ static class Prefabs
 		go.tag = "Creature";
 		go.AddComponent<CircleCollider2D>().radius = 15f;
 		New(go, typeof(tk2dSprite), typeof(tk2dSpriteAnimator), typeof(SpecialCreature));
+		return go;
+	}
+
+	// The Colossal Crab of NukePowerUp: a big crab, hidden until the skill is used, that runs up the play field (it moves with the camera).
+	public static Transform ColossalCrab()
+	{
+		var t = Scenes.Child((Transform)Scenes.Shared("GameCameraContainer"), "crabTransform", Vector3.zero);
+		t.gameObject.SetActive(false);
+		t.gameObject.tag = "Creature";
+		t.gameObject.AddComponent<CircleCollider2D>().radius = 60f;
+		New(t.gameObject, typeof(SpecialCreature), typeof(tk2dSpriteAnimator));
+		return t;
+	}
+
+	// A dodge shows the same words each time: the prefab holds them.
+	static GameObject DodgeText()
+	{
+		var go = New("DodgeText", typeof(tk2dTextMesh), typeof(FloatingText));
+		go.GetComponent<tk2dTextMesh>().text = "Dodge";
 		return go;
 	}
 

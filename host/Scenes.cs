@@ -104,9 +104,35 @@ static class Scenes
 		foreach (var field in fields)
 		{
 			var value = owner.GetType().GetField(field).GetValue(owner);
-			var t = value is GameObject go ? go.transform : (value as Component)?.transform;
-			if (t != null) t.SetParent(parent.transform, false);
+			foreach (var item in value is Array array ? array.Cast<object>() : new[] { value })
+			{
+				var t = item is GameObject go ? go.transform : (item as Component)?.transform;
+				if (t != null) t.SetParent(parent.transform, false);
+			}
 		}
+	}
+
+	// The evolution book: each family's tab holds an item for every evolution of that family's crab, keyed by its creature;
+	// the info panel holds the tapped evolution's name and stats.
+	public static void EvolutionBook(EvolutionPopUp book)
+	{
+		var families = new[] { book.amethystItems, book.emeraldItems, book.garnetItems };
+		for (int i = 0; i < families.Length; i++)
+		{
+			var keys = EvolutionKeys(CreatureSettings.Instance.PlayerCreatures[i].evolutions).ToArray();
+			for (int j = 0; j < families[i].Length; j++)
+			{
+				families[i][j].shortKey = keys[j];
+				families[i][j].transform.SetParent(book.tabs[i], false);
+			}
+		}
+		Nest(book.evolutionDataInfoObject.transform, "evolutionDataInfoSprite", "evolutionDataInfoNameText", "evolutionDataInfoStatsText");
+	}
+
+	static IEnumerable<string> EvolutionKeys(EvolutionSettings evolutions)
+	{
+		return evolutions.tiers.SelectMany(t => t.evolutionChoices).Select(e => e.creatureData.shortKey)
+			.Concat(evolutions.branches.SelectMany(EvolutionKeys));
 	}
 
 	// The tongue's attack clips; each ends with the TongueAttackEnd event.

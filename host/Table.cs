@@ -76,10 +76,10 @@ static class Table
 		{ "PowerUpManager.massiveGoldSpecialPowerUp", typeof(MassiveGoldSpecialPowerUp) },
 		{ "PowerUpManager.instantKillSpecialPowerUp", typeof(InstantKillSpecialPowerUp) },
 		{ "PowerUpManager.refreshSkillSpecialPowerUp", typeof(RefreshSkillSpecialPowerUp) },
-		{ "NukePowerUp.crabTransform", new[] { typeof(SpecialCreature), typeof(tk2dSpriteAnimator) } },
+		{ "NukePowerUp.crabTransform", V(c => Prefabs.ColossalCrab()) },
 		{ "NukePowerUp.crabClawTransform", typeof(tk2dSpriteAnimator) },
 		// Skill durations and cooldowns in seconds (prefab values)
-		{ "NukePowerUp.defaultDuration", V(c => 3f) }, { "NukePowerUp.defaultCooldown", V(c => 60f) },
+		{ "NukePowerUp.defaultDuration", V(c => 3f) }, { "NukePowerUp.defaultCooldown", V(c => 600f) },
 		{ "AutoSpawnPowerUp.defaultDuration", V(c => 30f) }, { "AutoSpawnPowerUp.defaultCooldown", V(c => 600f) },
 		{ "CriticalPowerUp.defaultDuration", V(c => 30f) }, { "CriticalPowerUp.defaultCooldown", V(c => 900f) },
 		{ "ExtraAutoCreaturePowerUp.defaultDuration", V(c => 30f) }, { "ExtraAutoCreaturePowerUp.defaultCooldown", V(c => 1200f) },
@@ -153,6 +153,9 @@ static class Table
 		{ "Creature.moveSpeed", V(c => c.name.StartsWith("evolvedCreatures") ? 200f : 0f) }, // only creatures without a slot use it: the intro's evolved crabs run up
 		{ "AllPlayerCreatureUpgradeListItem.extraUpgradeButtons", 3 },
 		{ "AutoCreatureUpgradeListItem.extraUpgradeButtons", 3 },
+		// The upgrade button's own item tells a double tap or a long press (it shows the x10 / x100 / x1000 / max buttons)
+		{ "AllPlayerCreatureUpgradeListItem.upgradeButtonUiItemEx", V(c => Wiring.Add(((AllPlayerCreatureUpgradeListItem)c).upgradeButton.gameObject, typeof(tk2dUIItemEx), 1)) },
+		{ "AutoCreatureUpgradeListItem.upgradeButtonUiItemEx", V(c => Wiring.Add(((AutoCreatureUpgradeListItem)c).upgradeButton.gameObject, typeof(tk2dUIItemEx), 1)) },
 		{ "PlayerCreatureUpgradeListItem.evolutionChoices", 2 },
 		{ "PlayerCreatureEvolutionChoiceItem.evolutionBonusStats", 2 },
 		{ "CrystalManager.amethystCrystalSprites", 10 },
@@ -181,6 +184,16 @@ static class Table
 		{ "ArtifactItem.disabledLayerLayout", new[] { typeof(tk2dUILayout) } },
 		{ "EvolutionPopUp.tabButtons", 3 },
 		{ "EvolutionPopUp.tabs", 3 },
+		// One text per family (crab slot), one item per creature of the family's evolution tree, two stats per evolution
+		{ "EvolutionPopUp.familyCountText", 3 },
+		{ "EvolutionPopUp.familyBonusDamageText", 3 },
+		{ "EvolutionPopUp.amethystItems", 6 },
+		{ "EvolutionPopUp.emeraldItems", 6 },
+		{ "EvolutionPopUp.garnetItems", 6 },
+		{ "EvolutionPopUp.evolutionDataInfoStatsText", 2 },
+		// A crab's chosen evolution of each tier, two stats per evolution
+		{ "PlayerCreatureDetailsPopUp.evolutionItems", 2 },
+		{ "PlayerCreatureDetailsPopUp.evolutionDetailsStatsText", 2 },
 		{ "NotEnoughGemPopUp.items", 3 },
 		{ "AchievementListItem.starSprites", 5 },
 		{ "HelpPopUp.bannerPrefabPath", V(c => "UI/HelpBanner") },
@@ -218,6 +231,7 @@ static class Table
 		{ typeof(ToggleSprite), new[] { typeof(tk2dSprite) } },
 		{ typeof(ThreeModeSprite), new[] { typeof(tk2dSprite) } },
 		{ typeof(EvolutionPopUpItem), new[] { typeof(tk2dUIItem) } },
+		{ typeof(PlayerCreatureDetailsPopUpEvolutionItem), new[] { typeof(tk2dUIItem) } },
 		{ typeof(PowerUpTalentChoiceItem), new[] { typeof(tk2dUIItem), typeof(BoxCollider) } },
 		{ typeof(PrestigeListItem), new[] { typeof(tk2dUILayout) } },
 		{ typeof(Tongue), new[] { typeof(Animation), typeof(TongueReach) } },
@@ -238,9 +252,15 @@ static class Table
 		{ typeof(MonsterDeathExplosion), c => { var blast = c.gameObject.AddComponent<CircleCollider2D>(); blast.isTrigger = true; blast.radius = 250f; } },
 		// Effects are saved inactive: VisualEffect.PlayEffect shows them, OnFinished and Hide hide them again
 		{ typeof(VisualEffect), c => c.gameObject.SetActive(false) },
+		// The intro is saved inactive: IntroductionController.Play shows it on the first run only
+		{ typeof(IntroductionController), c => c.gameObject.SetActive(false) },
 		{ typeof(UIManager), c => Scenes.Nest(((UIManager)c).layoutMenuContent, "uiPlayerCreatureList", "uiAutoCreatureList", "uiPowerUpList", "uiArtifactList", "uiShop") },
 		{ typeof(ArtifactItem), c => { Scenes.Nest(((ArtifactItem)c).enabledLayerLayout, "thumbnailIcon", "nameText", "levelText", "upgradeButton"); Scenes.Nest(((ArtifactItem)c).disabledLayerLayout, "nameTextDisabled"); } },
 		{ typeof(MonsterAnimationController), c => Scenes.AddMonsterClips(((MonsterAnimationController)c).thisAnimation) },
+		{ typeof(AllPlayerCreatureUpgradeListItem), c => Scenes.Nest(((AllPlayerCreatureUpgradeListItem)c).extraUpgradeButtonsContainer.transform, "extraUpgradeButtons") },
+		{ typeof(AutoCreatureUpgradeListItem), c => Scenes.Nest(((AutoCreatureUpgradeListItem)c).extraUpgradeButtonsContainer.transform, "extraUpgradeButtons") },
+		{ typeof(EvolutionPopUp), c => Scenes.EvolutionBook((EvolutionPopUp)c) },
+		{ typeof(AutoCreatureDetailsPopUp), c => { var p = (AutoCreatureDetailsPopUp)c; Scenes.Nest(p.digAvailableGroup.transform, "digStartButton"); Scenes.Nest(p.digCompleteGroup.transform, "digCollectButton"); Scenes.Nest(p.digProgressGroup.transform, "digRemainingTimeText"); } },
 	};
 
 	public static Type Concrete(Type type)

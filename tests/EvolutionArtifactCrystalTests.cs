@@ -161,4 +161,54 @@ public class EvolutionArtifactCrystalTests
 		Assert.Contains("set1SetProgressText: Krill sets: 1", look);
 		Assert.Contains("set1SetEffectText: Sets: x5 damage (next x10)", look);
 	}
+
+	// Krill to level 10, evolved into Armored Krill in the crab tab.
+	static void EvolveArmoredKrill(GameHost host)
+	{
+		PlayerSystem.Instance.AddGold(1e9);
+		PlayerSystem.Instance.AddDisplayedGold(1e9);
+		host.Run("click upgradeMenuButton");
+		UpgradeCrabs(host, 9);
+		host.Run("click evolveButton");
+		host.Run("wait 1");
+		host.Run("click evolutionChoices1/uiItem");
+		host.Run("wait 3");
+	}
+
+	[Fact]
+	public void CrabDetailsListItsEvolutionsAndOneOpensItsDetails()
+	{
+		using var host = TestGame.StartPlaying();
+		EvolveArmoredKrill(host);
+		host.Run("click layoutContainerSizer/listItemTemplate(Clone)");
+		var look = host.Run("look PLAYER_CREATURE_DETAILS(Clone)");
+		Assert.Contains("pop-ups: PlayerCreatureDetailsPopUp", look);
+		Assert.Contains("evolutionStageCountText: 2/3", look);
+		host.Run("click evolutionItems1"); // the second tier's evolution is not chosen yet
+		Assert.DoesNotContain("evolutionDetailsNameText", host.Run("look PLAYER_CREATURE_DETAILS(Clone)"));
+
+		host.Run("click evolutionItems0");
+		look = host.Run("look PLAYER_CREATURE_DETAILS(Clone)");
+		Assert.Contains("evolutionDetailsNameText: Armored Krill", look);
+		Assert.Contains("evolutionDetailsStatsText0: Creature Dodge Chance +5%", look);
+		Assert.Contains("evolutionDetailsStatsText1: Creature Damage +20%", look);
+	}
+
+	[Fact]
+	public void EvolutionBookCountsEachFamilyAndShowsTheEvolutionsSeen()
+	{
+		using var host = TestGame.StartPlaying();
+		EvolveArmoredKrill(host);
+		host.Run("click settingsMenuButton");
+		host.Run("click evolutionButton");
+		var look = host.Run("look EVOLUTIONS(Clone)");
+		Assert.Contains("familyCountText0: Krill: 1/6 evolutions", look);
+		Assert.Contains("familyCountText2: Lobster: 0/6 evolutions", look);
+		Assert.Contains("familyBonusDamageText0: Bonus: +0% damage (at 2: +5%)", look);
+		Assert.Contains("tabs0/amethystItems0/nameText: ???", look);
+		Assert.Contains("tabs0/amethystItems1/nameText: Armored Krill", look);
+
+		host.Run("click amethystItems1");
+		Assert.Contains("evolutionDataInfoStatsText0: Creature Dodge Chance +5%", host.Run("look evolutionDataInfoObject"));
+	}
 }

@@ -42,4 +42,18 @@ public class FightTests
 		Assert.True(BloodStains() > 0, "no crab was killed by the blast");
 		Assert.DoesNotContain("Exception", host.Output);
 	}
+
+	[Fact]
+	public void DodgedCrabShowsTheDodgeText()
+	{
+		using var host = TestGame.StartPlaying();
+		string look = "";
+		for (int i = 0; i < 300 && !look.Contains("DodgeText/DodgeText"); i++)
+		{
+			host.Run("tap");
+			host.Run("wait 0.1");
+			look = host.Run("look DodgeText");
+		}
+		Assert.Contains("ObjectPoolManager/DodgeText/DodgeText: Dodge", look);
+	}
 }

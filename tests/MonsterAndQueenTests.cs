@@ -137,4 +137,55 @@ public class MonsterAndQueenTests
 			Assert.True(QueenSpawns(host, queen, 6.5f) >= 3);
 		}
 	}
+
+	// A double tap on a queen's upgrade button shows the x10 / x100 buttons with their costs; x10 takes her ten levels.
+	[Fact]
+	public void DoubleTapShowsTheExtraQueenUpgradesAndTenLevelsAreBoughtAtOnce()
+	{
+		using var host = TestGame.StartPlaying();
+		var queen = (AutoCreatureSlot)AutoCreatureSystem.Instance.CreatureSlots[0];
+		PlayerSystem.Instance.AddGold(1e6);
+		PlayerSystem.Instance.SyncDisplayedGold();
+		host.Run("click upgradeMenuButton");
+		host.Run("click uiMenuTabButtons1");
+		host.Run("click " + QueenItem + "/upgradeButton");
+		host.Run("click " + QueenItem + "/upgradeButton");
+		var look = host.Run("look " + QueenItem + "/extraUpgradeButtonsContainer");
+		Assert.Contains("extraUpgradeButtons0/buttonText2: +10\n", look);
+		Assert.Contains("extraUpgradeButtons1/buttonText2: +100\n", look);
+		double cost = TestGame.Number(look, "extraUpgradeButtons0/goldIconText/textMesh");
+		double gold = PlayerSystem.Instance.Gold;
+
+		host.Run("click " + QueenItem + "/extraUpgradeButtonsContainer/extraUpgradeButtons0");
+		Assert.Equal(12, queen.Level);
+		Assert.Equal(gold - cost, (double)PlayerSystem.Instance.Gold);
+	}
+
+	// A queen's details show only the dig group of her state; a finished dig is collected once.
+	[Fact]
+	public void QueenDigShowsItsStateAndItsFindIsCollectedOnce()
+	{
+		using var host = TestGame.StartPlaying();
+		var queen = (AutoCreatureSlot)AutoCreatureSystem.Instance.CreatureSlots[0];
+		PlayerSystem.Instance.AddGold(1e9);
+		PlayerSystem.Instance.SyncDisplayedGold();
+		host.Run("click upgradeMenuButton");
+		host.Run("click uiMenuTabButtons1");
+		for (int i = 0; i < 10; i++) host.Run("click " + QueenItem + "/upgradeButton");
+		host.Run("click " + QueenItem + "/learnSkillButton"); // her first skill, at level 10, before she goes on
+		for (int i = 0; i < 15; i++) host.Run("click " + QueenItem + "/upgradeButton");
+		Assert.Equal(25, queen.Level); // digging level
+		host.Run("click " + QueenItem);
+		Assert.Contains("pop-ups: AutoCreatureDetailsPopUp", host.Run("look"));
+		Assert.Contains("Nothing to click", host.Run("click digCollectButton"));
+
+		Assert.Contains("clicked", host.Run("click digStartButton"));
+		Assert.Matches(@"digProgressGroup/digRemainingTimeText: [45]:\d\d", host.Run("look AUTO_CREATURE_DETAILS(Clone)"));
+		Assert.Contains("Nothing to click", host.Run("click digCollectButton"));
+		host.Run("wait 301");
+		Assert.Contains("clicked", host.Run("click digCollectButton"));
+		Assert.Contains("Nothing to click", host.Run("click digCollectButton"));
+		Assert.Equal(1, StatisticsManager.Instance.GetStatistic(StatisticsManager.AllTimeStatisticsType.AccumulatedQueenDiggingRewardCollected));
+		Assert.DoesNotContain("Exception", host.Output);
+	}
 }

@@ -106,4 +106,19 @@ public class PowerUpTests
 			Assert.True(Nuke.IsActive);
 		}
 	}
+
+	[Fact]
+	public void ColossalCrabRunsUpAndHurtsTheMonster()
+	{
+		using var host = TestGame.StartPlaying();
+		UnlockNuke(host, 1);
+		int killed = 0;
+		MonsterSystem.Instance.OnMonsterDied += m => killed++;
+		Monster monster = MonsterSystem.Instance.ActiveMonster;
+		double health = monster.CurrentHealth;
+		host.Run("click skillButtons0");
+		host.Run("wait 2");
+		Assert.True(killed > 0 || monster.CurrentHealth < health, "monster health " + monster.CurrentHealth);
+		Assert.DoesNotContain("Exception", host.Output);
+	}
 }

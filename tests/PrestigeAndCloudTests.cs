@@ -57,6 +57,41 @@ public class PrestigeAndCloudTests
 		Assert.Equal(1, crabs.GetCrabUpgradeLevel());
 	}
 
+	// A later launch skips the intro, whose crabs stay hidden: Queen Frenzy and a plain prestige meet only the game's own crabs.
+	[Fact]
+	public void QueenFrenzyAndAPlainPrestigeRunOnASecondLaunch()
+	{
+		string folder;
+		using (var host = TestGame.StartPlaying())
+		{
+			folder = host.DataFolder;
+			GameManager.Instance.SaveGame(false);
+		}
+		TestGame.SetSaved(folder, 60, "Queen", "Slots", 0, "Lvl"); // the crabs at the prestige level
+		TestGame.SetSaved(folder, 1, "PowerUp", "BasicDatas", 3, "Lvl"); // Queen Frenzy bought
+		TestGame.SetSaved(folder, 15, "Player", "Progress");
+
+		using (var host = TestGame.Boot(folder))
+		{
+			host.Run("wait 8");
+			host.Run("tap");
+			host.Run("wait 3");
+			host.Run("click skillButtons3");
+			Assert.True(PowerUpManager.Instance.IsPowerUpActive(PowerUpManager.PowerUpType.ExtraAutoCreature));
+
+			host.Run("click upgradeMenuButton");
+			int relics = OpenPrestigeAndReadRelics(host);
+			host.Run("click PRESTIGE(Clone)/prestigeButton");
+			host.Run("wait 12");
+			Assert.Contains("UIManager/prestigeText: Prestige rank 1", host.Run("look"));
+			Assert.True(relics > 0);
+			Assert.Equal(relics, (int)PlayerSystem.Instance.Relics);
+			Assert.Equal(1, PlayerSystem.Instance.Progress);
+			Assert.Equal(1, PlayerCreatureSystem.Instance.GetCrabUpgradeLevel());
+			Assert.DoesNotContain("Exception", host.Output);
+		}
+	}
+
 	static string LogInWithGooglePlay(GameHost host)
 	{
 		host.Run("click settingsMenuButton");

@@ -74,4 +74,28 @@ public class SaveAndUpgradeTests
 			Assert.Equal(shown, host.Run("look crabDamageText"));
 		}
 	}
+
+	// A double tap on the upgrade button shows the x10 / x100 buttons with their costs; x10 takes the crabs ten levels.
+	[Fact]
+	public void DoubleTapShowsTheExtraCrabUpgradesAndTenLevelsAreBoughtAtOnce()
+	{
+		using var host = TestGame.StartPlaying();
+		PlayerSystem.Instance.AddGold(1e6);
+		PlayerSystem.Instance.SyncDisplayedGold();
+		host.Run("click upgradeMenuButton");
+		Assert.Contains("Nothing to click", host.Run("click extraUpgradeButtons0"));
+		host.Run("click " + Button);
+		host.Run("click " + Button);
+		var look = host.Run("look allItemsUpgradeLayout/extraUpgradeButtonsContainer");
+		Assert.Contains("extraUpgradeButtons0/buttonText2: +10\n", look);
+		Assert.Contains("extraUpgradeButtons1/buttonText2: +100\n", look);
+		double cost = TestGame.Number(look, "extraUpgradeButtons0/goldIconText/textMesh");
+		double gold = PlayerSystem.Instance.Gold;
+
+		host.Run("click allItemsUpgradeLayout/extraUpgradeButtonsContainer/extraUpgradeButtons0");
+		Assert.Equal(13, PlayerCreatureSystem.Instance.GetCrabUpgradeLevel());
+		Assert.Equal(gold - cost, (double)PlayerSystem.Instance.Gold);
+		host.Run("wait 4");
+		Assert.Contains("Nothing to click", host.Run("click extraUpgradeButtons0"));
+	}
 }

@@ -117,6 +117,7 @@ public class AutoCreatureDetailsPopUp : PopUp
 			normalIconFrame.SetActive(true);
 			evolvedIconFrame.SetActive(false);
 		}
+		UpdateDigInfo();
 	}
 
 	private string GetCreatureFamilyText(Creature.Family family)
