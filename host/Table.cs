@@ -183,7 +183,6 @@ static class Table
 		{ "ArtifactItem.enabledLayerLayout", new[] { typeof(tk2dUILayout) } },
 		{ "ArtifactItem.disabledLayerLayout", new[] { typeof(tk2dUILayout) } },
 		{ "EvolutionPopUp.tabButtons", 3 },
-		{ "EvolutionPopUp.tabs", 3 },
 		// One text per family (crab slot), one item per creature of the family's evolution tree, two stats per evolution
 		{ "EvolutionPopUp.familyCountText", 3 },
 		{ "EvolutionPopUp.familyBonusDamageText", 3 },
@@ -194,6 +193,7 @@ static class Table
 		// A crab's chosen evolution of each tier, two stats per evolution
 		{ "PlayerCreatureDetailsPopUp.evolutionItems", 2 },
 		{ "PlayerCreatureDetailsPopUp.evolutionDetailsStatsText", 2 },
+		{ "EvolutionPopUp.tabs", 3 },
 		{ "NotEnoughGemPopUp.items", 3 },
 		{ "AchievementListItem.starSprites", 5 },
 		{ "HelpPopUp.bannerPrefabPath", V(c => "UI/HelpBanner") },
