@@ -185,6 +185,7 @@ static class Table
 		{ "AchievementListItem.starSprites", 5 },
 		{ "HelpPopUp.bannerPrefabPath", V(c => "UI/HelpBanner") },
 		{ "CreditsPopUp.logoPrefabPath", V(c => "UI/CreditsLogo") },
+		{ "CreditsPopUp.creditData", V(c => new[] { new CreditsPopUp.CreditData { titleLocalizedId = "ui_popup_credits_title_developedby", names = new[] { "Evmevan" } } }) },
 	};
 
 	// Effects that EffectsManager hands to CFX_SpawnSystem are prefabs that switch themselves off.

@@ -118,7 +118,40 @@ public class EvolutionArtifactCrystalTests
 		Assert.Equal(7, ArtifactManager.Instance.ArtifactsCount);
 		Assert.Equal(relics + refund, PlayerSystem.Instance.Relics);
 		Assert.Equal(100 - pearls, PlayerSystem.Instance.Gems);
+		Assert.Contains("pop-ups: none", host.Run("look"));
 		Assert.Contains("disabledLayerLayout/nameTextDisabled: " + name, host.Run("look uiArtifactList"));
+	}
+
+	static string ArtifactRefund(GameHost host)
+	{
+		host.Run("click artifactItemPrefab(Clone)");
+		var look = host.Run("look relicsUsed");
+		Assert.Contains("pop-ups: ArtifactPopUp", look);
+		return System.Text.RegularExpressions.Regex.Match(look, @"relicsUsed/textMesh: (.*)").Groups[1].Value.Trim();
+	}
+
+	[Fact]
+	public void ArtifactRefundIsTheSameAfterTwoRestarts()
+	{
+		string folder, refund;
+		using (var host = TestGame.StartPlaying())
+		{
+			OpenArtifactTab(host, 100);
+			for (int i = 0; i < 4; i++) host.Run("click buyArtifactButton");
+			host.Run("wait 3");
+			refund = ArtifactRefund(host);
+			Assert.Matches(@"^\+[1-9]\d* relics$", refund);
+			host.Run("quit");
+			folder = host.DataFolder;
+		}
+		for (int restart = 0; restart < 2; restart++)
+		{
+			using var host = TestGame.Boot(folder);
+			foreach (var command in new[] { "wait 8", "tap", "wait 3", "click upgradeMenuButton", "click uiMenuTabButtons3", "wait 1" }) host.Run(command);
+			Assert.Equal(refund, ArtifactRefund(host));
+			host.Run("quit");
+			Assert.DoesNotContain("Exception", host.Output);
+		}
 	}
 
 	[Fact]

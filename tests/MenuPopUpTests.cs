@@ -71,6 +71,8 @@ public class MenuPopUpTests
 		Assert.Contains("pop-ups: MenuPopUp, CreditsPopUp", look);
 		Assert.Contains("www.evmevan.com", look);
 		Assert.Contains("Version : " + Application.version, look);
+		Assert.Contains("creditsTitleTextMeshPrefab(Clone): Developed by", look);
+		Assert.Contains("creditsNameTextMeshPrefab(Clone): Evmevan", look);
 	}
 
 	[Fact]

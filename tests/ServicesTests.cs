@@ -54,6 +54,16 @@ public class ServicesTests
 		Assert.Equal(30, stats.GetStatistic(StatisticsManager.AllTimeStatisticsType.HighestDistanceReached));
 	}
 
+	// The demo scene signs in with the read permissions of the shipped settings, user_friends among them.
+	[Fact]
+	public void FacebookDemoGetsTheFriendsAfterSigningIn()
+	{
+		using var host = new GameHost();
+		host.Boot(null, "FBDemo");
+		foreach (var command in new[] { "wait 1", "gui StartFacebook", "wait 1", "gui GetFriends", "wait 1" }) host.Run(command);
+		Assert.Contains("buttons: OnFriendCallback: True,", host.Run("gui"));
+	}
+
 	[Fact]
 	public void GlobalStatSystemAppliesAStatOnce()
 	{

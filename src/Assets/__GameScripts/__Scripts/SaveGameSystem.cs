@@ -7,7 +7,7 @@ public class SaveGameSystem
 {
     #region Constants
 
-    public const int SAVE_VERSION = 1;
+    public const int SAVE_VERSION = 2;
 
     private const string SAVE_PREFS_KEY = "SAVE_GAME";
 

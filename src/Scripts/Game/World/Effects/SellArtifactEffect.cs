@@ -31,5 +31,13 @@ public class SellArtifactEffect : VisualEffect
 	{
 		LaunchParticles(relicAmount, relicCount, relicIcon, 0f, 360f, amount => PlayerSystem.Instance.AddDisplayedRelics(amount));
 		relicAmount = 0;
+		sequence.Insert(0f, GetComponentInParent<ArtifactPopUp>().content.DOScale(Vector3.zero, 0.5f).SetEase(Ease.InBack));
+	}
+
+	// The sold artifact's pop-up goes with the effect; it resets its content's scale when shown again.
+	protected override void OnFinished()
+	{
+		base.OnFinished();
+		MonoSingleton<PopUpManager>.Instance.HidePopUp(PopUpManager.PopUpType.ARTIFACT_DETAILS);
 	}
 }
