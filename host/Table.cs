@@ -42,7 +42,7 @@ static class Table
 		{ "GameManager.monsterDeathExplosionEffect", typeof(MonsterDeathExplosion) },
 		// The monster's tongue stays with the play field, at the settled monster's mouth (250 px above the camera's middle)
 		{ "GameManager.tongue", V(c => Wiring.Add(Scenes.Child((Transform)Scenes.Shared("GameCameraContainer"), "tongue", new Vector3(0f, 250f, 0f)).gameObject, typeof(Tongue), 1)) },
-		{ "GameManager.testCreature", typeof(SpecialCreature) },
+		{ "GameManager.testCreature", V(c => { var crab = Scenes.Child(c, "testCreature", Vector3.zero).gameObject; crab.tag = "Creature"; crab.AddComponent<CircleCollider2D>().radius = 15f; crab.AddComponent<SpecialCreature>(); crab.SetActive(false); return crab; }) }, // the charger crab: ChargeCoroutine shows it
 		{ "BackgroundManager.tileSize", V(c => 256f) },
 		{ "BackgroundManager.backgroundTilePrefab", typeof(SpriteRenderer) },
 		{ "ProgressRuler.numberOfMetrics", V(c => 5) },

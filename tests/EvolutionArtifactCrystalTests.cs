@@ -120,6 +120,7 @@ public class EvolutionArtifactCrystalTests
 		Assert.Equal(100 - pearls, PlayerSystem.Instance.Gems);
 		Assert.Contains("pop-ups: none", host.Run("look"));
 		Assert.Contains("disabledLayerLayout/nameTextDisabled: " + name, host.Run("look uiArtifactList"));
+		Assert.DoesNotContain("Exception", host.Output);
 	}
 
 	static string ArtifactRefund(GameHost host)

@@ -62,6 +62,7 @@ public class ServicesTests
 		host.Boot(null, "FBDemo");
 		foreach (var command in new[] { "wait 1", "gui StartFacebook", "wait 1", "gui GetFriends", "wait 1" }) host.Run(command);
 		Assert.Contains("buttons: OnFriendCallback: True,", host.Run("gui"));
+		Assert.DoesNotContain("Exception", host.Output);
 	}
 
 	[Fact]

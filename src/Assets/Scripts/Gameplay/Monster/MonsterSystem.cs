@@ -134,9 +134,15 @@ public class MonsterSystem
 
     #region Spawning
 
+    // A monster put straight in the charger crab's way: it can be hit at once.
     public Monster SpawnMonster(Vector3 position, Monster.Type type)
     {
-        return Spawn(position, type, null, 0);
+        Monster monster = Spawn(position, type, null, 0);
+        if (monster != null)
+        {
+            monster.Activate();
+        }
+        return monster;
     }
 
     public Monster SpawnNextMonster(Vector3 position, Monster.Type? type = null, AnimationState tongueAnimation = null, int customHealth = 0)
