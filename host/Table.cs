@@ -42,7 +42,7 @@ static class Table
 		{ "GameManager.monsterDeathExplosionEffect", typeof(MonsterDeathExplosion) },
 		// The monster's tongue stays with the play field, at the settled monster's mouth (250 px above the camera's middle)
 		{ "GameManager.tongue", V(c => Wiring.Add(Scenes.Child((Transform)Scenes.Shared("GameCameraContainer"), "tongue", new Vector3(0f, 250f, 0f)).gameObject, typeof(Tongue), 1)) },
-		{ "GameManager.testCreature", typeof(SpecialCreature) },
+		{ "GameManager.testCreature", V(c => { var crab = Scenes.Child(c, "testCreature", Vector3.zero).gameObject; crab.tag = "Creature"; crab.AddComponent<CircleCollider2D>().radius = 15f; crab.AddComponent<SpecialCreature>(); crab.SetActive(false); return crab; }) }, // the charger crab: ChargeCoroutine shows it
 		{ "BackgroundManager.tileSize", V(c => 256f) },
 		{ "BackgroundManager.backgroundTilePrefab", typeof(SpriteRenderer) },
 		{ "ProgressRuler.numberOfMetrics", V(c => 5) },
@@ -202,6 +202,7 @@ static class Table
 		{ "AchievementListItem.starSprites", 5 },
 		{ "HelpPopUp.bannerPrefabPath", V(c => "UI/HelpBanner") },
 		{ "CreditsPopUp.logoPrefabPath", V(c => "UI/CreditsLogo") },
+		{ "CreditsPopUp.creditData", V(c => new[] { new CreditsPopUp.CreditData { titleLocalizedId = "ui_popup_credits_title_developedby", names = new[] { "Evmevan" } } }) },
 	};
 
 	// Effects that EffectsManager hands to CFX_SpawnSystem are prefabs that switch themselves off.
