@@ -79,6 +79,56 @@ public class MonsterAndQueenTests
 		Assert.Equal(health, MonsterSystem.Instance.ActiveMonster.CurrentHealth);
 	}
 
+	[Fact]
+	public void AtTwentyMetresTheScriptedMonsterProvokesThenRetreatsAndTheDistanceGoesOn()
+	{
+		using var host = TestGame.StartPlaying();
+		PlayerSystem.Instance.IncreaseProgress(17);
+		TapUntilProgress(host, 20);
+		host.Run("wait 3");
+		Assert.Equal(GameManager.GameMode.Special_MonsterProvoke, GameManager.Instance.CurrentGameMode);
+		Monster provoker = MonsterSystem.Instance.ActiveMonster;
+		Assert.Equal(Monster.Type.DailyBoss, provoker.type);
+		Assert.Equal(10, provoker.maxHealth);
+		host.Run("wait 16");
+		Assert.Contains("cinematicText: Tap to provoke the monster!", host.Run("look"));
+		Assert.Equal(20, PlayerSystem.Instance.Progress);
+		host.Run("wait 10");
+		Assert.Equal(21, PlayerSystem.Instance.Progress);
+		Assert.Equal(GameManager.GameMode.Normal, GameManager.Instance.CurrentGameMode);
+		Monster next = MonsterSystem.Instance.ActiveMonster;
+		Assert.Equal(Monster.Type.Normal, next.type);
+		Assert.Equal(next.CurrentHealth, TestGame.Number(host.Run("look"), "UIManager/monsterHealthText"));
+		Assert.DoesNotContain("Exception", host.Output);
+	}
+
+	[Fact]
+	public void GoldenMonsterComesPastTenMetresDropsFiftyCoinsAndIsCountedInTheStatistics()
+	{
+		using var host = TestGame.StartPlaying();
+		var player = PlayerSystem.Instance;
+		player.IncreaseProgress(20);
+		player.AddGold(1e12);
+		player.SyncDisplayedGold();
+		host.Run("click upgradeMenuButton");
+		for (int i = 0; i < 40; i++) host.Run("click allItemsUpgradeLayout/upgradeButton");
+		host.Run("click upgradeMenuButton");
+		Monster golden = null;
+		MonsterSystem.Instance.OnMonsterDied += m => { if (m.type == Monster.Type.Golden) golden = m; };
+		for (int i = 0; i < 1000 && golden == null; i++)
+		{
+			host.Run("tap");
+			host.Run("wait 0.2");
+		}
+		Assert.NotNull(golden);
+		Assert.True(UnityEngine.Object.FindObjectsOfType<Coin>().Count(c => c.gameObject.activeInHierarchy) >= 50);
+
+		host.Run("click settingsMenuButton");
+		host.Run("click statisticsButton");
+		Assert.Contains("goldenMonstersKilledText: 1\n", host.Run("look STATISTICS(Clone)"));
+		Assert.DoesNotContain("Exception", host.Output);
+	}
+
 	// Counts the queen's crabs coming out over the given seconds.
 	static int QueenSpawns(GameHost host, CreatureSlot queen, float seconds)
 	{
