@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
@@ -129,6 +130,25 @@ public class MonsterAndQueenTests
 		Assert.DoesNotContain("Exception", host.Output);
 	}
 
+	[Fact]
+	public void CrabFamilyJoinsTheFightPastItsDistance()
+	{
+		using var host = TestGame.StartPlaying();
+		PlayerSystem.Instance.IncreaseProgress(8);
+		PlayerSystem.Instance.AddGold(1e6);
+		PlayerSystem.Instance.SyncDisplayedGold();
+		host.Run("click upgradeMenuButton");
+		for (int i = 0; i < 15; i++) host.Run("click allItemsUpgradeLayout/upgradeButton");
+		Assert.Equal(2, Regex.Matches(host.Run("look uiPlayerCreatureList"), "disabledText1: Unlock at").Count);
+		host.Run("click upgradeMenuButton");
+
+		TapUntilProgress(host, 11);
+		Assert.Contains("Crab joined the fight!", host.Run("look"));
+		host.Run("click upgradeMenuButton");
+		Assert.Equal(1, Regex.Matches(host.Run("look uiPlayerCreatureList"), "disabledText1: Unlock at").Count);
+		Assert.DoesNotContain("Exception", host.Output);
+	}
+
 	// Counts the queen's crabs coming out over the given seconds.
 	static int QueenSpawns(GameHost host, CreatureSlot queen, float seconds)
 	{
@@ -186,5 +206,81 @@ public class MonsterAndQueenTests
 			Assert.Contains("levelText: 10", host.Run("look " + QueenItem));
 			Assert.True(QueenSpawns(host, queen, 6.5f) >= 3);
 		}
+	}
+
+	[Fact]
+	public void QueenLearnsASkillAtItsLevelAndEvolvesAtLevelHundredOnlyWhenPaid()
+	{
+		using var host = TestGame.StartPlaying();
+		var player = PlayerSystem.Instance;
+		var queen = (AutoCreatureSlot)AutoCreatureSystem.Instance.CreatureSlots[0];
+		player.AddGold(1e7);
+		player.SyncDisplayedGold();
+		host.Run("click upgradeMenuButton");
+		host.Run("click uiMenuTabButtons1");
+		for (int i = 0; i < 9; i++) host.Run("click " + QueenItem + "/upgradeButton");
+		Assert.Contains("Nothing to click", host.Run("click " + QueenItem + "/learnSkillButton"));
+		host.Run("click " + QueenItem + "/upgradeButton");
+		var look = host.Run("look " + QueenItem);
+		Assert.Contains("learnSkillButton/buttonText2: Sharp Claws", look);
+		double cost = TestGame.Number(look, "learnSkillButton/costIconText/textMesh"), gold = player.Gold, damage = queen.FinalDamage;
+		host.Run("click " + QueenItem + "/learnSkillButton");
+		Assert.Equal(1, queen.CurrentSkillUnlock);
+		Assert.Equal(gold - cost, (double)player.Gold);
+		Assert.InRange(queen.FinalDamage / damage, 1.45, 1.55); // +50% damage
+
+		for (int i = 0; i < 200 && !queen.IsEvolveRequirementMet; i++)
+		{
+			host.Run("click " + QueenItem + "/upgradeButton");
+			host.Run("click " + QueenItem + "/learnSkillButton");
+		}
+		Assert.Equal(100, queen.Level);
+		Assert.Equal(3, queen.CurrentSkillUnlock);
+		cost = FormulaCalculations.CalculateAutoCreatureEvolutionCost(queen, queen.EvolveLevel);
+		player.AddGold(cost * 0.9 - player.Gold);
+		player.SyncDisplayedGold();
+		damage = queen.FinalDamage;
+		Assert.Contains("damageText: 156K", host.Run("look " + QueenItem));
+		host.Run("click " + QueenItem + "/evolveButton");
+		Assert.False(queen.IsEvolved);
+		Assert.InRange((double)player.Gold, cost * 0.9 - 1, cost * 0.9 + 1);
+
+		player.AddGold(cost * 0.2);
+		player.SyncDisplayedGold();
+		host.Run("wait 0.5");
+		host.Run("click " + QueenItem + "/evolveButton");
+		host.Run("wait 1");
+		Assert.True(queen.IsEvolved);
+		Assert.InRange((double)player.Gold, cost * 0.1 - 2, cost * 0.1 + 2); // paid
+		Assert.InRange(queen.FinalDamage / damage, 9.9, 10.1);
+		Assert.Contains("damageText: 1.56M", host.Run("look " + QueenItem));
+		Assert.DoesNotContain("Exception", host.Output);
+	}
+
+	[Fact]
+	public void QueenDetailsShowNameLevelDpsAndSkillsAndTheLevelAfterAnUpgrade()
+	{
+		using var host = TestGame.StartPlaying();
+		PlayerSystem.Instance.AddGold(1e5);
+		PlayerSystem.Instance.SyncDisplayedGold();
+		host.Run("click upgradeMenuButton");
+		host.Run("click uiMenuTabButtons1");
+		for (int i = 0; i < 9; i++) host.Run("click " + QueenItem + "/upgradeButton");
+		double dps = TestGame.Number(host.Run("look " + QueenItem), "damageText");
+		Assert.Contains("clicked", host.Run("click " + QueenItem));
+		var look = host.Run("look AUTO_CREATURE_DETAILS(Clone)");
+		Assert.Contains("pop-ups: AutoCreatureDetailsPopUp", look);
+		Assert.Contains("AUTO_CREATURE_DETAILS(Clone)/nameText: Krill Queen\n", look);
+		Assert.Contains("AUTO_CREATURE_DETAILS(Clone)/levelText: Level 9\n", look);
+		Assert.Equal(dps, TestGame.Number(look, "damageText: DPS"));
+		Assert.Matches(@"nameText: Sharp Claws\n.*descriptionText: Creature Damage \+50%\n.*skillLevelText: Level / 10\n", look);
+		Assert.Matches(@"nameText: Queen evolution\n.*\n.*skillLevelText: Level / 100\n", look);
+
+		host.Run("click AUTO_CREATURE_DETAILS(Clone)/closeButton");
+		host.Run("wait 1");
+		host.Run("click " + QueenItem + "/upgradeButton");
+		host.Run("click " + QueenItem);
+		Assert.Contains("AUTO_CREATURE_DETAILS(Clone)/levelText: Level 10\n", host.Run("look AUTO_CREATURE_DETAILS(Clone)"));
+		Assert.DoesNotContain("Exception", host.Output);
 	}
 }
