@@ -65,4 +65,34 @@ public class ShopAndAchievementTests
 		host.Run("click claimButton"); // a claimed level gives nothing more
 		Assert.Equal(5, (int)PlayerSystem.Instance.Gems);
 	}
+
+	[Fact]
+	public void EvmevanCrabOfferComesPast350MetresWithItsTimerAndStaysUnpaid()
+	{
+		using var host = TestGame.StartPlaying();
+		var player = PlayerSystem.Instance;
+		host.Run("click evmevanCrabOfferButton");
+		Assert.Contains("pop-ups: none", host.Run("look"));
+		player.IncreaseProgress(349);
+		for (int i = 0; i < 100 && player.Progress < 351; i++)
+		{
+			host.Run("tap");
+			host.Run("wait 0.2");
+		}
+		host.Run("wait 2");
+		Assert.True(UIManager.Instance.evmevanCrabOfferButton.IsEnabled);
+		host.Run("click evmevanCrabOfferButton");
+		host.Run("wait 2");
+		var look = host.Run("look EVMEVAN_CRAB_LIMITED_OFFER(Clone)");
+		Assert.Contains("pop-ups: EvmevanCrabOfferPopUp", look);
+		Assert.Contains("priceText: $9.99", look);
+		Assert.Contains("timeLabel: Offer ends in", look);
+		Assert.Contains("timeText: 71:59:5", look);
+
+		Assert.Contains("not paid", host.Run("click buyButton") + host.Run("wait 2"));
+		Assert.True(SpecialCreatureSystem.Instance.GetCreatureSlotByCreatureType(SpecialCreatureSystem.CreatureType.EvmevanCrab).IsLocked);
+		Assert.Equal(0, (int)player.Gems);
+		Assert.Contains("pop-ups: EvmevanCrabOfferPopUp", host.Run("look"));
+		Assert.DoesNotContain("Exception", host.Output);
+	}
 }
