@@ -116,4 +116,35 @@ public class MenuPopUpTests
 		Assert.Contains("pop-ups: MenuPopUp", look);
 		Assert.Equal(60, TestGame.Number(look, "playerGemText2/textMesh"));
 	}
+
+	[Fact]
+	public void StatisticsShowTapsKillsAndGoldAndMoreAfterMorePlay()
+	{
+		using var host = TestGame.StartPlaying();
+		int kills = 0;
+		MonsterSystem.Instance.OnMonsterDied += m => kills++;
+		double gold = 0;
+		for (int round = 1; round <= 2; round++)
+		{
+			for (int i = 0; i < 20; i++)
+			{
+				host.Run("tap");
+				host.Run("wait 0.3");
+			}
+			host.Run("wait 3");
+			host.Run("click settingsMenuButton");
+			host.Run("click statisticsButton");
+			var look = host.Run("look");
+			Assert.Contains("pop-ups: MenuPopUp, StatisticsPopUp", look);
+			Assert.Equal(20 * round, TestGame.Number(look, "totalClicksText"));
+			Assert.Equal(kills, TestGame.Number(look, "totalMonsterKillsText"));
+			Assert.True(kills >= 2 * round, "kills " + kills);
+			Assert.Equal(TestGame.Number(look, "playerGoldText/textMesh"), TestGame.Number(look, "totalGoldText"));
+			Assert.True(TestGame.Number(look, "totalGoldText") > gold);
+			gold = TestGame.Number(look, "totalGoldText");
+			host.Run("key Escape");
+			host.Run("key Escape");
+		}
+		Assert.DoesNotContain("Exception", host.Output);
+	}
 }
