@@ -102,4 +102,52 @@ public class PrestigeAndCloudTests
 			Assert.Equal(progress, PlayerSystem.Instance.Progress);
 		}
 	}
+
+	[Fact]
+	public void LoggingInToAnAccountLinkedElsewhereAsksFirstNoKeepsTheGameYesRestartsIntoIt()
+	{
+		string server, folder = Path.Combine(Path.GetTempPath(), "crabtest-" + Guid.NewGuid().ToString("N"));
+		int progress;
+		using (var host = TestGame.StartPlaying())
+		{
+			for (int i = 0; i < 20; i++) { host.Run("tap"); host.Run("wait 0.3"); }
+			Assert.Contains("googlePlayLoginButton/textMesh: Logged in", LogInWithGooglePlay(host));
+			progress = PlayerSystem.Instance.Progress;
+			Assert.True(progress > 1);
+			server = File.ReadAllText(Path.Combine(host.DataFolder, "parse_server.json"));
+		}
+
+		// Another device, logged in with Facebook, then asks for the Google Play account of the first.
+		Directory.CreateDirectory(folder);
+		File.WriteAllText(Path.Combine(folder, "parse_server.json"), server);
+		using (var host = TestGame.Boot(folder))
+		{
+			foreach (var command in new[] { "wait 8", "tap", "wait 50", "key Other", "click closeButton", "wait 3" }) host.Run(command);
+			host.Run("click settingsMenuButton");
+			host.Run("click settingsButton");
+			host.Run("click facebookLoginButton");
+			host.Run("wait 1");
+			host.Run("click googlePlayLoginButton");
+			host.Run("wait 1");
+			Assert.Contains("pop-ups: MenuPopUp, SettingsPopUp, ChangeAccountPopUp\n", host.Run("look"));
+			host.Run("click noButton");
+			host.Run("wait 1");
+			var look = host.Run("look");
+			Assert.Contains("pop-ups: MenuPopUp, SettingsPopUp\n", look);
+			Assert.Contains("UIManager/playerNameText: Other", look);
+			Assert.Equal(1, PlayerSystem.Instance.Progress);
+
+			host.Run("click googlePlayLoginButton");
+			host.Run("wait 1");
+			host.Run("click yesButton");
+			host.Run("wait 11");
+			host.Run("tap");
+			host.Run("wait 3");
+			look = host.Run("look");
+			Assert.Contains("pop-ups: none", look);
+			Assert.Contains("UIManager/playerNameText: Crabby", look);
+			Assert.Equal(progress, PlayerSystem.Instance.Progress);
+			Assert.DoesNotContain("Exception", host.Output);
+		}
+	}
 }
