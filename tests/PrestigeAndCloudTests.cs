@@ -1,5 +1,8 @@
 using System;
 using System.IO;
+using System.Linq;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -149,5 +152,48 @@ public class PrestigeAndCloudTests
 			Assert.Equal(progress, PlayerSystem.Instance.Progress);
 			Assert.DoesNotContain("Exception", host.Output);
 		}
+	}
+
+	[Fact]
+	public void ServerGiftShowsItsPopUpOncePaysItsPearlsAndIsMarkedClaimed()
+	{
+		string folder;
+		using (var host = TestGame.StartPlaying())
+		{
+			folder = host.DataFolder;
+			LogInWithGooglePlay(host);
+		}
+		// The back office grants the player 120 pearls.
+		string server = Path.Combine(folder, "parse_server.json");
+		var noDates = new JsonSerializerSettings { DateParseHandling = DateParseHandling.None };
+		var root = JsonConvert.DeserializeObject<JObject>(File.ReadAllText(server), noDates);
+		string userId = ((JObject)root["classes"]["_User"]).Properties().First().Name;
+		root["classes"]["UserGifts"] = JObject.Parse("{ 'gift': { 'objectId': 'gift', 'claimed': false, 'messageType': 1, 'giftData': '[{\\'type\\': 0, \\'amount\\': 120}]', " +
+			"'user': { '__type': 'Pointer', 'className': '_User', 'objectId': '" + userId + "' } } }");
+		File.WriteAllText(server, root.ToString());
+		Parse.ParseServer.Reset(); // the server reads its rows again
+
+		for (int run = 1; run <= 2; run++)
+		{
+			using var host = TestGame.Boot(folder);
+			host.Run("wait 8");
+			host.Run("tap");
+			host.Run("wait 3");
+			var look = host.Run("look");
+			if (run == 1)
+			{
+				Assert.Contains("pop-ups: GiftPopUp", look);
+				Assert.Contains("GIFT(Clone)/gemText/textMesh: 120", look);
+				host.Run("click GIFT(Clone)/closeButton");
+				host.Run("wait 5");
+				look = host.Run("look");
+			}
+			Assert.Contains("pop-ups: none", look);
+			Assert.Equal(120, TestGame.Number(look, "playerGemText2/textMesh"));
+			Assert.Equal(120, (int)PlayerSystem.Instance.Gems);
+			Assert.DoesNotContain("Exception", host.Output);
+		}
+		root = JsonConvert.DeserializeObject<JObject>(File.ReadAllText(server), noDates);
+		Assert.True((bool)root["classes"]["UserGifts"]["gift"]["claimed"]);
 	}
 }
