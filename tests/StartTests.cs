@@ -52,4 +52,26 @@ public class StartTests
 		Assert.Equal(gold, TestGame.Number(look, "playerGoldText/textMesh"));
 		Assert.Equal(progress, PlayerSystem.Instance.Progress);
 	}
+
+	[Fact]
+	public void WelcomePopUpRefusesAnEmptyOrShortNameAndKeepsTheNameGiven()
+	{
+		using var host = TestGame.Boot();
+		host.Run("wait 8");
+		host.Run("tap");
+		host.Run("wait 50");
+		host.Run("click closeButton");
+		host.Run("key Cra");
+		host.Run("click closeButton");
+		host.Run("wait 3");
+		Assert.Contains("pop-ups: WelcomeMessagePopUp", host.Run("look"));
+		host.Run("key b");
+		host.Run("click closeButton");
+		host.Run("wait 3");
+		var look = host.Run("look");
+		Assert.Contains("pop-ups: none", look);
+		Assert.Contains("UIManager/playerNameText: Crab\n", look);
+		Assert.Equal("Crab", PlayerSystem.Instance.Name);
+		Assert.DoesNotContain("Exception", host.Output);
+	}
 }
