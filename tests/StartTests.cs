@@ -74,4 +74,47 @@ public class StartTests
 		Assert.Equal("Crab", PlayerSystem.Instance.Name);
 		Assert.DoesNotContain("Exception", host.Output);
 	}
+
+	[Fact]
+	public void FirstTutorialStepWaitsThroughTheBackKeyGoesWithTheCrabUpgradeAndStaysDoneAfterARestart()
+	{
+		const string Step = "slidingMessage/messageText: Upgrade your crabs to deal more damage.";
+		string folder;
+		using (var host = TestGame.StartPlaying())
+		{
+			folder = host.DataFolder;
+			Assert.DoesNotContain(Step, host.Run("look"));
+			for (int i = 0; i < 60 && PlayerSystem.Instance.DisplayedGold < 5; i++)
+			{
+				host.Run("tap");
+				host.Run("wait 0.3");
+			}
+			host.Run("wait 1");
+			Assert.Contains(Step, host.Run("look"));
+			Assert.DoesNotContain("[Dialog]", host.Run("key Escape"));
+			Assert.False(host.Quit);
+			Assert.Contains(Step, host.Run("look"));
+
+			host.Run("click upgradeMenuButton");
+			host.Run("click allItemsUpgradeLayout/upgradeButton");
+			host.Run("wait 1");
+			Assert.Equal(2, PlayerCreatureSystem.Instance.GetCrabUpgradeLevel());
+			Assert.DoesNotContain(Step, host.Run("look"));
+			host.Run("key Escape"); // closes the menu
+			host.Run("key Escape"); // quits after saving
+			Assert.True(host.Quit);
+		}
+
+		using (var host = TestGame.Boot(folder))
+		{
+			host.Run("wait 8");
+			host.Run("tap");
+			host.Run("wait 3");
+			PlayerSystem.Instance.AddGold(1000);
+			PlayerSystem.Instance.SyncDisplayedGold();
+			host.Run("wait 2");
+			Assert.DoesNotContain(Step, host.Run("look"));
+			Assert.DoesNotContain("Exception", host.Output);
+		}
+	}
 }
