@@ -147,4 +147,15 @@ public class MenuPopUpTests
 		}
 		Assert.DoesNotContain("Exception", host.Output);
 	}
+
+	[Fact]
+	public void MoreGamesAsksTheAdNetworkForMoreApps()
+	{
+		using var host = TestGame.StartPlaying();
+		host.Run("click settingsMenuButton");
+		Assert.DoesNotContain("More Apps", host.Output);
+		Assert.Contains("[Chartboost] More Apps shown", host.Run("click moreGamesButton"));
+		Assert.Contains("pop-ups: MenuPopUp\n", host.Run("look"));
+		Assert.DoesNotContain("Exception", host.Output);
+	}
 }
