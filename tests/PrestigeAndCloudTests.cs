@@ -1,5 +1,8 @@
 using System;
 using System.IO;
+using System.Linq;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -136,5 +139,96 @@ public class PrestigeAndCloudTests
 			Assert.Contains("UIManager/playerNameText: Crabby", look);
 			Assert.Equal(progress, PlayerSystem.Instance.Progress);
 		}
+	}
+
+	[Fact]
+	public void LoggingInToAnAccountLinkedElsewhereAsksFirstNoKeepsTheGameYesRestartsIntoIt()
+	{
+		string server, folder = Path.Combine(Path.GetTempPath(), "crabtest-" + Guid.NewGuid().ToString("N"));
+		int progress;
+		using (var host = TestGame.StartPlaying())
+		{
+			for (int i = 0; i < 20; i++) { host.Run("tap"); host.Run("wait 0.3"); }
+			Assert.Contains("googlePlayLoginButton/textMesh: Logged in", LogInWithGooglePlay(host));
+			progress = PlayerSystem.Instance.Progress;
+			Assert.True(progress > 1);
+			server = File.ReadAllText(Path.Combine(host.DataFolder, "parse_server.json"));
+		}
+
+		// Another device, logged in with Facebook, then asks for the Google Play account of the first.
+		Directory.CreateDirectory(folder);
+		File.WriteAllText(Path.Combine(folder, "parse_server.json"), server);
+		using (var host = TestGame.Boot(folder))
+		{
+			foreach (var command in new[] { "wait 8", "tap", "wait 50", "key Other", "click closeButton", "wait 3" }) host.Run(command);
+			host.Run("click settingsMenuButton");
+			host.Run("click settingsButton");
+			host.Run("click facebookLoginButton");
+			host.Run("wait 1");
+			host.Run("click googlePlayLoginButton");
+			host.Run("wait 1");
+			Assert.Contains("pop-ups: MenuPopUp, SettingsPopUp, ChangeAccountPopUp\n", host.Run("look"));
+			host.Run("click noButton");
+			host.Run("wait 1");
+			var look = host.Run("look");
+			Assert.Contains("pop-ups: MenuPopUp, SettingsPopUp\n", look);
+			Assert.Contains("UIManager/playerNameText: Other", look);
+			Assert.Equal(1, PlayerSystem.Instance.Progress);
+
+			host.Run("click googlePlayLoginButton");
+			host.Run("wait 1");
+			host.Run("click yesButton");
+			host.Run("wait 11");
+			host.Run("tap");
+			host.Run("wait 3");
+			look = host.Run("look");
+			Assert.Contains("pop-ups: none", look);
+			Assert.Contains("UIManager/playerNameText: Crabby", look);
+			Assert.Equal(progress, PlayerSystem.Instance.Progress);
+			Assert.DoesNotContain("Exception", host.Output);
+		}
+	}
+
+	[Fact]
+	public void ServerGiftShowsItsPopUpOncePaysItsPearlsAndIsMarkedClaimed()
+	{
+		string folder;
+		using (var host = TestGame.StartPlaying())
+		{
+			folder = host.DataFolder;
+			LogInWithGooglePlay(host);
+		}
+		// The back office grants the player 120 pearls.
+		string server = Path.Combine(folder, "parse_server.json");
+		var noDates = new JsonSerializerSettings { DateParseHandling = DateParseHandling.None };
+		var root = JsonConvert.DeserializeObject<JObject>(File.ReadAllText(server), noDates);
+		string userId = ((JObject)root["classes"]["_User"]).Properties().First().Name;
+		root["classes"]["UserGifts"] = JObject.Parse("{ 'gift': { 'objectId': 'gift', 'claimed': false, 'messageType': 1, 'giftData': '[{\\'type\\': 0, \\'amount\\': 120}]', " +
+			"'user': { '__type': 'Pointer', 'className': '_User', 'objectId': '" + userId + "' } } }");
+		File.WriteAllText(server, root.ToString());
+		Parse.ParseServer.Reset(); // the server reads its rows again
+
+		for (int run = 1; run <= 2; run++)
+		{
+			using var host = TestGame.Boot(folder);
+			host.Run("wait 8");
+			host.Run("tap");
+			host.Run("wait 3");
+			var look = host.Run("look");
+			if (run == 1)
+			{
+				Assert.Contains("pop-ups: GiftPopUp", look);
+				Assert.Contains("GIFT(Clone)/gemText/textMesh: 120", look);
+				host.Run("click GIFT(Clone)/closeButton");
+				host.Run("wait 5");
+				look = host.Run("look");
+			}
+			Assert.Contains("pop-ups: none", look);
+			Assert.Equal(120, TestGame.Number(look, "playerGemText2/textMesh"));
+			Assert.Equal(120, (int)PlayerSystem.Instance.Gems);
+			Assert.DoesNotContain("Exception", host.Output);
+		}
+		root = JsonConvert.DeserializeObject<JObject>(File.ReadAllText(server), noDates);
+		Assert.True((bool)root["classes"]["UserGifts"]["gift"]["claimed"]);
 	}
 }
