@@ -123,14 +123,14 @@ static class Prefabs
 		return go;
 	}
 
-	// The Colossal Crab of NukePowerUp: a big crab, hidden until the skill is used, that runs up the play field (it moves with the camera).
-	public static Transform ColossalCrab()
+	// A scripted crab of the scene (the Colossal Crab, the charger crab): hidden until its skill shows it, it hits like a crab.
+	public static Transform HiddenCrab(Component parent, string name, float radius, params Type[] components)
 	{
-		var t = Scenes.Child((Transform)Scenes.Shared("GameCameraContainer"), "crabTransform", Vector3.zero);
+		var t = Scenes.Child(parent, name, Vector3.zero);
 		t.gameObject.SetActive(false);
 		t.gameObject.tag = "Creature";
-		t.gameObject.AddComponent<CircleCollider2D>().radius = 60f;
-		New(t.gameObject, typeof(SpecialCreature), typeof(tk2dSpriteAnimator));
+		t.gameObject.AddComponent<CircleCollider2D>().radius = radius;
+		New(t.gameObject, components.Prepend(typeof(SpecialCreature)).ToArray());
 		return t;
 	}
 

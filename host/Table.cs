@@ -42,7 +42,7 @@ static class Table
 		{ "GameManager.monsterDeathExplosionEffect", typeof(MonsterDeathExplosion) },
 		// The monster's tongue stays with the play field, at the settled monster's mouth (250 px above the camera's middle)
 		{ "GameManager.tongue", V(c => Wiring.Add(Scenes.Child((Transform)Scenes.Shared("GameCameraContainer"), "tongue", new Vector3(0f, 250f, 0f)).gameObject, typeof(Tongue), 1)) },
-		{ "GameManager.testCreature", V(c => { var crab = Scenes.Child(c, "testCreature", Vector3.zero).gameObject; crab.tag = "Creature"; crab.AddComponent<CircleCollider2D>().radius = 15f; crab.AddComponent<SpecialCreature>(); crab.SetActive(false); return crab; }) }, // the charger crab: ChargeCoroutine shows it
+		{ "GameManager.testCreature", V(c => Prefabs.HiddenCrab(c, "testCreature", 15f)) }, // the charger crab: ChargeCoroutine shows it
 		{ "BackgroundManager.tileSize", V(c => 256f) },
 		{ "BackgroundManager.backgroundTilePrefab", typeof(SpriteRenderer) },
 		{ "ProgressRuler.numberOfMetrics", V(c => 5) },
@@ -77,7 +77,7 @@ static class Table
 		{ "PowerUpManager.instantKillSpecialPowerUp", typeof(InstantKillSpecialPowerUp) },
 		{ "PowerUpManager.refreshSkillSpecialPowerUp", typeof(RefreshSkillSpecialPowerUp) },
 		{ "PowerUpManager.monsterGoldBoostSpecialPowerUp", V(c => ((MonsterGoldBoostButton)UI.monsterGoldBoostButton).powerUp) }, // the HUD button's own
-		{ "NukePowerUp.crabTransform", V(c => Prefabs.ColossalCrab()) },
+		{ "NukePowerUp.crabTransform", V(c => Prefabs.HiddenCrab(Scenes.Shared("GameCameraContainer") as Transform, "crabTransform", 60f, typeof(tk2dSpriteAnimator))) }, // runs up the play field with the camera
 		{ "NukePowerUp.crabClawTransform", typeof(tk2dSpriteAnimator) },
 		// Skill durations and cooldowns in seconds (prefab values)
 		{ "NukePowerUp.defaultDuration", V(c => 3f) }, { "NukePowerUp.defaultCooldown", V(c => 600f) },

@@ -89,9 +89,8 @@ public class OfflineGoldDungeonBoostTests
 			GameManager.Instance.SaveGame(false);
 		}
 		// Three days cleared, the last one yesterday: today is day 4, a crystal day
-		var prefs = Path.Combine(folder, "PlayerPrefs.json");
-		var text = Regex.Replace(File.ReadAllText(prefs), @"(DailyDgnDays\\+"":)0", "${1}3");
-		File.WriteAllText(prefs, Regex.Replace(text, @"(LastDailyDgn\\+"":\\+"")[^\\""]+", "${1}" + DateTime.UtcNow.AddDays(-1).ToString("o")));
+		TestGame.SetSaved(folder, 3, "Player", "DailyDgnDays");
+		TestGame.SetSaved(folder, DateTime.UtcNow.AddDays(-1), "Player", "LastDailyDgn");
 
 		using (var host = TestGame.Boot(folder))
 		{
