@@ -20,6 +20,9 @@ static class Prefabs
 			EngineHost.RegisterPrefab(path, CreaturePrefab(Path.GetFileName(path)));
 		foreach (var path in SettingsStrings("Settings/Areas", "monstersPrefabPath", "bossPrefabPath", "goldenMonsterPrefabPath"))
 			EngineHost.RegisterPrefab(path, MonsterPrefab(Path.GetFileName(path), path.EndsWith("Boss") ? 200f : 120f));
+		foreach (var path in SettingsStrings("Settings/Areas", "background")) // a screen-sized tile, BackgroundManager.tileSize tall
+			EngineHost.RegisterPrefab(path, Sprite.Create(new Texture2D(GameHost.ScreenWidth, GameHost.ScreenHeight) { name = Path.GetFileName(path) },
+				new Rect(0f, 0f, GameHost.ScreenWidth, GameHost.ScreenHeight), new Vector2(0.5f, 0.5f), 1f));
 		EngineHost.RegisterPrefab("UI/HelpBanner", EngineHost.NewPrefab("HelpBanner"));
 		EngineHost.RegisterPrefab("UI/CreditsLogo", EngineHost.NewPrefab("CreditsLogo"));
 	}

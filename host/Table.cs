@@ -43,7 +43,7 @@ static class Table
 		// The monster's tongue stays with the play field, at the settled monster's mouth (250 px above the camera's middle)
 		{ "GameManager.tongue", V(c => Wiring.Add(Scenes.Child((Transform)Scenes.Shared("GameCameraContainer"), "tongue", new Vector3(0f, 250f, 0f)).gameObject, typeof(Tongue), 1)) },
 		{ "GameManager.testCreature", V(c => Prefabs.HiddenCrab(c, "testCreature", 15f)) }, // the charger crab: ChargeCoroutine shows it
-		{ "BackgroundManager.tileSize", V(c => 256f) },
+		{ "BackgroundManager.tileSize", V(c => (float)GameHost.ScreenHeight) }, // the background sprites' height: a screen a tile
 		{ "BackgroundManager.backgroundTilePrefab", typeof(SpriteRenderer) },
 		{ "ProgressRuler.numberOfMetrics", V(c => 5) },
 		{ "GameVersion.versionNumber", V(c => Application.version) },

@@ -214,6 +214,20 @@ public class MonsterAndQueenTests
 	}
 
 	[Fact]
+	public void AreaChangeFindsTheBackgroundAheadOfTheCameraFiveQuickKillsAfterATileCheck()
+	{
+		using var host = TestGame.StartPlaying();
+		var game = GameManager.Instance;
+		game.gameCameraContainerTransform.position += Vector3.up * 5 * game.distancePerProgress;
+		float cameraTop = game.gameCamera.ViewportToWorldPoint(Vector3.one).y;
+		var tiles = BackgroundManager.Instance.backgroundContainer.GetComponentsInChildren<SpriteRenderer>();
+		Assert.True(tiles.Max(t => t.bounds.max.y) > cameraTop); // else the area change never finds its tile
+		MonoSingleton<AreaSettingManager>.Instance.LoadAreaSetting(MonoSingleton<AreaSettingManager>.Instance.allAreaSettings[1]);
+		host.Run("wait 6");
+		Assert.DoesNotContain("Exception", host.Output);
+	}
+
+	[Fact]
 	public void GoldenMonsterComesPastTenMetresDropsFiftyCoinsAndIsCountedInTheStatistics()
 	{
 		using var host = TestGame.StartPlaying();
