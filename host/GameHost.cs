@@ -114,7 +114,7 @@ public class GameHost : IDisposable
 			{
 				// With a text field open, a word (or a letter) is typed into it, as the on-screen keyboard would.
 				var input = UnityEngine.Object.FindObjectsOfType<tk2dUITextInput>().LastOrDefault(i => i.isActiveAndEnabled);
-				bool isKey = Enum.TryParse(rest, true, out KeyCode key) && !(rest.Length == 1 && input != null);
+				bool isKey = Enum.TryParse(rest, true, out KeyCode key) && !rest.All(char.IsDigit) && !(rest.Length == 1 && input != null);
 				if (input != null && !isKey)
 				{
 					input.Text += rest;

@@ -102,11 +102,13 @@ static class Wiring
 		return element.IsValueType ? Activator.CreateInstance(element) : null;
 	}
 
-	// A new object for a null reference: prefab-like fields (…Prefab, …Template) become hidden prefabs, the rest children.
+	// A new object for a null reference: prefab-like fields (…Prefab, …Template, and the elements of such arrays and
+	// lists, named with their index) become hidden prefabs, the rest children.
 	static Object Create(Component owner, Type type, string name, object rule, int depth)
 	{
 		if (depth >= MaxDepth) return null;
-		bool prefab = name.EndsWith("Prefab") || name.EndsWith("Template");
+		var field = name.TrimEnd("0123456789".ToCharArray());
+		bool prefab = field.EndsWith("Prefab") || field.EndsWith("Template");
 		if (type == typeof(GameObject) || type == typeof(Transform))
 		{
 			var go = NewObject(owner, name, prefab);
