@@ -43,6 +43,22 @@ public class MenuPopUpTests
 	}
 
 	[Fact]
+	public void APopUpThatMinimizesBelowOpensAndClosesWithNoOtherPopUpOpen()
+	{
+		using var host = TestGame.StartPlaying();
+		UnityEngine.Object.FindObjectOfType<MenuPopUp>(true).willMinimizeBelow = true; // as a prefab may set it
+		host.Run("click settingsMenuButton");
+		Assert.Contains("pop-ups: MenuPopUp\n", host.Run("look"));
+		host.Run("key Escape");
+		host.Run("wait 0.5");
+		Assert.Contains("pop-ups: none", host.Run("look"));
+		host.Run("click settingsMenuButton");
+		host.Run("click settingsButton");
+		Assert.Contains("pop-ups: MenuPopUp, SettingsPopUp", host.Run("look"));
+		Assert.DoesNotContain("Exception", host.Output);
+	}
+
+	[Fact]
 	public void SettingsHelpAndCreditsShowTheirTexts()
 	{
 		using var host = TestGame.StartPlaying();

@@ -167,7 +167,7 @@ public class PopUpManager : MonoSingleton<PopUpManager>
         if (popUpStack.Contains(popUp) == false)
         {
             //send the hidden popup to back
-            if (popUp.willMinimizeBelow && popUpStack[popUpStack.Count - 1].canMinimize)
+            if (popUp.willMinimizeBelow && popUpStack.Count > 0 && popUpStack[popUpStack.Count - 1].canMinimize)
             {
                 popUpStack[popUpStack.Count - 1].SendToBack();
             }
@@ -225,7 +225,7 @@ public class PopUpManager : MonoSingleton<PopUpManager>
         if (popUpStack.Contains(popUp))
         {
             popUpStack.Remove(popUp);
-            if (popUp.willMinimizeBelow && popUpStack[popUpStack.Count - 1].canMinimize)
+            if (popUp.willMinimizeBelow && popUpStack.Count > 0 && popUpStack[popUpStack.Count - 1].canMinimize)
             {
                 popUpStack[popUpStack.Count - 1].BringToFront();
             }
