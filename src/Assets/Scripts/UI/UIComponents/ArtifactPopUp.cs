@@ -136,6 +136,10 @@ public class ArtifactPopUp : PopUp
 				{
 					statsTextList[i].SetText(stats[i].GetDescription());
 				}
+				else
+				{
+					statsTextList[i].SetText("");
+				}
 			}
 			if (currentDisplayedArtifact.IsLevelMaxed)
 			{
@@ -152,6 +156,10 @@ public class ArtifactPopUp : PopUp
 					if (nextLevelStats.Length > k)
 					{
 						nextLevelStatsTextList[k].SetText(nextLevelStats[k].GetDescription());
+					}
+					else
+					{
+						nextLevelStatsTextList[k].SetText("");
 					}
 				}
 			}
