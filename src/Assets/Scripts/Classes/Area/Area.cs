@@ -37,7 +37,7 @@ public abstract class Area : MonoBehaviour
     public static int Count { get { return areas.Count; } }
 
     //  Initializing the areas on the scene, save it on another static list to avoid collision during gameplay
-    void Awake()
+    protected virtual void Awake()
     {
         thisGameObject = gameObject;
         if (areas == null) areas = new Dictionary<string, Area>();

@@ -13,8 +13,9 @@ public class AutoFitCameraArea : RectangleArea
     public tk2dCamera baseCamera;
     public float margin;
 
-    void Awake()
+    protected override void Awake()
     {
+        base.Awake();
         AutoFit();
     }
 
