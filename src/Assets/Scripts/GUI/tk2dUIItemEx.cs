@@ -35,13 +35,15 @@ public class tk2dUIItemEx : MonoBehaviour {
 			if(OnDoubleClickUIItem != null) {
 				OnDoubleClickUIItem(uiItem);
 			}
+			uiItemPreviousClickTime = -999f;
 		} else {
 			uiItemPreviousClickTime = Time.time;
 		}
 	}
 
 	private void Update() {
-		if(uiItem.IsPressed && uiItemDownTime + longPressMinTime <= Time.time) {
+		if(uiItem != null && uiItem.IsPressed && uiItemDownTime + longPressMinTime <= Time.time) {
+			uiItemDownTime = float.MaxValue;
 			if(OnLongPress != null) {
 				OnLongPress();
 			}
