@@ -22,6 +22,11 @@ public class PrestigeListItem : MonoBehaviour
         PlayerCreatureSystem.Instance.OnCreatureLevelUpgraded += CreatureLevelUpgradedHandler;
     }
 
+    private void OnDestroy()
+    {
+        PlayerCreatureSystem.Instance.OnCreatureLevelUpgraded -= CreatureLevelUpgradedHandler;
+    }
+
     private void OnEnable()
     {
         nameText.SetText(string.Format(Language.Get("ui_textformat_prestigerank", "Game"), PlayerSystem.Instance.PrestigeCount), true);
