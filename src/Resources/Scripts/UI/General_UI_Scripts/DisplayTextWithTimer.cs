@@ -54,6 +54,11 @@ public class DisplayTextWithTimer : MonoBehaviour
 
     public void Show(Func<float> timerDelegate = null)
     {
+        DOTween.Kill(mainTextMesh);
+        DOTween.Kill(timerTextMesh);
+        DOTween.Kill(iconSprite);
+        DOTween.Kill(bgSprite);
+
         mainTextMesh.SetAlpha(1);
         timerTextMesh.SetAlpha(1);
         iconSprite.SetAlpha(1);
