@@ -21,10 +21,10 @@ public class ThreeModeSpriteButton : SpriteButton
             {
                 case ThreeModeSprite.Mode.Enabled:
                 case ThreeModeSprite.Mode.AlternateEnabled:
-                    IsEnabled = true;
+                    base.IsEnabled = true;
                     break;
                 case ThreeModeSprite.Mode.Disabled:
-                    IsEnabled = false;
+                    base.IsEnabled = false;
                     break;
             }
         }
