@@ -68,8 +68,8 @@ public class CameraAnchor : MonoBehaviour {
 		float y  = transform.position.y;
 		float orthoX = (screenX / 2f) * pixelFactor;
 		float orthoY = (screenY / 2f) * pixelFactor;
-		float camX = this.mainCamera.position.x;
-		float camY = this.mainCamera.position.y;
+		float camX = this.mainCamera != null ? this.mainCamera.position.x : 0f;
+		float camY = this.mainCamera != null ? this.mainCamera.position.y : 0f;
 		
 		privInsetX = pixelInsetX*pixelFactor;
 		privInsetY = pixelInsetY*pixelFactor;
