@@ -51,6 +51,27 @@ public class PowerUpTests
 	}
 
 	[Fact]
+	public void CrabSwarmDamageBuffLeavesTheShadowCrabsWhenItEnds()
+	{
+		using var host = TestGame.StartPlaying();
+		PlayerSystem.Instance.AddGold(1e7);
+		PlayerSystem.Instance.AddDisplayedGold(1e7);
+		host.Run("click upgradeMenuButton");
+		for (int i = 0; i < 9; i++) host.Run("click allItemsUpgradeLayout/upgradeButton"); // crabs to level 10, Crab Swarm's requirement
+		host.Run("click uiMenuTabButtons2");
+		host.Run("click listItemTemplate(Clone)/upgradeButton 2");
+		var swarm = PowerUpManager.Instance.GetPowerUp(PowerUpManager.PowerUpType.AutoSpawn);
+		Assert.Equal(1, swarm.level);
+		var shadow = PlayerCreatureSystem.Instance.ShadowCreatureSlots[0];
+		host.Run("click skillButtons1");
+		Assert.True(swarm.IsActive);
+		Assert.Equal(50, shadow.SkillDamageIncrease);
+		host.Run(Wait(swarm.ActualDuration));
+		Assert.False(swarm.IsActive);
+		Assert.Equal(0, shadow.SkillDamageIncrease);
+	}
+
+	[Fact]
 	public void TalentIsLearnedAndResetForFiftyGemsInTheDetailsPopUpAndSurvivesARestart()
 	{
 		string folder;

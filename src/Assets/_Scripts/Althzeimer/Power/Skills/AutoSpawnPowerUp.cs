@@ -107,6 +107,11 @@ public class AutoSpawnPowerUp : PowerUp
     {
         base.Deactivate();
 
+        foreach (CreatureSlot creatureSlot in PlayerCreatureSystem.Instance.ShadowCreatureSlots )
+        {
+            creatureSlot.RemoveStat(damageBuff);
+        }
+
         switch (currentInstanceTalent)
         {
             case Talent.SpeedAndCritical:
