@@ -110,7 +110,7 @@ public class AutoCreatureSystem : CreatureSystem
 		
 		autoCreatureSlot.FinalSpawnInterval = FormulaCalculations.CalculateSpawnInterval(autoCreatureSlot);
 
-		autoCreatureSlot.FinalDamage = autoCreatureSlot.FinalDPS * autoCreatureSlot.SpawnInterval;
+		autoCreatureSlot.FinalDamage = autoCreatureSlot.FinalDPS * autoCreatureSlot.FinalSpawnInterval;
 
 		IsCreatureSlotsRequireRecalculation = true;
 
