@@ -280,7 +280,7 @@ public class GameManager : MonoSingleton<GameManager>
 
         MonsterSystem.Instance.RegisterTongue(tongue);
 
-        if (PlayerSystem.Instance.PrestigeCount == 0 && PlayerSystem.Instance.Progress == 30)
+        if (PlayerSystem.Instance.PrestigeCount == 0 && PlayerSystem.Instance.Progress == 20)
         {
             CurrentGameMode = GameMode.Special_MonsterProvoke;
         }
