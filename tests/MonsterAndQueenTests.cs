@@ -139,6 +139,33 @@ public class MonsterAndQueenTests
 		}
 	}
 
+	// Queen Frenzy's spawn speed talent shortens the queens' spawn interval; each crab then carries that interval's share of her DPS.
+	[Fact]
+	public void FasterQueenSpawnsDealTheQueenDpsNotMore()
+	{
+		string folder;
+		using (var host = TestGame.StartPlaying())
+		{
+			folder = host.DataFolder;
+			GameManager.Instance.SaveGame(false);
+		}
+		TestGame.SetSaved(folder, 5, "Crab", "Slots", 0, "Lvl"); // the first queen
+		TestGame.SetSaved(folder, 10, "PowerUp", "BasicDatas", 3, "Lvl"); // Queen Frenzy with its spawn speed talent
+		TestGame.SetSaved(folder, 1, "PowerUp", "BasicDatas", 3, "Talent");
+
+		using (var host = TestGame.Boot(folder))
+		{
+			host.Run("wait 8");
+			host.Run("tap");
+			host.Run("wait 3");
+			var queen = (AutoCreatureSlot)AutoCreatureSystem.Instance.CreatureSlots[0];
+			host.Run("click skillButtons3");
+			host.Run("wait 1");
+			Assert.True(queen.FinalSpawnInterval < queen.SpawnInterval);
+			Assert.Equal(queen.FinalDPS, queen.FinalDamage / queen.FinalSpawnInterval, 3);
+		}
+	}
+
 	// A double tap on a queen's upgrade button shows the x10 / x100 buttons with their costs; x10 takes her ten levels.
 	[Fact]
 	public void DoubleTapShowsTheExtraQueenUpgradesAndTenLevelsAreBoughtAtOnce()
@@ -211,6 +238,28 @@ public class MonsterAndQueenTests
 		Assert.Equal(Monster.Type.Normal, next.type);
 		Assert.Equal(next.CurrentHealth, TestGame.Number(host.Run("look"), "UIManager/monsterHealthText"));
 		Assert.DoesNotContain("Exception", host.Output);
+	}
+
+	// A first-run player who left during the provoke event meets it again at the next launch.
+	[Fact]
+	public void ProvokeEventLeftAtTwentyMetresComesBackAtTheNextLaunch()
+	{
+		string folder;
+		using (var host = TestGame.StartPlaying())
+		{
+			folder = host.DataFolder;
+			GameManager.Instance.SaveGame(false);
+		}
+		TestGame.SetSaved(folder, 20, "Player", "Progress");
+
+		using (var host = TestGame.Boot(folder))
+		{
+			host.Run("wait 8");
+			host.Run("tap");
+			host.Run("wait 3");
+			Assert.Equal(GameManager.GameMode.Special_MonsterProvoke, GameManager.Instance.CurrentGameMode);
+			Assert.Equal(Monster.Type.DailyBoss, MonsterSystem.Instance.ActiveMonster.type);
+		}
 	}
 
 	[Fact]
