@@ -95,6 +95,37 @@ public class PrestigeAndCloudTests
 		}
 	}
 
+	// Crystals outlast a prestige; one found after it adds its own bonus once.
+	[Fact]
+	public void CrystalFoundAfterAPrestigeAddsItsBonusOnce()
+	{
+		string folder;
+		using (var host = TestGame.StartPlaying())
+		{
+			folder = host.DataFolder;
+			GameManager.Instance.SaveGame(false);
+		}
+		TestGame.SetSaved(folder, 60, "Queen", "Slots", 0, "Lvl");
+		TestGame.SetSaved(folder, 15, "Player", "Progress");
+
+		using (var host = TestGame.Boot(folder))
+		{
+			host.Run("wait 8");
+			host.Run("tap");
+			host.Run("wait 3");
+			var crystals = CrystalManager.Instance.GetCrystalDataByType(CrystalManager.CrystalType.Amethyst);
+			CrystalManager.Instance.AcquireCrystal(crystals[0]);
+			host.Run("click upgradeMenuButton");
+			OpenPrestigeAndReadRelics(host);
+			host.Run("click PRESTIGE(Clone)/prestigeButton");
+			host.Run("wait 12");
+			Assert.Equal(1, PlayerSystem.Instance.PrestigeCount);
+			CrystalManager.Instance.AcquireCrystal(crystals[1]);
+			Assert.Equal(CrystalManager.Instance.GetCrystalBonusDamageStatAmount(CrystalManager.CrystalType.Amethyst),
+				GlobalStatSystem.Instance.AllKrillCrystalBonusDamageIncrease);
+		}
+	}
+
 	static string LogInWithGooglePlay(GameHost host)
 	{
 		host.Run("click settingsMenuButton");

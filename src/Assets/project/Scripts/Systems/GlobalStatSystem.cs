@@ -523,7 +523,12 @@ public class GlobalStatSystem : MonoSingleton<GlobalStatSystem>
 
 	public void PrestigeReset()
 	{
-        statList.Clear();
+		// The badge and crystal totals outlast a prestige, so their stats stay tracked
+		statList.RemoveAll(stat => stat.type != Stat.Type.AllCreatureBadgesBonusDamageIncrease
+			&& stat.type != Stat.Type.AllCreatureCrystalFullSetDamageMultiplierIncrease
+			&& stat.type != Stat.Type.AllKrillCrystalBonusDamageIncrease && stat.type != Stat.Type.AllKrillCrystalSetDamageMultiplierIncrease
+			&& stat.type != Stat.Type.AllCrabCrystalBonusDamageIncrease && stat.type != Stat.Type.AllCrabCrystalSetDamageMultiplierIncrease
+			&& stat.type != Stat.Type.AllLobsterCrystalBonusDamageIncrease && stat.type != Stat.Type.AllLobsterCrystalSetDamageMultiplierIncrease);
 
 		AllCreatureDamageIncrease = 0;
 		AllCreatureCriticalChanceIncrease = 0;
@@ -556,6 +561,7 @@ public class GlobalStatSystem : MonoSingleton<GlobalStatSystem>
 		AllLobsterSpecialBossDamage = 0;
 		AllLobsterEvolutionBonusDamageIncrease = 0;
 		GoldDropped = 0;
+		MonsterGoldBoost = 0;
 		ExtraPlayerCreature = 0;
 		ExtraAutoCreature = 0;
 		ConstantDamageToMonster = 0;
