@@ -55,6 +55,7 @@ public class ShadowCreatureSlot : PlayerCreatureSlot {
 			BaseCreatureSlot.OnStatsChanged -= BaseCreatureSlotStatsChangedHandler;
 			BaseCreatureSlot.OnCreatureChanged -= BaseCreatureSlotCreatureChangedHandler;
 			BaseCreatureSlot.OnUnlocked -= BaseCreatureSlotUnlockedHandler;
+			BaseCreatureSlot.OnStatsRecalculated -= BaseCreatureSlotStatsRecalculated;
 		}
 
 		BaseCreatureSlot = baseCreatureSlot;
