@@ -220,6 +220,7 @@ public class GoldCreature : MonoBehaviour
         MonsterSystem.Instance.OnMonsterDied -= MonsterDiedHandler;
         MonsterSystem.Instance.OnMonsterSettled -= MonsterSettledHandler;
         MonsterSystem.Instance.OnMonsterDeactivated -= MonsterDiedHandler;
+        thisTransform.DOKill();
 
         gameObject.SetActive(false);
         MonoSingleton<AudioManager>.Instance.StopLoopSound(LoopAudio.GOLDEN_LEECH_WINGS_LOOP);
