@@ -141,4 +141,35 @@ public class StartTests
 			Assert.DoesNotContain("Exception", host.Output);
 		}
 	}
+
+	[Fact]
+	public void ABossTimerRunningOutDuringTheFirstCrabStepStartsNoOtherTutorialBesideIt()
+	{
+		const string Step = "slidingMessage/messageText: Upgrade your crabs to deal more damage.";
+		string folder;
+		using (var host = TestGame.StartPlaying())
+		{
+			folder = host.DataFolder;
+			host.Run("quit");
+		}
+		TestGame.SetSaved(folder, 20, "Player", "Progress"); // a boss, and far enough for the golden ray gift
+		TestGame.SetSaved(folder, 1000, "Player", "Gold");
+
+		using (var host = TestGame.Boot(folder))
+		{
+			host.Run("wait 8");
+			host.Run("tap");
+			host.Run("wait 3");
+			Assert.Contains(Step, host.Run("look"));
+			double price = ShopManager.Instance.Items[0].price;
+			host.Run("wait 40"); // the boss timer runs out and the game leaves the boss
+			Assert.Equal(price, ShopManager.Instance.Items[0].price); // the golden ray gift has not started beside it
+
+			host.Run("click upgradeMenuButton");
+			host.Run("click allItemsUpgradeLayout/upgradeButton");
+			host.Run("wait 1");
+			Assert.Contains("slidingMessage/messageText: Hire a queen", host.Run("look"));
+			Assert.DoesNotContain("Exception", host.Output);
+		}
+	}
 }

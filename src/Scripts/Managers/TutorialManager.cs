@@ -290,7 +290,7 @@ public class TutorialManager : MonoSingleton<TutorialManager>, ISaveGameDataHand
     {
         if (!HasUpgradedTenCrab)
         {
-            if (PlayerSystem.Instance.Progress >= 50 &&
+            if (!isTutorialRunning && PlayerSystem.Instance.Progress >= 50 &&
                 PlayerCreatureSystem.Instance.CreatureSlots[0].Level < 10)
             {
                 StartCoroutine(StartTutorial_UpgradedTenCrab());
@@ -347,7 +347,10 @@ public class TutorialManager : MonoSingleton<TutorialManager>, ISaveGameDataHand
     {
         if (!HasFirstBossTimerExpired)
         {
-            StartCoroutine(StartTutorial_FirstBossTimerExpired());
+            if (!isTutorialRunning)
+            {
+                StartCoroutine(StartTutorial_FirstBossTimerExpired());
+            }
         }
         else
         {
@@ -359,7 +362,7 @@ public class TutorialManager : MonoSingleton<TutorialManager>, ISaveGameDataHand
     {
         if (!HasFirstRelic)
         {
-            if (PlayerSystem.Instance.DisplayedRelics > 0 && PlayerSystem.Instance.Relics > 0)
+            if (!isTutorialRunning && PlayerSystem.Instance.DisplayedRelics > 0 && PlayerSystem.Instance.Relics > 0)
             {
                 StartCoroutine(StartTutorial_FirstRelic());
             }
@@ -374,7 +377,10 @@ public class TutorialManager : MonoSingleton<TutorialManager>, ISaveGameDataHand
     {
         if (!HasFirstFairy)
         {
-            StartCoroutine(StartTutorial_FirstFairy());
+            if (!isTutorialRunning)
+            {
+                StartCoroutine(StartTutorial_FirstFairy());
+            }
         }
         else
         {
@@ -386,7 +392,7 @@ public class TutorialManager : MonoSingleton<TutorialManager>, ISaveGameDataHand
     {
         if (!HasFirstPrestige)
         {
-            if (PlayerCreatureSystem.Instance.GetCrabUpgradeLevel() >= FormulaSettings.Instance.gameVars.prestigeLevelRequirement)
+            if (!isTutorialRunning && PlayerCreatureSystem.Instance.GetCrabUpgradeLevel() >= FormulaSettings.Instance.gameVars.prestigeLevelRequirement)
             {
                 StartCoroutine(StartTutorial_FirstPrestige());
             }
