@@ -432,7 +432,7 @@ public class TutorialManager : MonoSingleton<TutorialManager>, ISaveGameDataHand
                     break;
                 }   
             }
-            if (foundPowerUp)
+            if (foundPowerUp && !isTutorialRunning)
             {
                 StartCoroutine(StartTutorial_FirstTalent());
             }
@@ -474,7 +474,7 @@ public class TutorialManager : MonoSingleton<TutorialManager>, ISaveGameDataHand
     {
         if (!HasFirstCrystal)
         {
-            if (CrystalManager.Instance.TotalCrystalCount > 0)
+            if (!isTutorialRunning && CrystalManager.Instance.TotalCrystalCount > 0)
             {
                 StartCoroutine(StartTutorial_FirstCrystal());
             }
@@ -574,6 +574,7 @@ public class TutorialManager : MonoSingleton<TutorialManager>, ISaveGameDataHand
             previousZ = BringToFront(openQueenTabButton);
             ShowTutorialArrow(openQueenTabButton, new Vector3(120, -70, -1), 0, 0);
             yield return StartCoroutine(new WaitForClick(openQueenTabButton.GetComponent<tk2dUIItem>()));
+            openQueenTabButton.SetPositionZ(previousZ);
         }
 
         tk2dUIItem firstQueenUpgradeUiItem = MonoSingleton<UIManager>.Instance.uiAutoCreatureList.GetComponent<AutoCreatureUpgradeList>().scrollableArea.ContentLayoutContainer.layoutItems[0].gameObj.GetComponent<AutoCreatureUpgradeListItem>().upgradeButton.GetUIItem();
@@ -619,6 +620,7 @@ public class TutorialManager : MonoSingleton<TutorialManager>, ISaveGameDataHand
             previousZ = BringToFront(openPowerUpTabButton);
             ShowTutorialArrow(openPowerUpTabButton, new Vector3(120, -70, -1), 0, 0);
             yield return StartCoroutine(new WaitForClick(openPowerUpTabButton.GetComponent<tk2dUIItem>()));
+            openPowerUpTabButton.SetPositionZ(previousZ);
         }
 
         tk2dUIItem firstPowerUpUpgradeUiItem = MonoSingleton<UIManager>.Instance.uiPowerUpList.GetComponent<PowerUpUpgradeList>().scrollableArea.ContentLayoutContainer.layoutItems[0].gameObj.GetComponent<PowerUpUpgradeListItem>().upgradeButton.GetUIItem();
@@ -727,11 +729,12 @@ public class TutorialManager : MonoSingleton<TutorialManager>, ISaveGameDataHand
         MonoSingleton<UIManager>.Instance.HideSlidingMessage();
 
         tk2dUIItem[] uiItemList = new tk2dUIItem[listItem.evolutionChoices.Length];
+        float[] previousZList = new float[uiItemList.Length];
         for (int i = 0; i < uiItemList.Length; i++)
         {
             uiItemList[i] = listItem.evolutionChoices[i].uiItem;
             uiItemList[i].ParentUIItem.registerPressFromChildren = false;
-            previousZ = BringToFront(listItem.evolutionChoices[i].transform);
+            previousZList[i] = BringToFront(listItem.evolutionChoices[i].transform);
         }
 
         yield return new WaitForSeconds(MonoSingleton<UIManager>.Instance.slidingMessage.tweenDuration);
@@ -744,7 +747,7 @@ public class TutorialManager : MonoSingleton<TutorialManager>, ISaveGameDataHand
 
         for (int i = 0; i < uiItemList.Length; i++)
         {
-            listItem.evolutionChoices[i].transform.SetPositionZ(previousZ);
+            listItem.evolutionChoices[i].transform.SetPositionZ(previousZList[i]);
             uiItemList[i].ParentUIItem.registerPressFromChildren = true;
         }
         MonoSingleton<UIManager>.Instance.HideSlidingMessage();
@@ -822,6 +825,7 @@ public class TutorialManager : MonoSingleton<TutorialManager>, ISaveGameDataHand
             previousZ = BringToFront(openShopTabButton);
             ShowTutorialArrow(openShopTabButton, new Vector3(120, -70, -1), 0, 0);
             yield return StartCoroutine(new WaitForClick(openShopTabButton.GetComponent<tk2dUIItem>()));
+            openShopTabButton.SetPositionZ(previousZ);
         }
 
         tk2dUIItem buyGoldenRayButtonUiItem = goldenRayItem.buyWithGemButton.GetUIItem();
@@ -936,6 +940,13 @@ public class TutorialManager : MonoSingleton<TutorialManager>, ISaveGameDataHand
 
         public bool MoveNext()
         {
+            if (!hasClicked && HasTimeRunOut())
+            {
+                for (int i = 0; i < uiItemList.Length; i++)
+                {
+                    uiItemList[i].OnClick -= UiItemClickHandler;
+                }
+            }
             return !hasClicked && !HasTimeRunOut();
         }
 
