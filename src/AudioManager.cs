@@ -92,8 +92,10 @@ public class AudioManager : MonoSingleton<AudioManager> {
 		if (audio == Audio.NONE) return;
 		AudioClip clip = GetSoundEffectClip(audio);
 		if (clip == null) return;
-		m_sfxSource.pitch = randomPitch ? UnityEngine.Random.Range(0.9f, 1.1f) : 1f;
-		m_sfxSource.PlayOneShot(clip, m_sfxVolume * volumeScale);
+		AudioSource source = randomPitch ? gameObject.AddComponent<AudioSource>() : m_sfxSource;
+		source.pitch = randomPitch ? UnityEngine.Random.Range(0.9f, 1.1f) : 1f;
+		source.PlayOneShot(clip, m_sfxVolume * volumeScale);
+		if (randomPitch) Destroy(source, clip.length / source.pitch);
 	}
 
 	public void PlayLoopSound(LoopAudio loopAudio) {

@@ -140,7 +140,7 @@ public class BackgroundManager : MonoSingleton<BackgroundManager>
     {
         foreach (var backgroundTile in backgroundTiles)
         {
-            Destroy(backgroundTile);
+            Destroy(backgroundTile.gameObject);
         }
         backgroundTiles = null;
         currentBackground = null;
