@@ -54,6 +54,9 @@ public class AllPlayerCreatureUpgradeListItem : MonoBehaviour {
 		if (isButtonsRequireUpdate == true) {
 			UpdateButtons();
 		}
+		if (isCreatureStatInfoRequireUpdate == true) {
+			UpdateCreatureStatInfo();
+		}
 		if (isAverageStatInfoRequireUpdate == true) {
 			UpdateCreatureStatInfo();
 			UpdateAverageStatInfo();
@@ -69,6 +72,11 @@ public class AllPlayerCreatureUpgradeListItem : MonoBehaviour {
 
 	private void OnDisable() {
 		PlayerSystem.Instance.OnDisplayedGoldUpdated -= PlayerGoldUpdatedHandler;
+	}
+
+	private void OnDestroy() {
+		PlayerCreatureSystem.Instance.OnCreatureSlotStatsRecalculated -= PlayerCreatureSlotStatsRecalculatedHandler;
+		PlayerCreatureSystem.Instance.OnAverageStatsRecalculated -= PlayerCreatureAverageStatsRecalculatedHandler;
 	}
 
 	public void UpdateCreatureStatInfo() {
