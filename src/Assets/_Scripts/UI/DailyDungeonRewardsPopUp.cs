@@ -74,6 +74,7 @@ public class DailyDungeonRewardsPopUp : PopUp
 	
 	private void CollectReward()
 	{
+		if (currentReward == null) return;
 		if (currentReward.type == DailyDungeonManager.RewardType.Gem)
 		{
 			MonoSingleton<DailyDungeonManager>.Instance.GiveReward(currentReward);
