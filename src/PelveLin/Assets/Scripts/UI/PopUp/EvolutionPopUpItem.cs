@@ -25,6 +25,7 @@ public class EvolutionPopUpItem : MonoBehaviour {
 
 		uiItem = GetComponent<tk2dUIItem>();
 		if (uiItem != null) {
+			uiItem.OnClickUIItem -= ItemClickedHandler;
 			uiItem.OnClickUIItem += ItemClickedHandler;
 		}
 
