@@ -35,6 +35,14 @@ public class DemoModeController : MonoBehaviour
         }
     }
 
+    private void OnDestroy()
+    {
+        if (trigger != null)
+        {
+            trigger.OnClick -= TriggerClickHandler;
+        }
+    }
+
     private void Update()
     {
         if (lastTriggerClickTime + 1f < Time.time)

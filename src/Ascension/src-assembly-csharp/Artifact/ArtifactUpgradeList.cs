@@ -27,6 +27,12 @@ public class ArtifactUpgradeList : MonoBehaviour {
 		isInit = true;
 	}
 
+	void OnDestroy () {
+		if (MonoSingleton<ArtifactManager>.isInstanceReady) {
+			MonoSingleton<ArtifactManager>.Instance.OnArtifactOwnedQuantityChanged -= UpdateList;
+		}
+	}
+
 	public void Refresh () {
 		layoutContainerSizer.Refresh ();
 	}

@@ -34,6 +34,7 @@ public class AutoCreatureUpgradeList : MonoBehaviour {
 
 	void OnDestroy () {
 		PlayerSystem.Instance.OnDisplayedGoldUpdated -= PlayerGoldUpdatedHandler;
+		AutoCreatureSystem.Instance.OnGameDataLoaded -= GameDataLoadedHandler;
 	}
 
 	void OnEnable () {

@@ -107,6 +107,12 @@ public class AutoCreatureUpgradeListItem : MonoBehaviour {
     private void OnDestroy() {
         PlayerSystem.Instance.OnDisplayedGoldUpdated -= PlayerGoldUpdatedHandler;
 
+        if (ownerSlot != null) {
+            ownerSlot.OnStatsRecalculated -= OwnerSlotStatsRecalculatedHandler;
+            ownerSlot.OnUnlocked -= OwnerSlotUnlocked;
+            ownerSlot.OnCreatureChanged -= OwnerSlotCreatureChangedHandler;
+        }
+
         if (MonoSingleton<PollingHelper>.isInstanceReady) {
             Singletons.PollingHelper.OnUpdate -= UpdateHandler;
             Singletons.PollingHelper.OnLateUpdate -= LateUpdateHandler;
