@@ -243,6 +243,7 @@ public class AutoCreatureDetailsPopUp : PopUp
 	{
 		base.HidePopUp();
 		queenDigEffect.StopEffect();
+		MonoSingleton<PollingHelper>.Instance.OnOneSecondInterval -= UpdateDigRemainingTime;
 	}
 
 	protected override void CloseButtonClickHandler()
