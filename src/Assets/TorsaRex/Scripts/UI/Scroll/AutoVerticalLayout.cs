@@ -37,12 +37,13 @@ public class AutoVerticalLayout : MonoBehaviour {
 
             // count current space up until prev item + the spacing + current margin...? i think thats it, nah also count the current item Height
             if (i > 0) {
-                y += spacing + section.marginTop;
+                y += spacing;
             }
+            y += section.marginTop;
 
             // initializes the bounds for the section we are about to add
             Bounds bounds = new Bounds(
-                                 new Vector3((width - marginLeft - marginRight - section.marginLeft - section.marginRight) / 2f + marginLeft,
+                                 new Vector3((width - marginLeft - marginRight - section.marginLeft - section.marginRight) / 2f + marginLeft + section.marginLeft,
                                       -y - section.Height / 2f, 0f),
                                       new Vector3(width - marginLeft - marginRight - section.marginLeft - section.marginRight, 
                                     section.Height, section.Depth)
@@ -55,7 +56,7 @@ public class AutoVerticalLayout : MonoBehaviour {
         }
 
         // sets the content length for the scroll
-        scrollableArea.ContentLength = y;
+        scrollableArea.ContentLength = y + marginBottom;
     }
 
     /// <summary>
