@@ -47,7 +47,7 @@ public class PrestigeAndCloudTests
 		Assert.True(player.Progress >= progress, "progress " + player.Progress);
 		Assert.Equal(60, crabs.GetCrabUpgradeLevel());
 
-		host.Run("click uiMenuTabButtons0"); // the first relic's tutorial left the menu open on the artifacts
+		host.Run("click upgradeMenuButton"); // the first relic's tip waits while the queen tutorial runs
 		int more = OpenPrestigeAndReadRelics(host);
 		host.Run("click PRESTIGE(Clone)/prestigeButton");
 		host.Run("wait 12");
