@@ -79,6 +79,9 @@ public class PowerUpTests
 		{
 			folder = host.DataFolder;
 			UnlockNuke(host, 10);
+			host.Run("click uiMenuTabButtons1"); // the queen tutorial keeps the back key until a queen is hired
+			host.Run("click listItemTemplate(Clone)/upgradeButton");
+			host.Run("click uiMenuTabButtons2");
 			host.Run("click talentButton");
 			var look = host.Run("look POWERUP_DETAILS(Clone)");
 			Assert.Contains("pop-ups: PowerUpDetailsPopUp", look);
