@@ -189,6 +189,42 @@ public class PrestigeAndCloudTests
 		}
 	}
 
+	static JObject ServerUser(string folder)
+	{
+		var root = JObject.Parse(File.ReadAllText(Path.Combine(folder, "parse_server.json")));
+		return (JObject)((JObject)root["classes"]["_User"]).Properties().Single().Value;
+	}
+
+	// The password set at the first Facebook login is kept only in the server's password field, which clients never
+	// read back; the Google Play login of another device still signs in with it.
+	[Fact]
+	public void FirstFacebookLoginLeavesNoReadableCopyOfThePasswordAndGooglePlayStillSignsIn()
+	{
+		string server, folder = Path.Combine(Path.GetTempPath(), "crabtest-" + Guid.NewGuid().ToString("N"));
+		using (var host = TestGame.StartPlaying())
+		{
+			for (int i = 0; i < 20; i++) { host.Run("tap"); host.Run("wait 0.3"); }
+			host.Run("click settingsMenuButton");
+			host.Run("click settingsButton");
+			host.Run("click facebookLoginButton");
+			host.Run("wait 1");
+			host.Run("click googlePlayLoginButton"); // links Google Play to the Facebook account
+			host.Run("wait 1");
+			Assert.Contains("googlePlayLoginButton/textMesh: Logged in", host.Run("look PopUpManager"));
+			var user = ServerUser(host.DataFolder);
+			Assert.DoesNotContain(user.Properties(), p => p.Name != "password" && p.Value.ToString() == (string)user["password"]);
+			server = File.ReadAllText(Path.Combine(host.DataFolder, "parse_server.json"));
+		}
+
+		Directory.CreateDirectory(folder);
+		File.WriteAllText(Path.Combine(folder, "parse_server.json"), server);
+		using (var host = TestGame.Boot(folder))
+		{
+			foreach (var command in new[] { "wait 8", "tap", "wait 50", "key Other", "click closeButton", "wait 3" }) host.Run(command);
+			Assert.Contains("pop-ups: MenuPopUp, SettingsPopUp, RestartPopUp", LogInWithGooglePlay(host));
+		}
+	}
+
 	[Fact]
 	public void ServerGiftShowsItsPopUpOncePaysItsPearlsAndIsMarkedClaimed()
 	{

@@ -567,7 +567,6 @@ public class CloudSaveManager : MonoSingleton<CloudSaveManager>
 
                     string password = System.Guid.NewGuid().ToString();
                     ParseUser.CurrentUser["password"] = password;
-                    ParseUser.CurrentUser["duplicateP"] = password;
 
                     Task saveTask = ParseUser.CurrentUser.SaveAsync();
                     while (!saveTask.IsCompleted)
