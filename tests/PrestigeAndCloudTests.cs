@@ -225,6 +225,24 @@ public class PrestigeAndCloudTests
 		}
 	}
 
+	// Back from the background within two minutes, the game's saves reach the cloud again.
+	[Fact]
+	public void SavesReachTheCloudAfterAShortPause()
+	{
+		using var host = TestGame.StartPlaying();
+		LogInWithGooglePlay(host);
+		EngineHost.SendApplicationPause(true);
+		host.Run("wait 1");
+		EngineHost.SendApplicationPause(false);
+		for (int i = 0; i < 20; i++) { host.Run("tap"); host.Run("wait 0.3"); }
+		int progress = PlayerSystem.Instance.Progress;
+		Assert.True(progress > 1);
+		GameManager.Instance.SaveGame(true);
+		host.Run("wait 1");
+		var saved = JObject.Parse((string)JObject.Parse((string)ServerUser(host.DataFolder)["gameData"])["Player"]);
+		Assert.Equal(progress, (int)saved["Progress"]);
+	}
+
 	[Fact]
 	public void ServerGiftShowsItsPopUpOncePaysItsPearlsAndIsMarkedClaimed()
 	{

@@ -90,6 +90,7 @@ public class GameManager : MonoSingleton<GameManager>
     private int previousCameraShakePriority;
 
     private DateTime? applicationPauseTime;
+    private bool wasCloudSaveEnabled;
 
     private int chargeMonsterKillCount;
 
@@ -689,6 +690,7 @@ public class GameManager : MonoSingleton<GameManager>
     {
         if (isPause)
         {
+            wasCloudSaveEnabled = CloudSaveManager.Instance.IsCloudSaveEnabled;
             CloudSaveManager.Instance.IsCloudSaveEnabled = false;
             if (AutoSaveGameEnabled)
             {
@@ -722,6 +724,10 @@ public class GameManager : MonoSingleton<GameManager>
                         }
                     });
                 });
+            }
+            else
+            {
+                CloudSaveManager.Instance.IsCloudSaveEnabled = wasCloudSaveEnabled;
             }
         }
     }
