@@ -1337,6 +1337,7 @@ public class CloudSaveManager : MonoSingleton<CloudSaveManager>
 
         if (task.IsFaulted || task.IsCanceled)
         {
+            IsSyncInProgress = false;
             if (callback != null)
             {
                 callback(CloudResult.FAILED);
@@ -1408,6 +1409,10 @@ public class CloudSaveManager : MonoSingleton<CloudSaveManager>
                     if (serverPlayerSaveData.Timestamp.CompareTo(currentPlayerSaveData.Timestamp) < 0)
                     {
                         StartCoroutine(UploadToCloudInternal(currentPlayerSaveData.CloudId, currentSaveDataString, currentPlayerSaveData.Name));
+                    }
+                    else
+                    {
+                        IsSyncInProgress = false;
                     }
                 }
             }
