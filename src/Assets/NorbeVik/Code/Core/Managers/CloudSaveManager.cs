@@ -582,6 +582,7 @@ public class CloudSaveManager : MonoSingleton<CloudSaveManager>
                             loginCallback(CloudResult.FAILED);
                             loginCallback = null;
                         }
+                        yield break;
                     }
                 }
 
