@@ -693,8 +693,8 @@ public class CloudSaveManager : MonoSingleton<CloudSaveManager>
             if (task.IsFaulted || task.IsCanceled)
             {
                 Debug.Log("LinkWithFacebookInternal Exception : " + task.Exception.InnerExceptions[0].Message);
-                var parseError = (task.Exception.InnerExceptions[0] as ParseException).Code;
-                if (parseError == ParseException.ErrorCode.AccountAlreadyLinked)
+                var parseException = task.Exception.InnerExceptions[0] as ParseException;
+                if (parseException != null && parseException.Code == ParseException.ErrorCode.AccountAlreadyLinked)
                 {
                     if (linkCallback != null)
                     {
@@ -1478,9 +1478,12 @@ public class CloudSaveManager : MonoSingleton<CloudSaveManager>
             if (task.Result != null)
             {
                 string giftData = task.Result.Get<string>("giftData");
-                int messageType = 1;
+                int messageType;
                 task.Result["claimed"] = true;
-                task.Result.TryGetValue<int>("messageType", out messageType);
+                if (!task.Result.TryGetValue<int>("messageType", out messageType))
+                {
+                    messageType = 1;
+                }
 
                 var saveTask = task.Result.SaveAsync();
                 while (!saveTask.IsCompleted)
