@@ -81,7 +81,7 @@ public class TournamentManager : MonoSingleton<TournamentManager>
                     callback(ServerResult.FAILED);
                     callback = null;
                 }
-                Debug.LogWarning(task.Exception.InnerExceptions[0].Message);
+                Debug.LogWarning(task.IsCanceled ? "Task canceled" : task.Exception.InnerExceptions[0].Message);
                 yield break;
             }
 
@@ -172,7 +172,7 @@ public class TournamentManager : MonoSingleton<TournamentManager>
                         callback(ServerResult.FAILED);
                         callback = null;
                     }
-                    Debug.LogWarning(task.Exception.InnerExceptions[0].Message);
+                    Debug.LogWarning(task.IsCanceled ? "Task canceled" : task.Exception.InnerExceptions[0].Message);
                     yield break;
                 }
 
@@ -186,7 +186,7 @@ public class TournamentManager : MonoSingleton<TournamentManager>
 
                 UpdateTournamentRoomPlayer(_tournamentId, 1, callback);
 
-                break;
+                yield break;
             }
             catch (Exception ex)
             {
@@ -196,6 +196,11 @@ public class TournamentManager : MonoSingleton<TournamentManager>
                     callback = null;
                 }
             }
+        }
+
+        if (callback != null)
+        {
+            callback(ServerResult.FAILED);
         }
     }
 
@@ -278,7 +283,7 @@ public class TournamentManager : MonoSingleton<TournamentManager>
 
         if (task.IsFaulted || task.IsCanceled)
         {
-            Debug.LogWarningFormat("GetTournamentRoomPlayer Error {0}", task.Exception.InnerExceptions[0].Message);
+            Debug.LogWarningFormat("GetTournamentRoomPlayer Error {0}", task.IsCanceled ? "Task canceled" : task.Exception.InnerExceptions[0].Message);
             yield break;
         }
 
@@ -322,7 +327,7 @@ public class TournamentManager : MonoSingleton<TournamentManager>
 
         if (task.IsFaulted || task.IsCanceled)
         {
-            Debug.LogWarningFormat("RetrieveTournamentRoomPlayersRankingInternal Error {0}", task.Exception.InnerExceptions[0].Message);
+            Debug.LogWarningFormat("RetrieveTournamentRoomPlayersRankingInternal Error {0}", task.IsCanceled ? "Task canceled" : task.Exception.InnerExceptions[0].Message);
             if (callback != null)
             {
                 callback(ServerResult.FAILED);
@@ -334,6 +339,7 @@ public class TournamentManager : MonoSingleton<TournamentManager>
         var result = task.Result;
 
         rankingDataList.Clear();
+        playerCurrentRankingIndex = 0;
 
         foreach(ParseObject playerItem in result)
         {
