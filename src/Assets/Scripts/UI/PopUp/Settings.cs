@@ -64,6 +64,7 @@ public class SettingsPopUp : PopUp
                         UIManager.Instance.ShowProcessingOverlay();
 
                         // bypass asking cloudsave to cancel if it is running
+                        bool isCloudSaveEnabled = CloudSaveManager.Instance.IsCloudSaveEnabled;
                         CloudSaveManager.Instance.IsCloudSaveEnabled = false;
 
                         CloudSaveManager.Instance.Logout((CloudSaveManager.CloudResult logoutResult) =>
@@ -93,11 +94,13 @@ public class SettingsPopUp : PopUp
                            }
                            else if (logoutResult == CloudSaveManager.CloudResult.NO_INTERNET)
                            {
+                               CloudSaveManager.Instance.IsCloudSaveEnabled = isCloudSaveEnabled;
                                UIManager.Instance.HideProcessingOverlay();
                                PopUpManager.Instance.ShowPopUp(PopUpManager.PopUpType.INTERNET_REQUIRED);
                            }
                            else
                            {
+                               CloudSaveManager.Instance.IsCloudSaveEnabled = isCloudSaveEnabled;
                                UIManager.Instance.HideProcessingOverlay();
                                PopUpManager.Instance.ShowPopUp(PopUpManager.PopUpType.ERROR);
                            }
@@ -148,6 +151,7 @@ public class SettingsPopUp : PopUp
                         UIManager.Instance.ShowProcessingOverlay();
 
                         // bypass asking cloudsave to cancel if it is running
+                        bool isCloudSaveEnabled = CloudSaveManager.Instance.IsCloudSaveEnabled;
                         CloudSaveManager.Instance.IsCloudSaveEnabled = false;
 
                         CloudSaveManager.Instance.Logout((CloudSaveManager.CloudResult logoutResult) =>
@@ -177,11 +181,13 @@ public class SettingsPopUp : PopUp
                             }
                             else if (logoutResult == CloudSaveManager.CloudResult.NO_INTERNET)
                             {
+                                CloudSaveManager.Instance.IsCloudSaveEnabled = isCloudSaveEnabled;
                                 UIManager.Instance.HideProcessingOverlay();
                                 PopUpManager.Instance.ShowPopUp(PopUpManager.PopUpType.INTERNET_REQUIRED);
                             }
                             else
                             {
+                                CloudSaveManager.Instance.IsCloudSaveEnabled = isCloudSaveEnabled;
                                 UIManager.Instance.HideProcessingOverlay();
                                 PopUpManager.Instance.ShowPopUp(PopUpManager.PopUpType.ERROR);
                             }
@@ -231,6 +237,7 @@ public class SettingsPopUp : PopUp
                         UIManager.Instance.ShowProcessingOverlay();
 
                         // bypass asking cloudsave to cancel if it is running
+                        bool isCloudSaveEnabled = CloudSaveManager.Instance.IsCloudSaveEnabled;
                         CloudSaveManager.Instance.IsCloudSaveEnabled = false;
 
                         CloudSaveManager.Instance.Logout((CloudSaveManager.CloudResult logoutResult) =>
@@ -260,11 +267,13 @@ public class SettingsPopUp : PopUp
                             }
                             else if (logoutResult == CloudSaveManager.CloudResult.NO_INTERNET)
                             {
+                                CloudSaveManager.Instance.IsCloudSaveEnabled = isCloudSaveEnabled;
                                 UIManager.Instance.HideProcessingOverlay();
                                 PopUpManager.Instance.ShowPopUp(PopUpManager.PopUpType.INTERNET_REQUIRED);
                             }
                             else
                             {
+                                CloudSaveManager.Instance.IsCloudSaveEnabled = isCloudSaveEnabled;
                                 UIManager.Instance.HideProcessingOverlay();
                                 PopUpManager.Instance.ShowPopUp(PopUpManager.PopUpType.ERROR);
                             }
@@ -392,6 +401,8 @@ public class SettingsPopUp : PopUp
         if (result == CloudSaveManager.CloudResult.SUCCESS || result == CloudSaveManager.CloudResult.REQUIRE_RESTART)
         {
             UpdateButtons();
+
+            UpdateUserID();
 
             CloudSaveManager.Instance.IsCloudSaveEnabled = true;
 
