@@ -61,6 +61,7 @@ public class FBAgent : MonoSingleton<FBAgent> {
 
   public void getFriends() {
     if (!checkPermissionGranted ("user_friends")) {
+      CallFriendsCallback (false, null);
       return;
     }
 
