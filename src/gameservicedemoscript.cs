@@ -127,7 +127,12 @@ public class gameservicedemoscript : MonoBehaviour {
     GameAgent.Instance.m_onCloudReturn += onCloudDataReturn;
   }
 
-  private void OnDisable() {}
+  private void OnDisable() {
+    GameAgent.Instance.m_loginCallback -= LoginProgress;
+    GameAgent.Instance.m_scoreCallback -= onScoreSubmissionCallback;
+    GameAgent.Instance.m_achievementCallback -= onAchievementSubmissionCallback;
+    GameAgent.Instance.m_onCloudReturn -= onCloudDataReturn;
+  }
 
   private void LoginProgress(bool _done) {
     m_message = "Login : " + _done;
