@@ -66,9 +66,6 @@ public class MonsterGoldBoostPopUp : PopUp
 
     protected void WatchAdButtonClickHandler()
     {
-        // record ad watched
-        PlayerSystem.Instance.RecordGoldBoostAdWatched();
-
         if (Application.internetReachability == NetworkReachability.NotReachable)
         {
             // No internet, return
@@ -95,6 +92,9 @@ public class MonsterGoldBoostPopUp : PopUp
     {
         if (result == AdManager.VideoAdResult.SUCCESS || result == AdManager.VideoAdResult.TIMEOUT)
         {
+            // record ad watched
+            PlayerSystem.Instance.RecordGoldBoostAdWatched();
+
 	        if (PowerUpManager.Instance.monsterGoldBoostSpecialPowerUp.CanActivate())
 			{
 				PowerUpManager.Instance.monsterGoldBoostSpecialPowerUp.Activate();
