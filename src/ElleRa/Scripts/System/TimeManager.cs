@@ -108,8 +108,10 @@ public class TimeManager : MonoSingleton<TimeManager>, ISaveGameDataHandler {
 	}
 
 	public void LoadSaveGameData(int versionNumber, string dataString) {
-		_serverUtcTime = JsonConvert.DeserializeObject<DateTime>(dataString);
-		timeOffset = Time.realtimeSinceStartup;
+		if(!IsServerTimeSync) {
+			_serverUtcTime = JsonConvert.DeserializeObject<DateTime>(dataString);
+			timeOffset = Time.realtimeSinceStartup;
+		}
 
 		SyncServerTime();
 	}
