@@ -567,7 +567,6 @@ public class CloudSaveManager : MonoSingleton<CloudSaveManager>
 
                     string password = System.Guid.NewGuid().ToString();
                     ParseUser.CurrentUser["password"] = password;
-                    ParseUser.CurrentUser["duplicateP"] = password;
 
                     Task saveTask = ParseUser.CurrentUser.SaveAsync();
                     while (!saveTask.IsCompleted)
@@ -583,6 +582,7 @@ public class CloudSaveManager : MonoSingleton<CloudSaveManager>
                             loginCallback(CloudResult.FAILED);
                             loginCallback = null;
                         }
+                        yield break;
                     }
                 }
 
@@ -693,8 +693,8 @@ public class CloudSaveManager : MonoSingleton<CloudSaveManager>
             if (task.IsFaulted || task.IsCanceled)
             {
                 Debug.Log("LinkWithFacebookInternal Exception : " + task.Exception.InnerExceptions[0].Message);
-                var parseError = (task.Exception.InnerExceptions[0] as ParseException).Code;
-                if (parseError == ParseException.ErrorCode.AccountAlreadyLinked)
+                var parseException = task.Exception.InnerExceptions[0] as ParseException;
+                if (parseException != null && parseException.Code == ParseException.ErrorCode.AccountAlreadyLinked)
                 {
                     if (linkCallback != null)
                     {
@@ -1338,6 +1338,7 @@ public class CloudSaveManager : MonoSingleton<CloudSaveManager>
 
         if (task.IsFaulted || task.IsCanceled)
         {
+            IsSyncInProgress = false;
             if (callback != null)
             {
                 callback(CloudResult.FAILED);
@@ -1410,6 +1411,10 @@ public class CloudSaveManager : MonoSingleton<CloudSaveManager>
                     {
                         StartCoroutine(UploadToCloudInternal(currentPlayerSaveData.CloudId, currentSaveDataString, currentPlayerSaveData.Name));
                     }
+                    else
+                    {
+                        IsSyncInProgress = false;
+                    }
                 }
             }
         }
@@ -1473,9 +1478,12 @@ public class CloudSaveManager : MonoSingleton<CloudSaveManager>
             if (task.Result != null)
             {
                 string giftData = task.Result.Get<string>("giftData");
-                int messageType = 1;
+                int messageType;
                 task.Result["claimed"] = true;
-                task.Result.TryGetValue<int>("messageType", out messageType);
+                if (!task.Result.TryGetValue<int>("messageType", out messageType))
+                {
+                    messageType = 1;
+                }
 
                 var saveTask = task.Result.SaveAsync();
                 while (!saveTask.IsCompleted)
