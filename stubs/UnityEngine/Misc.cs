@@ -175,7 +175,7 @@ namespace UnityEngine
         static Store store;
 
         static string FilePath { get { return Path.Combine(Application.persistentDataPath, "PlayerPrefs.json"); } }
-        static Store S
+        static Store LoadedStore
         {
             get
             {
@@ -190,17 +190,17 @@ namespace UnityEngine
         }
         internal static void ResetCache() { store = null; }
 
-        static void Remove(string key) { S.ints.Remove(key); S.floats.Remove(key); S.strings.Remove(key); }
-        public static void SetInt(string key, int value) { Remove(key); S.ints[key] = value; }
-        public static void SetFloat(string key, float value) { Remove(key); S.floats[key] = value; }
-        public static void SetString(string key, string value) { Remove(key); S.strings[key] = value ?? ""; }
+        static void Remove(string key) { LoadedStore.ints.Remove(key); LoadedStore.floats.Remove(key); LoadedStore.strings.Remove(key); }
+        public static void SetInt(string key, int value) { Remove(key); LoadedStore.ints[key] = value; }
+        public static void SetFloat(string key, float value) { Remove(key); LoadedStore.floats[key] = value; }
+        public static void SetString(string key, string value) { Remove(key); LoadedStore.strings[key] = value ?? ""; }
         public static int GetInt(string key) { return GetInt(key, 0); }
-        public static int GetInt(string key, int defaultValue) { return S.ints.TryGetValue(key, out var v) ? v : defaultValue; }
+        public static int GetInt(string key, int defaultValue) { return LoadedStore.ints.TryGetValue(key, out var v) ? v : defaultValue; }
         public static float GetFloat(string key) { return GetFloat(key, 0f); }
-        public static float GetFloat(string key, float defaultValue) { return S.floats.TryGetValue(key, out var v) ? v : defaultValue; }
+        public static float GetFloat(string key, float defaultValue) { return LoadedStore.floats.TryGetValue(key, out var v) ? v : defaultValue; }
         public static string GetString(string key) { return GetString(key, ""); }
-        public static string GetString(string key, string defaultValue) { return S.strings.TryGetValue(key, out var v) ? v : defaultValue; }
-        public static bool HasKey(string key) { return S.ints.ContainsKey(key) || S.floats.ContainsKey(key) || S.strings.ContainsKey(key); }
+        public static string GetString(string key, string defaultValue) { return LoadedStore.strings.TryGetValue(key, out var v) ? v : defaultValue; }
+        public static bool HasKey(string key) { return LoadedStore.ints.ContainsKey(key) || LoadedStore.floats.ContainsKey(key) || LoadedStore.strings.ContainsKey(key); }
         public static void DeleteKey(string key) { Remove(key); }
         public static void DeleteAll() { store = new Store(); }
         public static void Save()
