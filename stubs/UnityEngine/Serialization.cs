@@ -233,7 +233,7 @@ namespace UnityEngine
             foreach (var f in SerializedData.Fields(obj.GetType()))
             {
                 var v = f.GetValue(obj);
-                jo[f.Name] = v == null ? JValue.CreateNull() : v is Object o ? (JToken)new JValue(o.name) : JToken.FromObject(v, serializer);
+                jo[f.Name] = v == null ? JValue.CreateNull() : v is Object o ? new JValue(o.name) : JToken.FromObject(v, serializer);
             }
             return jo.ToString(pretty ? Formatting.Indented : Formatting.None);
         }
