@@ -8,7 +8,7 @@ using UnityEngine;
 using Xunit;
 
 // Fairies.
-public class FairyOfflineDungeonTests
+public class FairyTests
 {
 	static void TapAt(GameHost host, Vector3 world)
 	{
