@@ -37,7 +37,7 @@ public class SaveAndUpgradeTests
 			look = host.Run("look UIManager");
 			gold = PlayerSystem.Instance.Gold;
 			Assert.Contains("allItemsUpgradeLayout/levelText: Level 2", look);
-			Assert.Equal((double)PlayerSystem.Instance.DisplayedGold, TestGame.Number(look, "playerGoldText/textMesh"));
+			Assert.Equal(PlayerSystem.Instance.DisplayedGold, TestGame.Number(look, "playerGoldText/textMesh"));
 			Assert.True(TestGame.Number(look, "crabDamageText: Crab damage") > damage, look);
 			Assert.All(PlayerCreatureSystem.Instance.CreatureSlots, s => Assert.Equal(2, s.Level));
 
