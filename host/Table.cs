@@ -213,10 +213,7 @@ static class Table
 			"artifactLevelUpEffect2", "goldenLeechTapEffect", "achievementCollectStarEffect", "specialPowerUpAutoTapEffect", "autoCreatureSpawnEffectA",
 			"autoCreatureSpawnEffectB", "autoCreatureSpawnEffectC", "burrowEffect", "queenUnlockEffectA", "queenUnlockEffectB", "queenUnlockEffectC",
 			"evolveEffectA", "evolveEffectB", "evolveEffectC", "creatureBloodStainEffect", "autoCreatureBloodStainEffect" })
-		{
-			string effect = name;
-			Fields["EffectsManager." + name] = V(c => Prefabs.Effect(effect));
-		}
+			Fields["EffectsManager." + name] = V(c => Prefabs.Effect(name));
 	}
 
 	// Abstract field types and the class the scenes use for them.
