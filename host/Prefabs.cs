@@ -51,7 +51,7 @@ static class Prefabs
 		var go = EngineHost.NewPrefab(name);
 		go.tag = "Creature";
 		go.AddComponent<CircleCollider2D>().radius = 15f;
-		New(go, typeof(tk2dSprite), typeof(tk2dSpriteAnimator), typeof(Creature));
+		AddComponents(go, typeof(tk2dSprite), typeof(tk2dSpriteAnimator), typeof(Creature));
 		return go;
 	}
 
@@ -59,12 +59,12 @@ static class Prefabs
 	{
 		var go = EngineHost.NewPrefab(name);
 		go.AddComponent<CircleCollider2D>().radius = radius;
-		New(go, typeof(Monster));
+		AddComponents(go, typeof(Monster));
 		go.GetComponent<Monster>().bodyRadius = radius;
 		return go;
 	}
 
-	static void New(GameObject go, params Type[] components)
+	static void AddComponents(GameObject go, params Type[] components)
 	{
 		foreach (var type in components) Wiring.Add(go, type, 0);
 	}
@@ -81,7 +81,7 @@ static class Prefabs
 		var go = EngineHost.NewPrefab(name);
 		go.layer = DropsLayer;
 		go.AddComponent<CircleCollider2D>().radius = radius;
-		New(go, typeof(tk2dSprite), typeof(ExplosionParticle), drop);
+		AddComponents(go, typeof(tk2dSprite), typeof(ExplosionParticle), drop);
 		if (drop == typeof(Fairy) || drop == typeof(OfferFairy)) ((Drop)go.GetComponent(drop)).autoPickupTime = 0f; // fairies fly their 25 s path until tapped
 		return go;
 	}
@@ -122,7 +122,7 @@ static class Prefabs
 		var go = EngineHost.NewPrefab("NukePowerUp_Child");
 		go.tag = "Creature";
 		go.AddComponent<CircleCollider2D>().radius = 15f;
-		New(go, typeof(tk2dSprite), typeof(tk2dSpriteAnimator), typeof(SpecialCreature));
+		AddComponents(go, typeof(tk2dSprite), typeof(tk2dSpriteAnimator), typeof(SpecialCreature));
 		return go;
 	}
 
@@ -133,7 +133,7 @@ static class Prefabs
 		t.gameObject.SetActive(false);
 		t.gameObject.tag = "Creature";
 		t.gameObject.AddComponent<CircleCollider2D>().radius = radius;
-		New(t.gameObject, components.Prepend(typeof(SpecialCreature)).ToArray());
+		AddComponents(t.gameObject, components.Prepend(typeof(SpecialCreature)).ToArray());
 		return t;
 	}
 
