@@ -215,7 +215,6 @@ static class Prefabs
 		var popUp = (PopUp)Wiring.Add(go, type, 0);
 		if (messageButtons.TryGetValue(type, out var buttons))
 			foreach (var (button, method) in buttons) MessageButton(popUp, button, method);
-		go.SetActive(false); // saved inactive: PopUpManager's Init is the only one (Awake would add the handlers twice)
 		return popUp;
 	}
 
