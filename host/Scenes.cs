@@ -142,7 +142,7 @@ static class Scenes
 			animation.AddClip(new AnimationClip("TongueAttack" + i, 1.5f, AnimationClip.Event("TongueAttackEnd", 1.5f)), "TongueAttack" + i);
 	}
 
-	public static void Trigger(Component c, Vector2 size, Vector2 offset)
+	public static void AddTrigger(Component c, Vector2 size, Vector2 offset)
 	{
 		var box = c.gameObject.AddComponent<BoxCollider2D>();
 		box.isTrigger = true;

@@ -251,7 +251,7 @@ static class Table
 	{
 		{ typeof(Tongue), c => Scenes.AddTongueClips(c.GetComponent<Animation>()) },
 		// The tongue's catch area: 200 px wide, from the mouth 500 px down over the crabs' way up
-		{ typeof(TongueColliderDetection), c => Scenes.Trigger(c, new Vector2(200f, 500f), new Vector2(0f, -250f)) },
+		{ typeof(TongueColliderDetection), c => Scenes.AddTrigger(c, new Vector2(200f, 500f), new Vector2(0f, -250f)) },
 		// The blast grows (scale 0 to 1) to 250 px around the dead monster's body
 		{ typeof(MonsterDeathExplosion), c => { var blast = c.gameObject.AddComponent<CircleCollider2D>(); blast.isTrigger = true; blast.radius = 250f; } },
 		// Effects are saved inactive: VisualEffect.PlayEffect shows them, OnFinished and Hide hide them again
