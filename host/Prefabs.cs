@@ -111,7 +111,7 @@ static class Prefabs
 		foreach (var name in new[] { "SpinningGlowEffect", "GeneticSplit_BubbleShield", "GeneticSplit_BubbleShield_Queen", "ColossalCrab_CommanderAura",
 			"ColossalCrab_CommanderAura_Queen", "QueenFrenzy", "ShadowSwarm_AmethystSwarm", "ShadowSwarm_EmeraldSwarm", "ShadowSwarm_GarnetSwarm" })
 			pools[name] = New(name, typeof(AttachedEffect));
-		Replace(pools.Values);
+		AddSceneMade(pools.Values);
 		// Fairies fly their path around the top of the screen and the Colossal Crab's crablings run up the play field, so their pools move with the camera.
 		var fairyArea = Scenes.Child((Transform)Scenes.Shared("GameCameraContainer"), "fairyArea", new Vector3(0f, GameHost.ScreenHeight / 2, 0f));
 		return pools.Select(p => new ObjectPoolManager.PoolDefinition { name = p.Key, prefab = p.Value, initialSize = 3, parent = p.Key.EndsWith("Fairy") ? fairyArea : p.Key == "NukePowerUp_Child" ? (Transform)Scenes.Shared("GameCameraContainer") : null }).ToArray();
@@ -204,7 +204,7 @@ static class Prefabs
 	public static PopUp[] PopUps()
 	{
 		var result = popUps.Select(p => PopUpPrefab(p.type.ToString(), p.popUp)).ToArray();
-		Replace(result.Select(p => p.gameObject));
+		AddSceneMade(result.Select(p => p.gameObject));
 		return result;
 	}
 
@@ -234,7 +234,7 @@ static class Prefabs
 	}
 
 	// Prefabs made for one "Main" scene go when the next one is built.
-	static void Replace(IEnumerable<GameObject> made)
+	static void AddSceneMade(IEnumerable<GameObject> made)
 	{
 		perScene.RemoveAll(go => go == null);
 		perScene.AddRange(made);
