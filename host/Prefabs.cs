@@ -51,7 +51,7 @@ static class Prefabs
 		var go = EngineHost.NewPrefab(name);
 		go.tag = "Creature";
 		go.AddComponent<CircleCollider2D>().radius = 15f;
-		New(go, typeof(tk2dSprite), typeof(tk2dSpriteAnimator), typeof(Creature));
+		AddComponents(go, typeof(tk2dSprite), typeof(tk2dSpriteAnimator), typeof(Creature));
 		return go;
 	}
 
@@ -59,12 +59,12 @@ static class Prefabs
 	{
 		var go = EngineHost.NewPrefab(name);
 		go.AddComponent<CircleCollider2D>().radius = radius;
-		New(go, typeof(Monster));
+		AddComponents(go, typeof(Monster));
 		go.GetComponent<Monster>().bodyRadius = radius;
 		return go;
 	}
 
-	static void New(GameObject go, params Type[] components)
+	static void AddComponents(GameObject go, params Type[] components)
 	{
 		foreach (var type in components) Wiring.Add(go, type, 0);
 	}
@@ -81,7 +81,7 @@ static class Prefabs
 		var go = EngineHost.NewPrefab(name);
 		go.layer = DropsLayer;
 		go.AddComponent<CircleCollider2D>().radius = radius;
-		New(go, typeof(tk2dSprite), typeof(ExplosionParticle), drop);
+		AddComponents(go, typeof(tk2dSprite), typeof(ExplosionParticle), drop);
 		if (drop == typeof(Fairy) || drop == typeof(OfferFairy)) ((Drop)go.GetComponent(drop)).autoPickupTime = 0f; // fairies fly their 25 s path until tapped
 		return go;
 	}
@@ -111,7 +111,7 @@ static class Prefabs
 		foreach (var name in new[] { "SpinningGlowEffect", "GeneticSplit_BubbleShield", "GeneticSplit_BubbleShield_Queen", "ColossalCrab_CommanderAura",
 			"ColossalCrab_CommanderAura_Queen", "QueenFrenzy", "ShadowSwarm_AmethystSwarm", "ShadowSwarm_EmeraldSwarm", "ShadowSwarm_GarnetSwarm" })
 			pools[name] = New(name, typeof(AttachedEffect));
-		Replace(pools.Values);
+		AddSceneMade(pools.Values);
 		// Fairies fly their path around the top of the screen and the Colossal Crab's crablings run up the play field, so their pools move with the camera.
 		var fairyArea = Scenes.Child((Transform)Scenes.Shared("GameCameraContainer"), "fairyArea", new Vector3(0f, GameHost.ScreenHeight / 2, 0f));
 		return pools.Select(p => new ObjectPoolManager.PoolDefinition { name = p.Key, prefab = p.Value, initialSize = 3, parent = p.Key.EndsWith("Fairy") ? fairyArea : p.Key == "NukePowerUp_Child" ? (Transform)Scenes.Shared("GameCameraContainer") : null }).ToArray();
@@ -122,7 +122,7 @@ static class Prefabs
 		var go = EngineHost.NewPrefab("NukePowerUp_Child");
 		go.tag = "Creature";
 		go.AddComponent<CircleCollider2D>().radius = 15f;
-		New(go, typeof(tk2dSprite), typeof(tk2dSpriteAnimator), typeof(SpecialCreature));
+		AddComponents(go, typeof(tk2dSprite), typeof(tk2dSpriteAnimator), typeof(SpecialCreature));
 		return go;
 	}
 
@@ -133,7 +133,7 @@ static class Prefabs
 		t.gameObject.SetActive(false);
 		t.gameObject.tag = "Creature";
 		t.gameObject.AddComponent<CircleCollider2D>().radius = radius;
-		New(t.gameObject, components.Prepend(typeof(SpecialCreature)).ToArray());
+		AddComponents(t.gameObject, components.Prepend(typeof(SpecialCreature)).ToArray());
 		return t;
 	}
 
@@ -204,7 +204,7 @@ static class Prefabs
 	public static PopUp[] PopUps()
 	{
 		var result = popUps.Select(p => PopUpPrefab(p.type.ToString(), p.popUp)).ToArray();
-		Replace(result.Select(p => p.gameObject));
+		AddSceneMade(result.Select(p => p.gameObject));
 		return result;
 	}
 
@@ -215,7 +215,6 @@ static class Prefabs
 		var popUp = (PopUp)Wiring.Add(go, type, 0);
 		if (messageButtons.TryGetValue(type, out var buttons))
 			foreach (var (button, method) in buttons) MessageButton(popUp, button, method);
-		go.SetActive(false); // saved inactive: PopUpManager's Init is the only one (Awake would add the handlers twice)
 		return popUp;
 	}
 
@@ -235,7 +234,7 @@ static class Prefabs
 	}
 
 	// Prefabs made for one "Main" scene go when the next one is built.
-	static void Replace(IEnumerable<GameObject> made)
+	static void AddSceneMade(IEnumerable<GameObject> made)
 	{
 		perScene.RemoveAll(go => go == null);
 		perScene.AddRange(made);
