@@ -273,7 +273,7 @@ public class TutorialManager : MonoSingleton<TutorialManager>, ISaveGameDataHand
             if (!isTutorialRunning)
             {
                 double cost = FormulaCalculations.CalculatePlayerCreatureUpgradeCost(PlayerCreatureSystem.Instance.CreatureSlots[0], 1);
-                if ((double) PlayerSystem.Instance.DisplayedGold >= cost && PlayerSystem.Instance.Gold >= cost)
+                if (PlayerSystem.Instance.DisplayedGold >= cost && PlayerSystem.Instance.Gold >= cost)
                 {
                     isTutorialRunning = true;
                     StartCoroutine(StartTutorial_UpgradedFirstCrab());
@@ -309,7 +309,7 @@ public class TutorialManager : MonoSingleton<TutorialManager>, ISaveGameDataHand
             if (!isTutorialRunning)
             {
                 double cost = FormulaCalculations.CalculateAutoCreatureUpgradeCost(AutoCreatureSystem.Instance.CreatureSlots[0], 0);
-                if ((double) PlayerSystem.Instance.DisplayedGold >= cost && PlayerSystem.Instance.Gold >= cost)
+                if (PlayerSystem.Instance.DisplayedGold >= cost && PlayerSystem.Instance.Gold >= cost)
                 {
                     isTutorialRunning = true;
                     StartCoroutine(StartTutorial_UnlockedFirstQueen());

@@ -810,10 +810,10 @@ public class UIManager : MonoSingleton<UIManager> {
 		if (this.showFloatingText == false) return;
 		GameObject go;
 		if (isCriticalHit) {
-			go = criticalDamageTextPool.RequestObject() as GameObject;
+			go = criticalDamageTextPool.RequestObject();
 		}
 		else {
-			go = damageTextPool.RequestObject() as GameObject;
+			go = damageTextPool.RequestObject();
 		}
 		go.transform.position = position;
 		go.GetComponent<tk2dTextMesh>().SetText(NumberUtils.ToGameDisplayString(damage));
@@ -822,7 +822,7 @@ public class UIManager : MonoSingleton<UIManager> {
 	public void DisplayDodgeText(Vector3 position) {
 		if (this.showFloatingText == false) return;
 		GameObject go;
-		go = dodgeTextPool.RequestObject() as GameObject;
+		go = dodgeTextPool.RequestObject();
 		go.transform.position = position;
 		go.SetActiveWithCheck(true);
 	}
@@ -830,7 +830,7 @@ public class UIManager : MonoSingleton<UIManager> {
 	public void DisplayGoldText(Vector3 position, double amount) {
 		if (this.showFloatingText == false) return;
 		GameObject go;
-		go = coinAmountPool.RequestObject() as GameObject;
+		go = coinAmountPool.RequestObject();
 		go.transform.position = position;
 		go.GetComponent<tk2dTextMesh>().SetText(NumberUtils.ToGameDisplayString(amount));
 		go.SetActiveWithCheck(true);

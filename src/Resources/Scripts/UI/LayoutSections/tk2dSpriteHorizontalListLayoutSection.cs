@@ -16,7 +16,7 @@ public class tk2dSpriteHorizontalListLayoutSection : AutoLayoutSection
 
         for (int i = 0; i < spriteDataList.Length; i++)
         {
-            var spriteGo = (GameObject)GameObject.Instantiate(spritePrefab.gameObject);
+            var spriteGo = GameObject.Instantiate(spritePrefab.gameObject);
             spriteGo.transform.SetParent(parent.transform);
             spriteGo.transform.localPosition = centerOffset + new Vector3((i * (spriteWidth + spacing)), 0, 0);
 

@@ -80,7 +80,7 @@ public class tk2dTextMeshLayoutSection : AutoLayoutSection
     {
         if (_textMesh == null)
         {
-            _textMesh = ((GameObject)GameObject.Instantiate(textMeshPrefab.gameObject)).GetComponent<tk2dTextMesh>();
+            _textMesh = GameObject.Instantiate(textMeshPrefab.gameObject).GetComponent<tk2dTextMesh>();
             
             _textMesh.SetText(Text);
         }

@@ -11,7 +11,7 @@ public class SpecialCreatureSlot : CreatureSlot, IAutoSpawnCreatureSlot
     {
         get
         {
-            return ((SpecialCreatureSlotBaseSetting)(object)BaseSetting).baseSpawnInterval;
+            return ((SpecialCreatureSlotBaseSetting)BaseSetting).baseSpawnInterval;
         }
     }
 
