@@ -1035,8 +1035,7 @@ public class TutorialManager : MonoSingleton<TutorialManager>, ISaveGameDataHand
             FirstCrystal = HasFirstCrystal
         };
 
-        string saveData = JsonConvert.SerializeObject(tutorialManagerSaveData);
-        return saveData;
+        return JsonConvert.SerializeObject(tutorialManagerSaveData);
     }
 
     public void LoadSaveGameData(int versionNumber, string dataString)

@@ -68,9 +68,7 @@ public class TimeManager : MonoSingleton<TimeManager>, ISaveGameDataHandler {
 		else if(tsk.IsFaulted || !tsk.IsCompleted) {
 		}
 		else {
-			DateTime serverDateTime = DateTime.Parse(tsk.Result).ToUniversalTime();
-
-			_serverUtcTime = serverDateTime;
+			_serverUtcTime = DateTime.Parse(tsk.Result).ToUniversalTime();
 			IsServerTimeSync = true;
 			timeOffset = Time.realtimeSinceStartup;
 

@@ -458,8 +458,7 @@ public class FairyManager : MonoSingleton<FairyManager>, ISaveGameDataHandler
    case Fairy.Bonus.Modifier_GoldenMonster:
     break;
   }
-  string infoText = string.Format(settings.GetBonusData(bonus).InfoTextFormat, bonusText);
-  return infoText;
+  return string.Format(settings.GetBonusData(bonus).InfoTextFormat, bonusText);
  }
 
  public string GetFairyBonusAdTitle(Fairy.Bonus bonus) {
@@ -508,8 +507,7 @@ public class FairyManager : MonoSingleton<FairyManager>, ISaveGameDataHandler
    case Fairy.Bonus.Modifier_GoldenMonster:
     break;
   }
-  string infoText = string.Format(settings.GetBonusData(bonus).AdDescriptionFormat, adText);
-  return infoText;
+  return string.Format(settings.GetBonusData(bonus).AdDescriptionFormat, adText);
  }
 
  #endregion

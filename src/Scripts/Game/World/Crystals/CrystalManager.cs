@@ -295,9 +295,7 @@ public class CrystalManager : MonoSingleton<CrystalManager>, ISaveGameDataHandle
 
 	public int GetCrystalFullSetActiveCount()
 	{
-		int count = GetCrystalSetActiveCount(CrystalType.Amethyst) + GetCrystalSetActiveCount(CrystalType.Emerald) + GetCrystalSetActiveCount(CrystalType.Garnet);
-
-		return count;
+		return GetCrystalSetActiveCount(CrystalType.Amethyst) + GetCrystalSetActiveCount(CrystalType.Emerald) + GetCrystalSetActiveCount(CrystalType.Garnet);
 	}
 
 	public int GetCrystalFullSetTotal()
