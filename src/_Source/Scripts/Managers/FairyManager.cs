@@ -420,14 +420,14 @@ public class FairyManager : MonoSingleton<FairyManager>, ISaveGameDataHandler
   string bonusText = string.Empty;
   switch (bonus) {
    case Fairy.Bonus.Player_GoldSmall:
-    float gratuity1Multiplier = settings.smallGoldMultiplier / 100f;
-    double gratuity1Reward = FormulaCalculations.CalculateMonsterGold(FormulaCalculations.GetLevelFromProgress(PlayerSystem.Instance.Progress), Monster.Type.Normal) * gratuity1Multiplier;
-    bonusText = NumberUtils.ToGameDisplayString(gratuity1Reward);
+    float goldSmallMultiplier = settings.smallGoldMultiplier / 100f;
+    double goldSmallReward = FormulaCalculations.CalculateMonsterGold(FormulaCalculations.GetLevelFromProgress(PlayerSystem.Instance.Progress), Monster.Type.Normal) * goldSmallMultiplier;
+    bonusText = NumberUtils.ToGameDisplayString(goldSmallReward);
     break;
    case Fairy.Bonus.Player_GoldLarge:
-    float gratuity2Multiplier = settings.largeGoldMultiplier / 100f;
-    double gratuity2Reward = FormulaCalculations.CalculateMonsterGold(FormulaCalculations.GetLevelFromProgress(PlayerSystem.Instance.Progress), Monster.Type.Normal) * gratuity2Multiplier;
-    bonusText = NumberUtils.ToGameDisplayString(gratuity2Reward);
+    float goldLargeMultiplier = settings.largeGoldMultiplier / 100f;
+    double goldLargeReward = FormulaCalculations.CalculateMonsterGold(FormulaCalculations.GetLevelFromProgress(PlayerSystem.Instance.Progress), Monster.Type.Normal) * goldLargeMultiplier;
+    bonusText = NumberUtils.ToGameDisplayString(goldLargeReward);
     break;
    case Fairy.Bonus.Player_GemSmall:
     int gemSmallAmount = settings.smallGemAmount;
@@ -469,14 +469,14 @@ public class FairyManager : MonoSingleton<FairyManager>, ISaveGameDataHandler
   string adText = string.Empty;
   switch (bonus) {
    case Fairy.Bonus.Player_GoldSmall:
-    float gratuity1Multiplier = settings.smallGoldMultiplier / 100f;
-    double gratuity1Reward = FormulaCalculations.CalculateMonsterGold(FormulaCalculations.GetLevelFromProgress(PlayerSystem.Instance.Progress), Monster.Type.Normal) * gratuity1Multiplier;
-    adText = NumberUtils.ToGameDisplayString(gratuity1Reward);
+    float goldSmallMultiplier = settings.smallGoldMultiplier / 100f;
+    double goldSmallReward = FormulaCalculations.CalculateMonsterGold(FormulaCalculations.GetLevelFromProgress(PlayerSystem.Instance.Progress), Monster.Type.Normal) * goldSmallMultiplier;
+    adText = NumberUtils.ToGameDisplayString(goldSmallReward);
     break;
    case Fairy.Bonus.Player_GoldLarge:
-    float gratuity2Multiplier = settings.largeGoldMultiplier / 100f;
-    double gratuity2Reward = FormulaCalculations.CalculateMonsterGold(FormulaCalculations.GetLevelFromProgress(PlayerSystem.Instance.Progress), Monster.Type.Normal) * gratuity2Multiplier;
-    adText = NumberUtils.ToGameDisplayString(gratuity2Reward);
+    float goldLargeMultiplier = settings.largeGoldMultiplier / 100f;
+    double goldLargeReward = FormulaCalculations.CalculateMonsterGold(FormulaCalculations.GetLevelFromProgress(PlayerSystem.Instance.Progress), Monster.Type.Normal) * goldLargeMultiplier;
+    adText = NumberUtils.ToGameDisplayString(goldLargeReward);
     break;
    case Fairy.Bonus.Player_GemSmall:
     int gemSmallAmount = settings.smallGemAmount;
