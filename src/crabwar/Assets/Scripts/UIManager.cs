@@ -785,21 +785,21 @@ public class UIManager : MonoSingleton<UIManager> {
 	}
 
 	public void ShowEvmevanCrabOfferButtonDrop() {
-		Transform butt = evmevanCrabOfferButton.transform;
-		Vector3 originalPos = new Vector3(80, butt.localPosition.y, butt.localPosition.z);
-		butt.DOComplete();
-		butt.localPosition = new Vector3(540, -110, originalPos.z);
-		butt.localScale = Vector3.zero;
+		Transform buttonTransform = evmevanCrabOfferButton.transform;
+		Vector3 originalPos = new Vector3(80, buttonTransform.localPosition.y, buttonTransform.localPosition.z);
+		buttonTransform.DOComplete();
+		buttonTransform.localPosition = new Vector3(540, -110, originalPos.z);
+		buttonTransform.localScale = Vector3.zero;
 		evmevanCrabOfferButton.IsEnabled = false;
 		DOTween.Sequence()
-			.Append(butt.DOLocalMove(new Vector3(540, -500, originalPos.z), 0.5f).SetEase(Ease.InOutQuad))
-			.Join(butt.DOScale(1, 0.5f).SetEase(Ease.InOutQuad))
+			.Append(buttonTransform.DOLocalMove(new Vector3(540, -500, originalPos.z), 0.5f).SetEase(Ease.InOutQuad))
+			.Join(buttonTransform.DOScale(1, 0.5f).SetEase(Ease.InOutQuad))
 				.AppendInterval(0.5f)
-				.Append(butt.DOLocalMove(originalPos, 1f).SetEase(Ease.InOutQuad))
+				.Append(buttonTransform.DOLocalMove(originalPos, 1f).SetEase(Ease.InOutQuad))
 				.OnComplete(delegate() {
 					evmevanCrabOfferButton.IsEnabled = true;
 					evmevanCrabOfferButton.CheckRemainingTime();
-				}).SetId(butt);
+				}).SetId(buttonTransform);
 	}
 
 	public void ShowMoreGames() {
