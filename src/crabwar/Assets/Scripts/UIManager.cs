@@ -484,12 +484,12 @@ public class UIManager : MonoSingleton<UIManager> {
 
 	public void ShowDisplayText(string text, tk2dSpriteData iconSpriteData, Func<float> timerDelegate = null) {
 		GameObject go = displayTextObjectPool.RequestObject();
-		DisplayTextWithTimer dtObj = go.GetComponent<DisplayTextWithTimer>();
-		dtObj.UpdateDisplayText(text);
-		dtObj.UpdateIconSprite(iconSpriteData);
-		dtObj.transform.SetLocalPositionY(displayTextList.Count * (75));
-		dtObj.Show(timerDelegate);
-		displayTextList.Add(dtObj);
+		DisplayTextWithTimer displayText = go.GetComponent<DisplayTextWithTimer>();
+		displayText.UpdateDisplayText(text);
+		displayText.UpdateIconSprite(iconSpriteData);
+		displayText.transform.SetLocalPositionY(displayTextList.Count * (75));
+		displayText.Show(timerDelegate);
+		displayTextList.Add(displayText);
 	}
 
 	public void CheckDisplayText() {
