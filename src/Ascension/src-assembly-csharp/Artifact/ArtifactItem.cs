@@ -29,7 +29,7 @@ public class ArtifactItem : MonoBehaviour {
 	}
 
 
-	void ItemClickHandler (tk2dUIItem obj) {
+	void ItemClickHandler (tk2dUIItem uiItem) {
 		if (assignedArtifact.Level>0) {
 			MonoSingleton<UIManager>.Instance.DisplayArtifact (assignedArtifact);
 		}

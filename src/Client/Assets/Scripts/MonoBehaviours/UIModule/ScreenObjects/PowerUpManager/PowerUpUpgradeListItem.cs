@@ -293,7 +293,7 @@ public class PowerUpUpgradeListItem : MonoBehaviour
         uiLayout.SetBoundsBottom(uiLayout.GetBoundsTop() - height);
     }
 
-    private void TalentButtonClickHandler(tk2dUIItem obj)
+    private void TalentButtonClickHandler(tk2dUIItem uiItem)
     {
         MonoSingleton<UIManager>.Instance.ShowPowerUpDetailsPopUp(ownerPowerUp);
     }
