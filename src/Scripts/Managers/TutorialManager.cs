@@ -61,7 +61,7 @@ public class TutorialManager : MonoSingleton<TutorialManager>, ISaveGameDataHand
 
     public void Load()
     {
-        SaveGameSystem.Instance.RegisterSaveGameData(LOCALIZATION_SHEET_NAME, this);
+        SaveGameSystem.Instance.RegisterSaveGameData("Tutorial", this);
 
         if (!HasStartedGame)
         {
