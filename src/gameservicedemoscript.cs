@@ -4,8 +4,8 @@ using UnityEngine;
 public class gameservicedemoscript : MonoBehaviour {
 
   private const string LEADERBOARD_ID = "YOUR_LEADERBOARD_ID";
-  private const string ACHIVEMENT01_ID = "YOUR_ACHIEVEMENT01_ID";
-  private const string ACHIVEMENT02_ID = "YOUR_ACHIEVEMENT02_ID";
+  private const string ACHIEVEMENT01_ID = "YOUR_ACHIEVEMENT01_ID";
+  private const string ACHIEVEMENT02_ID = "YOUR_ACHIEVEMENT02_ID";
   private const string SAVEFILE = "0";
   
   protected string m_score;
@@ -80,12 +80,12 @@ public class gameservicedemoscript : MonoBehaviour {
     GUILayout.BeginHorizontal ();
     if (GUILayout.Button("unlock Achievement1", GUILayout.Height(30))) {
       m_message = string.Empty;
-      GameAgent.Instance.submitAchievement(ACHIVEMENT01_ID);
+      GameAgent.Instance.submitAchievement(ACHIEVEMENT01_ID);
     }
 
     if(GUILayout.Button("increment Achivement2", GUILayout.Height(30))) {
       m_message = string.Empty;
-      GameAgent.Instance.submitIncrementAchievement(ACHIVEMENT02_ID, 5f);
+      GameAgent.Instance.submitIncrementAchievement(ACHIEVEMENT02_ID, 5f);
     }
     GUILayout.EndHorizontal ();
 
