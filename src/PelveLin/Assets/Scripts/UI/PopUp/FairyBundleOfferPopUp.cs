@@ -32,8 +32,8 @@ public class FairyBundleOfferPopUp : FairyOfferPopUp {
 			explosionParticle.OnTargetReached += CrystalParticleTargetReached;	
 			explosionParticle.SetTarget(MonoSingleton<UIManager>.Instance.settingsMenuButtonIconSprite.transform);
 			
-			Quaternion someRotation = Quaternion.AngleAxis(Random.Range(0f, 360f), Vector3.forward);
-			Vector3 explosionDirection = someRotation * Vector3.up;
+			Quaternion randomRotation = Quaternion.AngleAxis(Random.Range(0f, 360f), Vector3.forward);
+			Vector3 explosionDirection = randomRotation * Vector3.up;
 			explosionParticle.SetExplosion(explosionDirection, Random.Range(500f, 800f));
 			crystalParticleObject.SetActive(true);
 		}
