@@ -61,7 +61,7 @@ public class TutorialManager : MonoSingleton<TutorialManager>, ISaveGameDataHand
 
     public void Load()
     {
-        SaveGameSystem.Instance.RegisterSaveGameData(LOCALIZATION_SHEET_NAME, this);
+        SaveGameSystem.Instance.RegisterSaveGameData("Tutorial", this);
 
         if (!HasStartedGame)
         {
@@ -273,7 +273,7 @@ public class TutorialManager : MonoSingleton<TutorialManager>, ISaveGameDataHand
             if (!isTutorialRunning)
             {
                 double cost = FormulaCalculations.CalculatePlayerCreatureUpgradeCost(PlayerCreatureSystem.Instance.CreatureSlots[0], 1);
-                if ((double) PlayerSystem.Instance.DisplayedGold >= cost && PlayerSystem.Instance.Gold >= cost)
+                if (PlayerSystem.Instance.DisplayedGold >= cost && PlayerSystem.Instance.Gold >= cost)
                 {
                     isTutorialRunning = true;
                     StartCoroutine(StartTutorial_UpgradedFirstCrab());
@@ -309,7 +309,7 @@ public class TutorialManager : MonoSingleton<TutorialManager>, ISaveGameDataHand
             if (!isTutorialRunning)
             {
                 double cost = FormulaCalculations.CalculateAutoCreatureUpgradeCost(AutoCreatureSystem.Instance.CreatureSlots[0], 0);
-                if ((double) PlayerSystem.Instance.DisplayedGold >= cost && PlayerSystem.Instance.Gold >= cost)
+                if (PlayerSystem.Instance.DisplayedGold >= cost && PlayerSystem.Instance.Gold >= cost)
                 {
                     isTutorialRunning = true;
                     StartCoroutine(StartTutorial_UnlockedFirstQueen());
@@ -1035,8 +1035,7 @@ public class TutorialManager : MonoSingleton<TutorialManager>, ISaveGameDataHand
             FirstCrystal = HasFirstCrystal
         };
 
-        string saveData = JsonConvert.SerializeObject(tutorialManagerSaveData);
-        return saveData;
+        return JsonConvert.SerializeObject(tutorialManagerSaveData);
     }
 
     public void LoadSaveGameData(int versionNumber, string dataString)

@@ -484,12 +484,12 @@ public class UIManager : MonoSingleton<UIManager> {
 
 	public void ShowDisplayText(string text, tk2dSpriteData iconSpriteData, Func<float> timerDelegate = null) {
 		GameObject go = displayTextObjectPool.RequestObject();
-		DisplayTextWithTimer dtObj = go.GetComponent<DisplayTextWithTimer>();
-		dtObj.UpdateDisplayText(text);
-		dtObj.UpdateIconSprite(iconSpriteData);
-		dtObj.transform.SetLocalPositionY(displayTextList.Count * (75));
-		dtObj.Show(timerDelegate);
-		displayTextList.Add(dtObj);
+		DisplayTextWithTimer displayText = go.GetComponent<DisplayTextWithTimer>();
+		displayText.UpdateDisplayText(text);
+		displayText.UpdateIconSprite(iconSpriteData);
+		displayText.transform.SetLocalPositionY(displayTextList.Count * (75));
+		displayText.Show(timerDelegate);
+		displayTextList.Add(displayText);
 	}
 
 	public void CheckDisplayText() {
@@ -785,21 +785,21 @@ public class UIManager : MonoSingleton<UIManager> {
 	}
 
 	public void ShowEvmevanCrabOfferButtonDrop() {
-		Transform butt = evmevanCrabOfferButton.transform;
-		Vector3 originalPos = new Vector3(80, butt.localPosition.y, butt.localPosition.z);
-		butt.DOComplete();
-		butt.localPosition = new Vector3(540, -110, originalPos.z);
-		butt.localScale = Vector3.zero;
+		Transform buttonTransform = evmevanCrabOfferButton.transform;
+		Vector3 originalPos = new Vector3(80, buttonTransform.localPosition.y, buttonTransform.localPosition.z);
+		buttonTransform.DOComplete();
+		buttonTransform.localPosition = new Vector3(540, -110, originalPos.z);
+		buttonTransform.localScale = Vector3.zero;
 		evmevanCrabOfferButton.IsEnabled = false;
 		DOTween.Sequence()
-			.Append(butt.DOLocalMove(new Vector3(540, -500, originalPos.z), 0.5f).SetEase(Ease.InOutQuad))
-			.Join(butt.DOScale(1, 0.5f).SetEase(Ease.InOutQuad))
+			.Append(buttonTransform.DOLocalMove(new Vector3(540, -500, originalPos.z), 0.5f).SetEase(Ease.InOutQuad))
+			.Join(buttonTransform.DOScale(1, 0.5f).SetEase(Ease.InOutQuad))
 				.AppendInterval(0.5f)
-				.Append(butt.DOLocalMove(originalPos, 1f).SetEase(Ease.InOutQuad))
+				.Append(buttonTransform.DOLocalMove(originalPos, 1f).SetEase(Ease.InOutQuad))
 				.OnComplete(delegate() {
 					evmevanCrabOfferButton.IsEnabled = true;
 					evmevanCrabOfferButton.CheckRemainingTime();
-				}).SetId(butt);
+				}).SetId(buttonTransform);
 	}
 
 	public void ShowMoreGames() {
@@ -810,10 +810,10 @@ public class UIManager : MonoSingleton<UIManager> {
 		if (this.showFloatingText == false) return;
 		GameObject go;
 		if (isCriticalHit) {
-			go = criticalDamageTextPool.RequestObject() as GameObject;
+			go = criticalDamageTextPool.RequestObject();
 		}
 		else {
-			go = damageTextPool.RequestObject() as GameObject;
+			go = damageTextPool.RequestObject();
 		}
 		go.transform.position = position;
 		go.GetComponent<tk2dTextMesh>().SetText(NumberUtils.ToGameDisplayString(damage));
@@ -822,7 +822,7 @@ public class UIManager : MonoSingleton<UIManager> {
 	public void DisplayDodgeText(Vector3 position) {
 		if (this.showFloatingText == false) return;
 		GameObject go;
-		go = dodgeTextPool.RequestObject() as GameObject;
+		go = dodgeTextPool.RequestObject();
 		go.transform.position = position;
 		go.SetActiveWithCheck(true);
 	}
@@ -830,7 +830,7 @@ public class UIManager : MonoSingleton<UIManager> {
 	public void DisplayGoldText(Vector3 position, double amount) {
 		if (this.showFloatingText == false) return;
 		GameObject go;
-		go = coinAmountPool.RequestObject() as GameObject;
+		go = coinAmountPool.RequestObject();
 		go.transform.position = position;
 		go.GetComponent<tk2dTextMesh>().SetText(NumberUtils.ToGameDisplayString(amount));
 		go.SetActiveWithCheck(true);
