@@ -54,23 +54,23 @@ public class ArtifactPopUp : PopUp
 		}
 	}
 
-	private void SellButtonClickHandler(tk2dUIItem obj)
+	private void SellButtonClickHandler(tk2dUIItem uiItem)
 	{
-		int num = FormulaCalculations.CalculateSellArtifactCost(MonoSingleton<ArtifactManager>.Instance.ArtifactsCount, currentDisplayedArtifact.Level);
-		if (num <= PlayerSystem.Instance.DisplayedGems && num <= PlayerSystem.Instance.Gems)
+		int sellCost = FormulaCalculations.CalculateSellArtifactCost(MonoSingleton<ArtifactManager>.Instance.ArtifactsCount, currentDisplayedArtifact.Level);
+		if (sellCost <= PlayerSystem.Instance.DisplayedGems && sellCost <= PlayerSystem.Instance.Gems)
 		{
 			sellArtifactEffect.relicAmount = MonoSingleton<ArtifactManager>.Instance.SellArtifact(currentDisplayedArtifact);
 			sellArtifactEffect.relicCount = 20;
 			PlayerSystem.Instance.AddRelics(sellArtifactEffect.relicAmount);
-			PlayerSystem.Instance.AddGems(-num);
-			PlayerSystem.Instance.AddDisplayedGems(-num);
-			AnalyticsManager.SendResourceEvent(AnalyticsManager.ResourceFlowType.Sink, "Pearl", num, "SellArtifact", currentDisplayedArtifact.data.analyticsName);
+			PlayerSystem.Instance.AddGems(-sellCost);
+			PlayerSystem.Instance.AddDisplayedGems(-sellCost);
+			AnalyticsManager.SendResourceEvent(AnalyticsManager.ResourceFlowType.Sink, "Pearl", sellCost, "SellArtifact", currentDisplayedArtifact.data.analyticsName);
 			sellArtifactEffect.gameObject.SetActive(true);
 			MonoSingleton<AudioManager>.Instance.PlaySoundEffect(Audio.ARTIFACT_SOLD);
 		}
 		else
 		{
-			MonoSingleton<UIManager>.Instance.ShowNotEnoughGemPopUp(num);
+			MonoSingleton<UIManager>.Instance.ShowNotEnoughGemPopUp(sellCost);
 		}
 	}
 
@@ -78,12 +78,12 @@ public class ArtifactPopUp : PopUp
 	{
 		if (upgradeButton.IsEnabled)
 		{
-			int num = FormulaCalculations.CalculateUpgradeArtifactCost(currentDisplayedArtifact);
-			if (num <= PlayerSystem.Instance.DisplayedRelics && num <= PlayerSystem.Instance.Relics && (currentDisplayedArtifact.MaxLevel == 0 || currentDisplayedArtifact.MaxLevel > currentDisplayedArtifact.Level))
+			int upgradeCost = FormulaCalculations.CalculateUpgradeArtifactCost(currentDisplayedArtifact);
+			if (upgradeCost <= PlayerSystem.Instance.DisplayedRelics && upgradeCost <= PlayerSystem.Instance.Relics && (currentDisplayedArtifact.MaxLevel == 0 || currentDisplayedArtifact.MaxLevel > currentDisplayedArtifact.Level))
 			{
-				PlayerSystem.Instance.AddRelics(-num);
-				PlayerSystem.Instance.AddDisplayedRelics(-num);
-				MonoSingleton<ArtifactManager>.Instance.UpgradeArtifact(currentDisplayedArtifact, num);
+				PlayerSystem.Instance.AddRelics(-upgradeCost);
+				PlayerSystem.Instance.AddDisplayedRelics(-upgradeCost);
+				MonoSingleton<ArtifactManager>.Instance.UpgradeArtifact(currentDisplayedArtifact, upgradeCost);
 				UpdateDisplay();
 				Vector3 position = frameSprite.transform.position + new Vector3(0f, -103.5f, 0f);
 				MonoSingleton<EffectsManager>.Instance.PlayEffect(EffectsManager.Effects.Artifact_LevelUp, position, null, null, base.transform);
@@ -118,16 +118,16 @@ public class ArtifactPopUp : PopUp
 			frameSprite.SetSprite(MonoSingleton<SpriteSettingManager>.Instance.GetArtifactItemBackgroundSprite(currentDisplayedArtifact.parentSet.data.family));
 			artifactNameText.SetText(currentDisplayedArtifact.Name);
 			descriptionText.SetText(currentDisplayedArtifact.Description);
-			string text;
+			string levelString;
 			if (currentDisplayedArtifact.IsLevelMaxed)
 			{
-				text = string.Format(Language.Get("ui_textformat_level_max_colored"), currentDisplayedArtifact.Level, MonoSingleton<ColorSettingManager>.Instance.uiStatHighlightColor.ToTk2dTextColorCode(), Color.white.ToTk2dTextColorCode());
+				levelString = string.Format(Language.Get("ui_textformat_level_max_colored"), currentDisplayedArtifact.Level, MonoSingleton<ColorSettingManager>.Instance.uiStatHighlightColor.ToTk2dTextColorCode(), Color.white.ToTk2dTextColorCode());
 			}
 			else
 			{
-				text = string.Format(Language.Get("ui_textformat_level_colored"), currentDisplayedArtifact.Level, MonoSingleton<ColorSettingManager>.Instance.uiStatHighlightColor.ToTk2dTextColorCode(), Color.white.ToTk2dTextColorCode());
+				levelString = string.Format(Language.Get("ui_textformat_level_colored"), currentDisplayedArtifact.Level, MonoSingleton<ColorSettingManager>.Instance.uiStatHighlightColor.ToTk2dTextColorCode(), Color.white.ToTk2dTextColorCode());
 			}
-			levelNumberText.SetText(text);
+			levelNumberText.SetText(levelString);
 			relicsUsed.SetText(string.Format(Language.Get("ui_popup_artifact_textformat_relicgained"), MonoSingleton<ArtifactManager>.Instance.CalculateSellArtifactRelicRegained(currentDisplayedArtifact).ToString()));
 			Stat[] stats = currentDisplayedArtifact.GetStats();
 			for (int i = 0; i < statsTextList.Length; i++)
@@ -172,9 +172,9 @@ public class ArtifactPopUp : PopUp
 			{
 				levelMaxedPanel.SetActive(false);
 				upgradeButton.gameObject.SetActive(true);
-				int num = FormulaCalculations.CalculateUpgradeArtifactCost(currentDisplayedArtifact);
-				upgradeButton.UpdateCostText(num);
-				if (num <= PlayerSystem.Instance.DisplayedRelics && (currentDisplayedArtifact.MaxLevel == 0 || currentDisplayedArtifact.MaxLevel > currentDisplayedArtifact.Level))
+				int upgradeCost = FormulaCalculations.CalculateUpgradeArtifactCost(currentDisplayedArtifact);
+				upgradeButton.UpdateCostText(upgradeCost);
+				if (upgradeCost <= PlayerSystem.Instance.DisplayedRelics && (currentDisplayedArtifact.MaxLevel == 0 || currentDisplayedArtifact.MaxLevel > currentDisplayedArtifact.Level))
 				{
 					upgradeButton.IsEnabled = true;
 				}
@@ -183,8 +183,8 @@ public class ArtifactPopUp : PopUp
 					upgradeButton.IsEnabled = false;
 				}
 			}
-			int num2 = FormulaCalculations.CalculateSellArtifactCost(MonoSingleton<ArtifactManager>.Instance.ArtifactsCount, currentDisplayedArtifact.Level);
-			sellButton.UpdateCostText(num2);
+			int sellCost = FormulaCalculations.CalculateSellArtifactCost(MonoSingleton<ArtifactManager>.Instance.ArtifactsCount, currentDisplayedArtifact.Level);
+			sellButton.UpdateCostText(sellCost);
 			sellButton.IsEnabled = true;
 		}
 	}
