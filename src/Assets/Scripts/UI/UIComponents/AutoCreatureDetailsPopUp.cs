@@ -73,47 +73,47 @@ public class AutoCreatureDetailsPopUp : PopUp
 		skillItemContainer.ClearChildren();
 		for (int i = 0; i < currentCreatureSlot.CreatureSkills.Length; i++)
 		{
-			GameObject gameObject = UnityEngine.Object.Instantiate(skillItemPrefab);
-			gameObject.transform.SetParent(skillItemContainer);
-			gameObject.transform.localPosition = new Vector3(0f, (float)i * -150f, 0f);
-			AutoCreatureDetailsPopUpSkillItem component = gameObject.GetComponent<AutoCreatureDetailsPopUpSkillItem>();
-			component.UpdateName(currentCreatureSlot.CreatureSkills[i].Name);
-			component.UpdateDescription(currentCreatureSlot.CreatureSkills[i].statBonus.GetDescription(false));
-			component.UpdateIcon(currentCreatureSlot.CreatureSkills[i].activeSprite);
+			GameObject skillItemObject = UnityEngine.Object.Instantiate(skillItemPrefab);
+			skillItemObject.transform.SetParent(skillItemContainer);
+			skillItemObject.transform.localPosition = new Vector3(0f, (float)i * -150f, 0f);
+			AutoCreatureDetailsPopUpSkillItem skillItem = skillItemObject.GetComponent<AutoCreatureDetailsPopUpSkillItem>();
+			skillItem.UpdateName(currentCreatureSlot.CreatureSkills[i].Name);
+			skillItem.UpdateDescription(currentCreatureSlot.CreatureSkills[i].statBonus.GetDescription(false));
+			skillItem.UpdateIcon(currentCreatureSlot.CreatureSkills[i].activeSprite);
 			if (!currentCreatureSlot.IsEvolved)
 			{
-				component.UpdateSkillLevel(currentCreatureSlot.CreatureSkills[i].levelRequirement);
+				skillItem.UpdateSkillLevel(currentCreatureSlot.CreatureSkills[i].levelRequirement);
 			}
 			else
 			{
-				component.UpdateSkillLevel(currentCreatureSlot.CreatureSkills[i].levelRequirement + currentCreatureSlot.EvolveLevel);
+				skillItem.UpdateSkillLevel(currentCreatureSlot.CreatureSkills[i].levelRequirement + currentCreatureSlot.EvolveLevel);
 			}
 			if (currentCreatureSlot.CurrentSkillUnlock > i)
 			{
-				component.SetActive(true);
+				skillItem.SetActive(true);
 			}
 			else
 			{
-				component.SetActive(false);
+				skillItem.SetActive(false);
 			}
 		}
-		GameObject gameObject2 = UnityEngine.Object.Instantiate(skillItemPrefab);
-		gameObject2.transform.SetParent(skillItemContainer);
-		gameObject2.transform.localPosition = new Vector3(0f, (float)currentCreatureSlot.CreatureSkills.Length * -150f, 0f);
-		AutoCreatureDetailsPopUpSkillItem component2 = gameObject2.GetComponent<AutoCreatureDetailsPopUpSkillItem>();
-		component2.UpdateName(Language.Get("ui_text_queenevolution"));
-		component2.UpdateDescription(Language.Get("ui_text_queenevolution_desc"));
-		component2.UpdateIcon(MonoSingleton<SpriteSettingManager>.Instance.uiQueenEvolutionSprite);
-		component2.UpdateSkillLevel(currentCreatureSlot.EvolveLevel);
+		GameObject evolutionItemObject = UnityEngine.Object.Instantiate(skillItemPrefab);
+		evolutionItemObject.transform.SetParent(skillItemContainer);
+		evolutionItemObject.transform.localPosition = new Vector3(0f, (float)currentCreatureSlot.CreatureSkills.Length * -150f, 0f);
+		AutoCreatureDetailsPopUpSkillItem evolutionItem = evolutionItemObject.GetComponent<AutoCreatureDetailsPopUpSkillItem>();
+		evolutionItem.UpdateName(Language.Get("ui_text_queenevolution"));
+		evolutionItem.UpdateDescription(Language.Get("ui_text_queenevolution_desc"));
+		evolutionItem.UpdateIcon(MonoSingleton<SpriteSettingManager>.Instance.uiQueenEvolutionSprite);
+		evolutionItem.UpdateSkillLevel(currentCreatureSlot.EvolveLevel);
 		if (currentCreatureSlot.IsEvolved)
 		{
-			component2.SetActive(true);
+			evolutionItem.SetActive(true);
 			normalIconFrame.SetActive(false);
 			evolvedIconFrame.SetActive(true);
 		}
 		else
 		{
-			component2.SetActive(false);
+			evolutionItem.SetActive(false);
 			normalIconFrame.SetActive(true);
 			evolvedIconFrame.SetActive(false);
 		}
