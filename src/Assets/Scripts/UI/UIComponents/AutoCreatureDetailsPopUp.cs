@@ -75,7 +75,7 @@ public class AutoCreatureDetailsPopUp : PopUp
 		{
 			GameObject skillItemObject = UnityEngine.Object.Instantiate(skillItemPrefab);
 			skillItemObject.transform.SetParent(skillItemContainer);
-			skillItemObject.transform.localPosition = new Vector3(0f, (float)i * -150f, 0f);
+			skillItemObject.transform.localPosition = new Vector3(0f, (float)i * -SKILL_ITEM_GAP, 0f);
 			AutoCreatureDetailsPopUpSkillItem skillItem = skillItemObject.GetComponent<AutoCreatureDetailsPopUpSkillItem>();
 			skillItem.UpdateName(currentCreatureSlot.CreatureSkills[i].Name);
 			skillItem.UpdateDescription(currentCreatureSlot.CreatureSkills[i].statBonus.GetDescription(false));
@@ -99,7 +99,7 @@ public class AutoCreatureDetailsPopUp : PopUp
 		}
 		GameObject evolutionItemObject = UnityEngine.Object.Instantiate(skillItemPrefab);
 		evolutionItemObject.transform.SetParent(skillItemContainer);
-		evolutionItemObject.transform.localPosition = new Vector3(0f, (float)currentCreatureSlot.CreatureSkills.Length * -150f, 0f);
+		evolutionItemObject.transform.localPosition = new Vector3(0f, (float)currentCreatureSlot.CreatureSkills.Length * -SKILL_ITEM_GAP, 0f);
 		AutoCreatureDetailsPopUpSkillItem evolutionItem = evolutionItemObject.GetComponent<AutoCreatureDetailsPopUpSkillItem>();
 		evolutionItem.UpdateName(Language.Get("ui_text_queenevolution"));
 		evolutionItem.UpdateDescription(Language.Get("ui_text_queenevolution_desc"));
