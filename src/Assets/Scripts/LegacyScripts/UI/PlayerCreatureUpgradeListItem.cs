@@ -238,8 +238,8 @@ public class PlayerCreatureUpgradeListItem : MonoBehaviour
                     // Update statistic
                     MonoSingleton<StatisticsManager>.Instance.UpdateStatistic(StatisticsManager.AllTimeStatisticsType.AccumulatedRelicsCollected, totalRelics);
 
-                    GameObject prefab = MonoSingleton<ObjectPoolManager>.Instance.GetPool("RelicEffect").RequestObject();
-                    RelicParticle relic = prefab.GetComponent<RelicParticle>();
+                    GameObject relicObject = MonoSingleton<ObjectPoolManager>.Instance.GetPool("RelicEffect").RequestObject();
+                    RelicParticle relic = relicObject.GetComponent<RelicParticle>();
                     relic.amount = totalRelics;
 
                     relic.transform.position = new Vector3(0f, 450f);
@@ -247,21 +247,21 @@ public class PlayerCreatureUpgradeListItem : MonoBehaviour
                     relic.explosionParticle.OnTargetReached += ParticleTargetReached;
                     relic.transform.localScale = Vector3.one * 2;
 
-                    GameObject glowPrefab = MonoSingleton<ObjectPoolManager>.Instance.GetPool("SpinningGlowEffect").RequestObject();
-                    relic.attachedEffect = glowPrefab.GetComponent<AttachedEffect>();
+                    GameObject glowObject = MonoSingleton<ObjectPoolManager>.Instance.GetPool("SpinningGlowEffect").RequestObject();
+                    relic.attachedEffect = glowObject.GetComponent<AttachedEffect>();
                     relic.attachedEffect.AttachTo(relic.transform);
-                    glowPrefab.transform.localPosition = new Vector3(0f, 0f, 0.0001f);
-                    glowPrefab.transform.localScale = Vector3.zero;
-                    glowPrefab.SetActiveWithCheck(true);
+                    glowObject.transform.localPosition = new Vector3(0f, 0f, 0.0001f);
+                    glowObject.transform.localScale = Vector3.zero;
+                    glowObject.SetActiveWithCheck(true);
 
                     DOTween.Sequence()
                         .AppendCallback(() => { relic.explosionParticle.SetTarget(MonoSingleton<CoinManager>.Instance.relicIcon); })
                         .AppendInterval(0.7f)
                         .Append(relic.transform.DOScale(1, 0.5f))
-                        .Join(glowPrefab.transform.DOScale(0, 0.5f))
-                        .Insert(0f, glowPrefab.transform.DOScale(1, 0.2f));
+                        .Join(glowObject.transform.DOScale(0, 0.5f))
+                        .Insert(0f, glowObject.transform.DOScale(1, 0.2f));
 
-                    prefab.SetActive(true);
+                    relicObject.SetActive(true);
 
                     MonoSingleton<UIManager>.Instance.ShowPlayerRelicText();
                 }
