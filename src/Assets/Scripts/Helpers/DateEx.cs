@@ -4,8 +4,8 @@ public static class DateTimeEx {
 	
 	public static string SecondsToMinutesString(this float seconds) {
         int minutes = Mathf.FloorToInt(seconds / 60f);
-		int seconds2 = Mathf.FloorToInt(seconds - minutes * 60);
-		return string.Format("{0:0}:{1:00}", minutes, seconds2);
+		int remainSeconds = Mathf.FloorToInt(seconds - minutes * 60);
+		return string.Format("{0:0}:{1:00}", minutes, remainSeconds);
 	}
 
 	public static string SecondsToHourMinutesString(this float seconds) {
