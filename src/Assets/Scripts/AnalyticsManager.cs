@@ -102,18 +102,18 @@ public class AnalyticsManager : MonoSingleton<AnalyticsManager>
 
     public static void SendResourceEvent(ResourceFlowType flowType, string currency, float amount, string itemType, string itemId)
     {
-        GAResourceFlowType resourceFlowTtype = GAResourceFlowType.Source;
+        GAResourceFlowType resourceFlowType = GAResourceFlowType.Source;
         switch (flowType)
         {
             case ResourceFlowType.Source:
-                resourceFlowTtype = GAResourceFlowType.Source;
+                resourceFlowType = GAResourceFlowType.Source;
                 break;
             case ResourceFlowType.Sink:
-                resourceFlowTtype = GAResourceFlowType.Sink;
+                resourceFlowType = GAResourceFlowType.Sink;
                 break;
         }
 
-        GameAnalytics.NewResourceEvent(resourceFlowTtype, currency, amount, itemType, itemId);
+        GameAnalytics.NewResourceEvent(resourceFlowType, currency, amount, itemType, itemId);
     }
 
     public static void SendProgressionEvent()
