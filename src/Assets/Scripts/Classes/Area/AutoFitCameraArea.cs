@@ -23,19 +23,19 @@ public class AutoFitCameraArea : RectangleArea
     {
         //  Get all information needed
         var thisTransform = transform;
-        var screenExtends = baseCamera.ScreenExtents;
+        var screenExtents = baseCamera.ScreenExtents;
 
         //  Check for the type
         if (type == AutoFitType.FitWidth)
         {
-            var newSize = screenExtends.width;
-            thisTransform.position = new Vector3(screenExtends.center.x, thisTransform.position.y, thisTransform.position.z);
+            var newSize = screenExtents.width;
+            thisTransform.position = new Vector3(screenExtents.center.x, thisTransform.position.y, thisTransform.position.z);
             width = newSize - 2 * margin;
         }
         else if (type == AutoFitType.FitHeight)
         {
-            var newSize = screenExtends.height;
-            thisTransform.position = new Vector3(thisTransform.position.x, screenExtends.center.y, thisTransform.position.z);
+            var newSize = screenExtents.height;
+            thisTransform.position = new Vector3(thisTransform.position.x, screenExtents.center.y, thisTransform.position.z);
             height = newSize - 2 * margin;
         }
     }
