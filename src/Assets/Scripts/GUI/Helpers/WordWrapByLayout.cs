@@ -8,7 +8,7 @@ public class WordWrapByLayout : MonoBehaviour {
 		uiLayout.OnReshape += LayoutReshapeHandler;
 	}
 	
-	private void LayoutReshapeHandler(Vector3 arg1, Vector3 arg2) {
+	private void LayoutReshapeHandler(Vector3 minDelta, Vector3 maxDelta) {
 		ResetWordWrap();
 	}
 	
