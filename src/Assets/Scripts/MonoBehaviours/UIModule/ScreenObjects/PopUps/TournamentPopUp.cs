@@ -73,9 +73,7 @@ public class TournamentPopUp : PopUp
             go.SetActiveWithCheck(true);
             go.transform.SetParent(leaderboardItemContainer);
 
-            TournamentLeaderboardItem item = go.GetComponent<TournamentLeaderboardItem>();
-
-            leaderboardItems[i] = item;
+            leaderboardItems[i] = go.GetComponent<TournamentLeaderboardItem>();
         }
     }
 
