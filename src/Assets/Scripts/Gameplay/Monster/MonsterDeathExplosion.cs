@@ -40,9 +40,8 @@ public class MonsterDeathExplosion : MonoBehaviour
         {
             Vector3 creaturePosition = creature.transform.position;
             Vector3 direction = creaturePosition - thisTransform.position;
-            float force = bossExplodeForce;
             creature.DisableMovement();
-            creature.transform.DOMove(creaturePosition + direction.normalized * force, 0.5f, false)
+            creature.transform.DOMove(creaturePosition + direction.normalized * bossExplodeForce, 0.5f, false)
                 .SetEase(Ease.OutExpo)
                 .OnComplete(() =>
                 {
