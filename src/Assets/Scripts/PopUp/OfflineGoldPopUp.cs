@@ -119,12 +119,11 @@ public class OfflineGoldPopUp : PopUp
         if (PowerUpManager.Instance.monsterGoldBoostSpecialPowerUp.IsSuperActive)
         {
             clawOfMidasExtraGold = System.Math.Round(PlayerSystem.Instance.UncollectedOfflineGold * FormulaSettings.Instance.monsterGoldVars.monsterGoldBoostMultiplier);
-            double toAddToDisplayGold = clawOfMidasExtraGold;
 
             double displayedOfflineGold = PlayerSystem.Instance.UncollectedOfflineGold;
 
             DOTween.Sequence()
-                .Append(DOTween.To(() => { return displayedOfflineGold; }, x => { displayedOfflineGold = x; goldText.SetText(NumberUtils.ToGameDisplayString(displayedOfflineGold), true); }, displayedOfflineGold + toAddToDisplayGold, 1));
+                .Append(DOTween.To(() => { return displayedOfflineGold; }, x => { displayedOfflineGold = x; goldText.SetText(NumberUtils.ToGameDisplayString(displayedOfflineGold), true); }, displayedOfflineGold + clawOfMidasExtraGold, 1));
 
             goldBoostIconObject.SetActiveWithCheck(true);
         }
