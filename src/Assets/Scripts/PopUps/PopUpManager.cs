@@ -207,9 +207,7 @@ public class PopUpManager : MonoSingleton<PopUpManager>
     {
         if (popUpStack.Count > 0)
         {
-            var newPopUp = popUpStack[popUpStack.Count - 1];
-
-            return newPopUp;
+            return popUpStack[popUpStack.Count - 1];
         }
 
         return null;
