@@ -505,9 +505,7 @@ public class CreatureSpawnManager : MonoSingleton<CreatureSpawnManager> {
     public void UnlockSpecialCreatureSpawn(SpecialCreatureSlot slot) {
         Vector3 position = CreatureSpawnManager.Instance.queenUnlockArea.GetRandomPosition();
 
-        EffectsManager.Effects queenUnlockEffect = EffectsManager.Effects.QueenUnlock_A;
-
-        EffectsManager.Instance.PlayEffect(queenUnlockEffect, position, onCompleteHandler: () => {
+        EffectsManager.Instance.PlayEffect(EffectsManager.Effects.QueenUnlock_A, position, onCompleteHandler: () => {
             Creature newAutoCreature = SpawnAutoCreature(position, specialSpawnList[slot].objectPool);
             newAutoCreature.DisableMovement();
             newAutoCreature.isInvincible = true;
