@@ -113,11 +113,11 @@ public class PopUpManager : MonoSingleton<PopUpManager>
     {
         if (popUpList.ContainsKey(popUpType))
         {
-            var newPopUp = popUpList[popUpType];
-            if (PushToStack(newPopUp))
+            var popUp = popUpList[popUpType];
+            if (PushToStack(popUp))
             {
-                newPopUp.transform.SetLocalPositionZ(-(popUpStack.Count - 1) * (zOrderGap));
-                newPopUp.ShowPopUp();
+                popUp.transform.SetLocalPositionZ(-(popUpStack.Count - 1) * (zOrderGap));
+                popUp.ShowPopUp();
             }
         }
         else
@@ -186,11 +186,11 @@ public class PopUpManager : MonoSingleton<PopUpManager>
     {
         if (popUpStack.Count > 0)
         {
-            var newPopUp = popUpStack[popUpStack.Count - 1];
+            var topPopUp = popUpStack[popUpStack.Count - 1];
 
-            if (RemovePopUpFromStack(newPopUp))
+            if (RemovePopUpFromStack(topPopUp))
             {
-                return newPopUp;
+                return topPopUp;
             }
 
             return null;
