@@ -149,15 +149,15 @@ public class ArtifactManager : MonoSingleton<ArtifactManager>, ISaveGameDataHand
 
         if (allArtifacts != null)
         {
-            foreach (var artifact in allArtifacts)
+            foreach (var artifactEntry in allArtifacts)
             {
-                if (artifact.Value.Level > 0)
+                if (artifactEntry.Value.Level > 0)
                 {
-                    ownedArtifactsList.Add(artifact.Value);
+                    ownedArtifactsList.Add(artifactEntry.Value);
                 }
                 else
                 {
-                    unownedArtifactsList.Add(artifact.Value);
+                    unownedArtifactsList.Add(artifactEntry.Value);
                 }
             }
 
@@ -253,12 +253,12 @@ public class ArtifactManager : MonoSingleton<ArtifactManager>, ISaveGameDataHand
         artifactManagerSaveData.OrderedId = orderedArtifactIdList;
         artifactManagerSaveData.BuyCost = artifactBuyCost;
 
-        foreach (var artifact in allArtifacts)
+        foreach (var artifactEntry in allArtifacts)
         {
             ArtifactSaveData artifactSaveData = new ArtifactSaveData();
-            artifactSaveData.Lvl = artifact.Value.Level;
-            artifactSaveData.Relics = artifact.Value.RelicsUsed;
-            artifactManagerSaveData.Artifacts.Add(artifact.Key, artifactSaveData);
+            artifactSaveData.Lvl = artifactEntry.Value.Level;
+            artifactSaveData.Relics = artifactEntry.Value.RelicsUsed;
+            artifactManagerSaveData.Artifacts.Add(artifactEntry.Key, artifactSaveData);
         }
 
         return JsonConvert.SerializeObject(artifactManagerSaveData);
