@@ -1,5 +1,5 @@
 using UnityEngine;
-public static class MonobehaviourExtensions {
+public static class MonoBehaviourExtensions {
     public static Bounds GetBoundsIncludingChildren(this MonoBehaviour mono) {
 		Bounds bound = new Bounds();
 		foreach (Renderer renderer in mono.GetComponentsInChildren<Renderer>()) {
