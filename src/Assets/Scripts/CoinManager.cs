@@ -71,8 +71,8 @@ public class CoinManager : MonoSingleton<CoinManager>
 
     public GameObject SpawnCoin(double amount, Vector3 position)
     {
-        var obj = coinPool.RequestObject();
-        var coin = obj.GetComponent<Coin>();
+        var coinObject = coinPool.RequestObject();
+        var coin = coinObject.GetComponent<Coin>();
 
         coin.sprite.SetSprite(RandomEx.Choice(randomCoinSprite));
         coin.amount = amount;
@@ -80,9 +80,9 @@ public class CoinManager : MonoSingleton<CoinManager>
         coin.transform.DOComplete();
         coin.SetPosition(position);
 
-        obj.SetActive(true);
+        coinObject.SetActive(true);
 
-        return obj;
+        return coinObject;
     }
 
     public void PoolGold(double amount)
@@ -130,14 +130,14 @@ public class CoinManager : MonoSingleton<CoinManager>
 
     public void CreateGemDrop(int amount, Vector3 startPosition, Vector3 endPosition)
     {
-        var obj = gemPool.RequestObject();
-        var gem = obj.GetComponent<Gem>();
+        var gemObject = gemPool.RequestObject();
+        var gem = gemObject.GetComponent<Gem>();
 
         gem.amount = amount;
         gem.transform.DOComplete();
         gem.SetPosition(startPosition);
 
-        obj.SetActive(true);
+        gemObject.SetActive(true);
 
         gem.transform
            .DOMove(endPosition, 0.5f)
@@ -159,14 +159,14 @@ public class CoinManager : MonoSingleton<CoinManager>
 
     public void CreateRelicDrop(int amount, Vector3 startPosition, Vector3 endPosition)
     {
-        var obj = relicPool.RequestObject();
-        var relic = obj.GetComponent<Relic>();
+        var relicObject = relicPool.RequestObject();
+        var relic = relicObject.GetComponent<Relic>();
 
         relic.amount = amount;
         relic.transform.DOComplete();
         relic.SetPosition(startPosition);
 
-        obj.SetActive(true);
+        relicObject.SetActive(true);
 
         relic.transform
              .DOMove(endPosition, 0.5f)
@@ -200,17 +200,17 @@ public class CoinManager : MonoSingleton<CoinManager>
                 extra = 0;
             }
 
-            var obj = coinParticlePool.RequestObject();
+            var particleObject = coinParticlePool.RequestObject();
 
-            obj.GetComponent<tk2dBaseSprite>().SetSprite(RandomEx.Choice(randomCoinSprite));
+            particleObject.GetComponent<tk2dBaseSprite>().SetSprite(RandomEx.Choice(randomCoinSprite));
 
-            var t = obj.transform;
+            var t = particleObject.transform;
             t.localEulerAngles = new Vector3(0, 0, Random.Range(0f, 360f));
             t.position = originPosition;
 
-            obj.GetComponent<CoinParticle>().amount = amountPerCoin + extra;
+            particleObject.GetComponent<CoinParticle>().amount = amountPerCoin + extra;
 
-            var e = obj.GetComponent<ExplosionParticle>();
+            var e = particleObject.GetComponent<ExplosionParticle>();
             e.OnTargetReached += CoinParticleTargetReached;
             e.SetTarget(CoinManager.Instance.goldCoinIcon);
 
@@ -219,7 +219,7 @@ public class CoinManager : MonoSingleton<CoinManager>
             var explosionDirection = rotation * Vector3.up;
             e.SetExplosion(explosionDirection, explosionForce + Random.Range(-explosionForceVariance, explosionForceVariance));
 
-            obj.SetActive(true);
+            particleObject.SetActive(true);
         }
     }
 
