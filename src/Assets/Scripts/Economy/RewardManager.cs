@@ -286,10 +286,10 @@ public class RewardManager : MonoSingleton<RewardManager>, ISaveGameDataHandler
         }
         
         var index = 0; //first item by default
-        var type = diggingRewardDropSet[index];
+        var rewardId = diggingRewardDropSet[index];
         diggingRewardDropSet.RemoveAt(index);
 
-        var config = diggingRewardDataList[type];
+        var config = diggingRewardDataList[rewardId];
 
         switch (config.rewardType)
         {
