@@ -14,11 +14,11 @@ public class SquareArea : Area
 
     public override bool IsPointInsideArea(Vector3 point)
     {
-        Vector3 size_ = new Vector2(size, size).ToVector3(view);
-        size_.x += 0.000001f;
-        size_.y += 0.000001f;
-        size_.z += 0.000001f;
-        return new Bounds(transform.position, size_).Contains(point);
+        Vector3 boundsSize = new Vector2(size, size).ToVector3(view);
+        boundsSize.x += 0.000001f;
+        boundsSize.y += 0.000001f;
+        boundsSize.z += 0.000001f;
+        return new Bounds(transform.position, boundsSize).Contains(point);
     }
 
     void OnDrawGizmosSelected()
