@@ -34,15 +34,15 @@ public class FairySettings : ScriptableObject
         GetBonuses(premiumBonuses, out bonuses, out weight);
     }
 
-    void GetBonuses(FairyBonusData[] bonusWeights, out Fairy.Bonus[] bonuses, out int[] weight)
+    void GetBonuses(FairyBonusData[] bonusDataList, out Fairy.Bonus[] bonuses, out int[] weight)
     {
-        bonuses = new Fairy.Bonus[bonusWeights.Length];
-        weight = new int[bonusWeights.Length];
+        bonuses = new Fairy.Bonus[bonusDataList.Length];
+        weight = new int[bonusDataList.Length];
 
-        for (int i = 0; i < bonusWeights.Length; i++)
+        for (int i = 0; i < bonusDataList.Length; i++)
         {
-            bonuses[i] = bonusWeights[i].bonus;
-            weight[i] = bonusWeights[i].weight;
+            bonuses[i] = bonusDataList[i].bonus;
+            weight[i] = bonusDataList[i].weight;
         }
     }
 
