@@ -31,14 +31,14 @@ public class PrestigePopUp : PopUp
 	protected override void PrepareBeforeShowPopUp()
 	{
 		base.PrepareBeforeShowPopUp();
-		int arg = FormulaCalculations.CalculateRelicsForTotalQueenLevels(AutoCreatureSystem.Instance.GetTotalLevels());
-		int num = FormulaCalculations.CalculateRelicsForProgress(PlayerSystem.Instance.Progress);
-		int arg2 = FormulaCalculations.CalculateRelicsForMutationBonus(arg + num);
-		int arg3 = FormulaCalculations.CalculateTotalRelicsAmount(AutoCreatureSystem.Instance.GetTotalLevels(), PlayerSystem.Instance.Progress);
-		queenLevelsText.SetText(arg.ToString());
-		distanceReachedText.SetText(num.ToString());
-		mutationBonusText.SetText(arg2.ToString());
-		totalDnaText.SetText(arg3.ToString());
+		int queenLevelsRelics = FormulaCalculations.CalculateRelicsForTotalQueenLevels(AutoCreatureSystem.Instance.GetTotalLevels());
+		int progressRelics = FormulaCalculations.CalculateRelicsForProgress(PlayerSystem.Instance.Progress);
+		int mutationBonusRelics = FormulaCalculations.CalculateRelicsForMutationBonus(queenLevelsRelics + progressRelics);
+		int totalRelics = FormulaCalculations.CalculateTotalRelicsAmount(AutoCreatureSystem.Instance.GetTotalLevels(), PlayerSystem.Instance.Progress);
+		queenLevelsText.SetText(queenLevelsRelics.ToString());
+		distanceReachedText.SetText(progressRelics.ToString());
+		mutationBonusText.SetText(mutationBonusRelics.ToString());
+		totalDnaText.SetText(totalRelics.ToString());
 		premiumPrestigeButton.UpdateCostText(500.0);
 		Tk2dExtensions.SetText(titleText, string.Format(Language.Get("ui_textformat_prestigerank"), PlayerSystem.Instance.PrestigeCount));
 	}
