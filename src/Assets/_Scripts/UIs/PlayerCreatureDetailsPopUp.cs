@@ -70,7 +70,7 @@ public class PlayerCreatureDetailsPopUp : PopUp
 		}
 		if (!DOTween.IsTweening(evolutionDetailsTransform))
 		{
-			evolutionDetailsTransform.DOLocalMoveY(-540f, 0.3f);
+			evolutionDetailsTransform.DOLocalMoveY(SLIDEOUT_OPEN_Y, 0.3f);
 		}
 		tk2dSpriteDataExtension.SetSprite(evolutionDetailsSprite, evolutionData.creatureData.upgradeThumbnail);
 		Tk2dExtensions.SetText(evolutionDetailsNameText, evolutionData.CreatureName);
@@ -122,7 +122,7 @@ public class PlayerCreatureDetailsPopUp : PopUp
 		}
 		Tk2dExtensions.SetText(evolutionStageCountText, string.Format("{0}/{1}", selectedEvolutionData.Length + 1, evolutionItems.Length + 1));
 		Tk2dExtensions.SetText(evolutionDamageBonusText, string.Format(arg, currentCreatureSlot.DamageIncrease));
-		evolutionDetailsTransform.SetLocalPositionY(-300f);
+		evolutionDetailsTransform.SetLocalPositionY(SLIDEOUT_CLOSE_Y);
 	}
 
 	private string GetCreatureFamilyText(Creature.Family family)

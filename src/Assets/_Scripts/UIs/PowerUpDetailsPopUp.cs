@@ -40,12 +40,12 @@ public class PowerUpDetailsPopUp : PopUp
 	{
 		base.Init();
 		talentItemContainer.ClearChildren();
-		talentItems = new PowerUpDetailsPopUpTalentItem[3];
-		for (int i = 0; i < 3; i++)
+		talentItems = new PowerUpDetailsPopUpTalentItem[TALENT_ITEM_COUNT];
+		for (int i = 0; i < TALENT_ITEM_COUNT; i++)
 		{
 			GameObject obj = UnityEngine.Object.Instantiate(talentItemPrefab);
 			obj.transform.SetParent(talentItemContainer);
-			obj.transform.localPosition = new Vector3(0f, (float)i * -165f, 0f);
+			obj.transform.localPosition = new Vector3(0f, (float)i * -TALENT_ITEM_GAP, 0f);
 			PowerUpDetailsPopUpTalentItem component = obj.GetComponent<PowerUpDetailsPopUpTalentItem>();
 			component.GetComponent<tk2dUIItem>().OnClickUIItem += TalentItemClickHandler;
 			talentItems[i] = component;

@@ -363,7 +363,7 @@ public class AutoCreatureUpgradeListItem : MonoBehaviour {
 
         evoIconObj.transform.SetParent(skillIconContainer);
         evoIconObj.transform.localPosition = new Vector3(slot.CreatureSkills.Length * SKILL_ICON_SIZE
-        + (slot.CreatureSkills.Length * 3f), 0f, 0f);
+        + (slot.CreatureSkills.Length * SKILL_ICON_SPACING), 0f, 0f);
         evoIconSprite.SetSprite(Singletons.SpriteSettingManager.uiQueenEvolutionSprite);
 
         skillIcons [slot.CreatureSkills.Length] = evoIconSprite;
