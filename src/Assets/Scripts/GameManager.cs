@@ -745,7 +745,7 @@ public class GameManager : MonoSingleton<GameManager>
            
             if (offlineProfit >= 1d)
             {
-                PlayerSystem.Instance.UncollectedOfflineGold = Math.Round(PlayerSystem.Instance.UncollectedOfflineGold + (double) offlineProfit);
+                PlayerSystem.Instance.UncollectedOfflineGold = Math.Round(PlayerSystem.Instance.UncollectedOfflineGold + offlineProfit);
             }
         }
 

@@ -105,7 +105,7 @@ public class PlayerCreatureDetailsPopUp : PopUp
 		Tk2dExtensions.SetText(critDamageText, $"x{currentCreatureSlot.FinalCriticalDamageMultiplier}");
 		Tk2dExtensions.SetText(dodgeText, string.Format(arg, currentCreatureSlot.FinalDodgeChance));
 		Tk2dExtensions.SetText(speedText, Mathf.RoundToInt(currentCreatureSlot.FinalSpeed).ToString());
-		tk2dSpriteDataExtension.SetSprite(baseEvolutionSprite, ((PlayerCreatureSlotBaseSetting)(object)currentCreatureSlot.BaseSetting).creatureData.upgradeThumbnail);
+		tk2dSpriteDataExtension.SetSprite(baseEvolutionSprite, ((PlayerCreatureSlotBaseSetting)currentCreatureSlot.BaseSetting).creatureData.upgradeThumbnail);
 		EvolutionData[] selectedEvolutionData = currentCreatureSlot.GetSelectedEvolutionData();
 		for (int i = 0; i < evolutionItems.Length; i++)
 		{

@@ -289,7 +289,7 @@ public class PlayerCreatureSystem : CreatureSystem
         slot.TriggerStatsRecalculated();
 
         if (OnCreatureSlotStatsRecalculated != null)
-            OnCreatureSlotStatsRecalculated((CreatureSlot)slot);
+            OnCreatureSlotStatsRecalculated(slot);
     }
 
     protected override void CreatureSlotStatsChanged(CreatureSlot slot)
@@ -297,7 +297,7 @@ public class PlayerCreatureSystem : CreatureSystem
         base.CreatureSlotStatsChanged(slot);
 
         if (OnCreatureSlotStatsChanged != null)
-            OnCreatureSlotStatsChanged((CreatureSlot)slot);
+            OnCreatureSlotStatsChanged(slot);
     }
 
     public override void LoadSaveGameData(int versionNumber, string dataString)
