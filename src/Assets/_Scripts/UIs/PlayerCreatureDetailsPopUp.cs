@@ -56,9 +56,9 @@ public class PlayerCreatureDetailsPopUp : PopUp
 	{
 		base.Init();
 		int i = 0;
-		for (PlayerCreatureDetailsPopUpEvolutionItem[] array = evolutionItems; i < array.Length; i++)
+		for (PlayerCreatureDetailsPopUpEvolutionItem[] items = evolutionItems; i < items.Length; i++)
 		{
-			array[i].OnItemClicked += EvolutionItemClicked;
+			items[i].OnItemClicked += EvolutionItemClicked;
 		}
 	}
 
@@ -75,14 +75,14 @@ public class PlayerCreatureDetailsPopUp : PopUp
 		tk2dSpriteDataExtension.SetSprite(evolutionDetailsSprite, evolutionData.creatureData.upgradeThumbnail);
 		Tk2dExtensions.SetText(evolutionDetailsNameText, evolutionData.CreatureName);
 		int i = 0;
-		for (int num = evolutionDetailsStatsText.Length; i < num; i++)
+		for (int statsTextCount = evolutionDetailsStatsText.Length; i < statsTextCount; i++)
 		{
 			if (evolutionData.statBonus.Length > i)
 			{
 				evolutionDetailsStatsText[i].gameObject.SetActive(true);
-				string text = evolutionData.statBonus[i].GetTypeShortString();
+				string typeString = evolutionData.statBonus[i].GetTypeShortString();
 				string amountString = evolutionData.statBonus[i].GetAmountString();
-				Tk2dExtensions.SetText(evolutionDetailsStatsText[i], string.Format("{0} {1}{2}", text, MonoSingleton<ColorSettingManager>.Instance.uiStatHighlightColor.ToTk2dTextColorCode(), amountString));
+				Tk2dExtensions.SetText(evolutionDetailsStatsText[i], string.Format("{0} {1}{2}", typeString, MonoSingleton<ColorSettingManager>.Instance.uiStatHighlightColor.ToTk2dTextColorCode(), amountString));
 			}
 			else
 			{
@@ -100,10 +100,10 @@ public class PlayerCreatureDetailsPopUp : PopUp
 		Tk2dExtensions.SetText(familyText, currentCreatureSlot.CreatureFamilyNameColored);
 		Tk2dExtensions.SetText(levelText, string.Format(Language.Get("ui_textformat_level_colored"), currentCreatureSlot.Level, MonoSingleton<ColorSettingManager>.Instance.uiStatHighlightColor.ToTk2dTextColorCode(), Color.white.ToTk2dTextColorCode()));
 		Tk2dExtensions.SetText(damageText, string.Format(Language.Get("ui_textformat_damage_colored"), currentCreatureSlot.FinalDamage.ToGameDisplayString(), MonoSingleton<ColorSettingManager>.Instance.uiStatHighlightColor2.ToTk2dTextColorCode(), Color.white.ToTk2dTextColorCode()));
-		string arg = "{0}%";
-		Tk2dExtensions.SetText(critRateText, string.Format(arg, currentCreatureSlot.FinalCriticalChance));
+		string percentFormat = "{0}%";
+		Tk2dExtensions.SetText(critRateText, string.Format(percentFormat, currentCreatureSlot.FinalCriticalChance));
 		Tk2dExtensions.SetText(critDamageText, $"x{currentCreatureSlot.FinalCriticalDamageMultiplier}");
-		Tk2dExtensions.SetText(dodgeText, string.Format(arg, currentCreatureSlot.FinalDodgeChance));
+		Tk2dExtensions.SetText(dodgeText, string.Format(percentFormat, currentCreatureSlot.FinalDodgeChance));
 		Tk2dExtensions.SetText(speedText, Mathf.RoundToInt(currentCreatureSlot.FinalSpeed).ToString());
 		tk2dSpriteDataExtension.SetSprite(baseEvolutionSprite, ((PlayerCreatureSlotBaseSetting)currentCreatureSlot.BaseSetting).creatureData.upgradeThumbnail);
 		EvolutionData[] selectedEvolutionData = currentCreatureSlot.GetSelectedEvolutionData();
@@ -121,7 +121,7 @@ public class PlayerCreatureDetailsPopUp : PopUp
 			}
 		}
 		Tk2dExtensions.SetText(evolutionStageCountText, string.Format("{0}/{1}", selectedEvolutionData.Length + 1, evolutionItems.Length + 1));
-		Tk2dExtensions.SetText(evolutionDamageBonusText, string.Format(arg, currentCreatureSlot.DamageIncrease));
+		Tk2dExtensions.SetText(evolutionDamageBonusText, string.Format(percentFormat, currentCreatureSlot.DamageIncrease));
 		evolutionDetailsTransform.SetLocalPositionY(SLIDEOUT_CLOSE_Y);
 	}
 
