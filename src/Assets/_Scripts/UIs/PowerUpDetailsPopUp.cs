@@ -43,12 +43,12 @@ public class PowerUpDetailsPopUp : PopUp
 		talentItems = new PowerUpDetailsPopUpTalentItem[TALENT_ITEM_COUNT];
 		for (int i = 0; i < TALENT_ITEM_COUNT; i++)
 		{
-			GameObject obj = UnityEngine.Object.Instantiate(talentItemPrefab);
-			obj.transform.SetParent(talentItemContainer);
-			obj.transform.localPosition = new Vector3(0f, (float)i * -TALENT_ITEM_GAP, 0f);
-			PowerUpDetailsPopUpTalentItem component = obj.GetComponent<PowerUpDetailsPopUpTalentItem>();
-			component.GetComponent<tk2dUIItem>().OnClickUIItem += TalentItemClickHandler;
-			talentItems[i] = component;
+			GameObject talentItemObject = UnityEngine.Object.Instantiate(talentItemPrefab);
+			talentItemObject.transform.SetParent(talentItemContainer);
+			talentItemObject.transform.localPosition = new Vector3(0f, (float)i * -TALENT_ITEM_GAP, 0f);
+			PowerUpDetailsPopUpTalentItem talentItem = talentItemObject.GetComponent<PowerUpDetailsPopUpTalentItem>();
+			talentItem.GetComponent<tk2dUIItem>().OnClickUIItem += TalentItemClickHandler;
+			talentItems[i] = talentItem;
 		}
 		resetTalentButton.OnClickUIItem += ResetTalentButtonClickHandler;
 		applyTalentButton.OnClickUIItem += ApplyTalentButtonClickHandler;
@@ -58,11 +58,11 @@ public class PowerUpDetailsPopUp : PopUp
 	{
 		if (selectedTalentItem != null)
 		{
-			int num = Array.IndexOf(talentItems, selectedTalentItem);
-			if (num >= 0)
+			int talentIndex = Array.IndexOf(talentItems, selectedTalentItem);
+			if (talentIndex >= 0)
 			{
-				string arg = currentPowerUp.LearnTalent(num);
-				GameAnalytics.NewDesignEvent($"Abilities:TalentLearned:{arg}");
+				string talentName = currentPowerUp.LearnTalent(talentIndex);
+				GameAnalytics.NewDesignEvent($"Abilities:TalentLearned:{talentName}");
 				MonoSingleton<AudioManager>.Instance.PlaySoundEffect(Audio.TALENT_LEARNED);
 				UpdateSelectedTalentsDisplay();
 			}
@@ -79,15 +79,15 @@ public class PowerUpDetailsPopUp : PopUp
 		}
 	}
 
-	private void ResetTalentButtonClickHandler(tk2dUIItem obj)
+	private void ResetTalentButtonClickHandler(tk2dUIItem uiItem)
 	{
 		if (PlayerSystem.Instance.DisplayedGems >= 50 && PlayerSystem.Instance.Gems >= 50.0)
 		{
 			PlayerSystem.Instance.AddGems(-50);
 			PlayerSystem.Instance.AddDisplayedGems(-50);
-			string arg = currentPowerUp.ResetTalent();
-			GameAnalytics.NewDesignEvent($"Abilities:TalentReset:{arg}");
-			AnalyticsManager.SendResourceEvent(AnalyticsManager.ResourceFlowType.Sink, "Pearl", 50f, "ResetTalent", arg);
+			string talentName = currentPowerUp.ResetTalent();
+			GameAnalytics.NewDesignEvent($"Abilities:TalentReset:{talentName}");
+			AnalyticsManager.SendResourceEvent(AnalyticsManager.ResourceFlowType.Sink, "Pearl", 50f, "ResetTalent", talentName);
 			MonoSingleton<AudioManager>.Instance.PlaySoundEffect(Audio.TALENT_RESET);
 			PrepareBeforeShowPopUp();
 		}
@@ -116,13 +116,13 @@ public class PowerUpDetailsPopUp : PopUp
 		{
 			if (talentItems.Length > i)
 			{
-				PowerUpDetailsPopUpTalentItem powerUpDetailsPopUpTalentItem = talentItems[i];
-				powerUpDetailsPopUpTalentItem.UpdateNameText(currentPowerUp.Talents[i].Name);
-				powerUpDetailsPopUpTalentItem.UpdateDescriptionText(currentPowerUp.Talents[i].Description);
-				powerUpDetailsPopUpTalentItem.UpdateIconSprite(currentPowerUp.Talents[i].iconSprite);
+				PowerUpDetailsPopUpTalentItem talentItem = talentItems[i];
+				talentItem.UpdateNameText(currentPowerUp.Talents[i].Name);
+				talentItem.UpdateDescriptionText(currentPowerUp.Talents[i].Description);
+				talentItem.UpdateIconSprite(currentPowerUp.Talents[i].iconSprite);
 				if (currentPowerUp.SelectedTalentIndex == i)
 				{
-					selectedTalentItem = powerUpDetailsPopUpTalentItem;
+					selectedTalentItem = talentItem;
 				}
 			}
 		}
@@ -135,35 +135,35 @@ public class PowerUpDetailsPopUp : PopUp
 		{
 			if (talentItems.Length > i)
 			{
-				PowerUpDetailsPopUpTalentItem powerUpDetailsPopUpTalentItem = talentItems[i];
+				PowerUpDetailsPopUpTalentItem talentItem = talentItems[i];
 				if (currentPowerUp.SelectedTalentIndex != -1)
 				{
 					if (currentPowerUp.SelectedTalentIndex == i)
 					{
-						powerUpDetailsPopUpTalentItem.SetActive(active: true);
-						powerUpDetailsPopUpTalentItem.SetSelected(selected: true);
+						talentItem.SetActive(active: true);
+						talentItem.SetSelected(selected: true);
 					}
 					else
 					{
-						powerUpDetailsPopUpTalentItem.SetActive(active: false);
-						powerUpDetailsPopUpTalentItem.SetSelected(selected: false);
+						talentItem.SetActive(active: false);
+						talentItem.SetSelected(selected: false);
 					}
 				}
 				else if (!currentPowerUp.IsTalentRequirementMet)
 				{
-					powerUpDetailsPopUpTalentItem.SetActive(active: false);
-					powerUpDetailsPopUpTalentItem.SetSelected(selected: false);
+					talentItem.SetActive(active: false);
+					talentItem.SetSelected(selected: false);
 				}
 				else
 				{
-					powerUpDetailsPopUpTalentItem.SetActive(active: true);
-					if (selectedTalentItem == powerUpDetailsPopUpTalentItem)
+					talentItem.SetActive(active: true);
+					if (selectedTalentItem == talentItem)
 					{
-						powerUpDetailsPopUpTalentItem.SetSelected(selected: true);
+						talentItem.SetSelected(selected: true);
 					}
 					else
 					{
-						powerUpDetailsPopUpTalentItem.SetSelected(selected: false);
+						talentItem.SetSelected(selected: false);
 					}
 				}
 			}
