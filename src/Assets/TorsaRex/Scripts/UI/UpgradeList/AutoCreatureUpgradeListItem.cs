@@ -422,10 +422,10 @@ public class AutoCreatureUpgradeListItem : MonoBehaviour {
         string upgradeFormatText = "+ {0} DPS";
 
         double cost = FormulaCalculations.CalculateCreatureUpgradeCost(slot, slot.Level);
-        double upgradeText2 = FormulaCalculations.CalculateCreatureDamage(slot, slot.Level + 1, true) - slot.FinalDPS;
+        double dpsIncrease = FormulaCalculations.CalculateCreatureDamage(slot, slot.Level + 1, true) - slot.FinalDPS;
 
         upgradeButton.UpdateGoldText(cost);
-        upgradeButton.UpdateButtonText2(string.Format(upgradeFormatText, upgradeText2.ToGameDisplayString()));
+        upgradeButton.UpdateButtonText2(string.Format(upgradeFormatText, dpsIncrease.ToGameDisplayString()));
 
         if (PlayerSystem.Instance.DisplayedGold >= cost) {
             upgradeButton.IsEnabled = true;
@@ -454,7 +454,7 @@ public class AutoCreatureUpgradeListItem : MonoBehaviour {
         double costTotal = 0;
         int upgradeLevelsTotal = 0;
 
-        int targetLevel = -1;
+        int maxButtonIndex = -1;
 
         int numberOfButtons = 3;
 
@@ -477,7 +477,7 @@ public class AutoCreatureUpgradeListItem : MonoBehaviour {
                     // so, that's all there is to it for now...
                     upgradeLevels[lastUpgradeLevelsIndex] = i;
                     upgradeCosts[lastUpgradeLevelsIndex] = System.Math.Round(costTotal - FormulaCalculations.CalculateCreatureUpgradeCost(slot, slot.Level + i));
-                    targetLevel = lastUpgradeLevelsIndex;
+                    maxButtonIndex = lastUpgradeLevelsIndex;
                 }
                 break;
             }
@@ -507,7 +507,7 @@ public class AutoCreatureUpgradeListItem : MonoBehaviour {
             if (i < upgradeLevelsTotal) {
                 int offset = Mathf.Max(upgradeLevelsTotal - (extraUpgradeButtons.Length), 0);
                 extraUpgradeButtons [i].upgradeLevels = upgradeLevels [i + offset];
-                if (i + offset == targetLevel) {
+                if (i + offset == maxButtonIndex) {
                     extraUpgradeButtons[i].UpdateButtonText2(string.Format("max\n+{0}", extraUpgradeButtons[i].upgradeLevels));
                 } else {
                     extraUpgradeButtons [i].UpdateButtonText2("+" + extraUpgradeButtons [i].upgradeLevels);
