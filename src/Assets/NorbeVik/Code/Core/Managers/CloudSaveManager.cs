@@ -822,11 +822,11 @@ public class CloudSaveManager : MonoSingleton<CloudSaveManager>
 
     private IEnumerator LoginWithGooglePlayGamesInternal()
     {
-        var paramaters = new Dictionary<string, object>();
-        paramaters[GOOGLEPLAYID_KEY] = GameAgent.Instance.getAccountId();
+        var parameters = new Dictionary<string, object>();
+        parameters[GOOGLEPLAYID_KEY] = GameAgent.Instance.getAccountId();
 
         Task<Dictionary<string, object>> tskGetLogin = null;
-        tskGetLogin = ParseCloud.CallFunctionAsync<Dictionary<string, object>>("loginGooglePlay", paramaters);
+        tskGetLogin = ParseCloud.CallFunctionAsync<Dictionary<string, object>>("loginGooglePlay", parameters);
         while (!tskGetLogin.IsCompleted)
         {
             yield return null;
@@ -1108,11 +1108,11 @@ public class CloudSaveManager : MonoSingleton<CloudSaveManager>
 
     private IEnumerator LoginWithGameCenterInternal()
     {
-        var paramaters = new Dictionary<string, object>();
-        paramaters[GAMECENTERID_KEY] = GameAgent.Instance.getAccountId();
+        var parameters = new Dictionary<string, object>();
+        parameters[GAMECENTERID_KEY] = GameAgent.Instance.getAccountId();
 
         Task<Dictionary<string, object>> tskGetLogin = null;
-        tskGetLogin = ParseCloud.CallFunctionAsync<Dictionary<string, object>>("loginGameCenter", paramaters);
+        tskGetLogin = ParseCloud.CallFunctionAsync<Dictionary<string, object>>("loginGameCenter", parameters);
         while (!tskGetLogin.IsCompleted)
         {
             yield return null;
