@@ -344,13 +344,13 @@ public class GameManager : MonoSingleton<GameManager>
 
     private void CheckGiftCallback(string giftData, int messageType)
     {
-        UserGiftData[] datas = JsonConvert.DeserializeObject<UserGiftData[]>(giftData);
+        UserGiftData[] gifts = JsonConvert.DeserializeObject<UserGiftData[]>(giftData);
         int giftValue = 0;
-        for (int i = 0; i < datas.Length; i++)
+        for (int i = 0; i < gifts.Length; i++)
         {
-            if (datas[i].type == UserGiftData.GiftType.Pearl)
+            if (gifts[i].type == UserGiftData.GiftType.Pearl)
             {
-                giftValue += datas[i].amount;
+                giftValue += gifts[i].amount;
             }
         }
         
