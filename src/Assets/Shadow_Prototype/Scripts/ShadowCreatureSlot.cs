@@ -87,7 +87,7 @@ public class ShadowCreatureSlot : PlayerCreatureSlot {
 		RecalculateStats ();
 	}
 
-	void BaseCreatureSlotUnlockedHandler (CreatureSlot obj)
+	void BaseCreatureSlotUnlockedHandler (CreatureSlot slot)
 	{
 		Unlock ();
 	}
