@@ -246,9 +246,7 @@ public class PlayerCreatureSystem : CreatureSystem
 
     public GameObject GetCreature(CreatureSlot slot)
     {
-        GameObject creature = ObjectPoolManager.Instance.RequestObject(slot.CreaturePrefabName);
-
-        return creature;
+        return ObjectPoolManager.Instance.RequestObject(slot.CreaturePrefabName);
     }
 
     public GameObject GetRandomShadowCreature()

@@ -125,11 +125,7 @@ public class PlayerSystem : ISaveGameDataHandler
         {
             TimeSpan timeZoneOffset = System.TimeZone.CurrentTimeZone.GetUtcOffset(DateTime.Now);
 
-            double utcOffset = timeZoneOffset.TotalMinutes;
-
-            bool isDailyDungeonAvailable = LastDailyDungeonDate.Add(timeZoneOffset).Date.CompareTo(TimeManager.Instance.ServerUtcTime.Add(timeZoneOffset).Date) < 0 && (PrestigeCount > 0 || Progress > FormulaSettings.Instance.gameVars.dailyDungeonProgressRequirement);
-
-            return isDailyDungeonAvailable;
+            return LastDailyDungeonDate.Add(timeZoneOffset).Date.CompareTo(TimeManager.Instance.ServerUtcTime.Add(timeZoneOffset).Date) < 0 && (PrestigeCount > 0 || Progress > FormulaSettings.Instance.gameVars.dailyDungeonProgressRequirement);
         }
     }
 
@@ -442,8 +438,6 @@ public class PlayerSystem : ISaveGameDataHandler
     // This is to keep daily dungeon always available once player has progress
     public void CheckDailyDungeonBossLevel()
     {
-        TimeSpan localOffsetTime = TimeZone.CurrentTimeZone.GetUtcOffset(DateTime.Now);
-
         if (DailyDungeonBossLevelGeneratedDate.CompareTo(new DateTime(1900, 1, 1, 0, 0, 0, DateTimeKind.Utc)) <= 0)
         {
             DailyDungeonBossLevel = FormulaCalculations.GetLevelFromProgress(Progress);

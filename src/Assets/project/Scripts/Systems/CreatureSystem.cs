@@ -27,8 +27,7 @@ public abstract class CreatureSystem : ISaveGameDataHandler
 			data.Slots[i] = CreatureSlots[i].GetSaveGameData();
 		}
 
-		string returnValue = JsonConvert.SerializeObject(data);
-		return returnValue;
+		return JsonConvert.SerializeObject(data);
 	}
 
 	public virtual void LoadSaveGameData(int versionNumber, string dataString)

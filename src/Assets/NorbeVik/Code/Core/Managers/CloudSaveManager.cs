@@ -1433,8 +1433,7 @@ public class CloudSaveManager : MonoSingleton<CloudSaveManager>
         }
 
         Dictionary<string, string> saveDataDict = JsonConvert.DeserializeObject<Dictionary<string, string>>(saveDataString);
-        PlayerSystemSaveData playerSaveData = JsonConvert.DeserializeObject<PlayerSystemSaveData>(saveDataDict["Player"]);
-        return playerSaveData;
+        return JsonConvert.DeserializeObject<PlayerSystemSaveData>(saveDataDict["Player"]);
     }
 
     public void GetUserGifts(Action<string, int> callback)
