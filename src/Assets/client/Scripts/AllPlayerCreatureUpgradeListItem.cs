@@ -230,7 +230,7 @@ public class AllPlayerCreatureUpgradeListItem : MonoBehaviour {
 	}
 
 	private void UpgradeButtonClickHandler(tk2dUIItem uiItem) {
-		UpgradeSystem.UpdatePlayerCreatures(uiItem.GetComponent<UpgradeButton>().upgradeLevels);
+		UpgradeSystem.UpgradePlayerCreatures(uiItem.GetComponent<UpgradeButton>().upgradeLevels);
 		previousUpgradeButtonClickTime = Time.time;
 		playerCreatureUpgradeList.PlayCreatureUpgradeEffects();
 	}
