@@ -418,17 +418,17 @@ public class PlayerSystem : ISaveGameDataHandler
         if (PrestigeCount == 1)
         {
             var currentProgress = PlayerSystem.Instance.Progress;
-            var first = (currentProgress / 100 + 1) * 100;
-            var last = first - 99;
+            var rangeEnd = (currentProgress / 100 + 1) * 100;
+            var rangeStart = rangeEnd - 99;
 
             string progressRange;
-            if (first > 2000)
+            if (rangeEnd > 2000)
             {
                 progressRange = ">2000m";
             }
             else
             {
-                progressRange = string.Format("{0:000}-{1:000}m", last, first);
+                progressRange = string.Format("{0:000}-{1:000}m", rangeStart, rangeEnd);
             }
 
             GameAnalytics.NewDesignEvent("Prestige:FirstTimeProgress:" + progressRange);
