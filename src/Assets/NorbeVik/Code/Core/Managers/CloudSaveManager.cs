@@ -180,8 +180,6 @@ public class CloudSaveManager : MonoSingleton<CloudSaveManager>
         }
 
         IsSyncInProgress = true;
-
-        string saveGameStr = SaveGameSystem.Instance.LastSaveGameData;
     }
 
     public void UploadToCloud(string username, string saveDataString, string playerName)
