@@ -117,7 +117,6 @@ public class CrystalsPopUp : PopUp
 		
 		int fullSetProgress = MonoSingleton<CrystalManager>.Instance.GetCrystalFullSetCount();
 		int fullSetBonus = Mathf.Max(MonoSingleton<CrystalManager>.Instance.GetCrystalFullSetDamageMultiplier(), 1);
-		int fullSetActiveCount = MonoSingleton<CrystalManager>.Instance.GetCrystalFullSetActiveCount();
 		fullSetProgressText.SetText(string.Format(Language.Get("ui_popup_crystals_textformat_fullsetprogress"), fullSetProgress, MonoSingleton<ColorSettingManager>.Instance.uiStatHighlightColor.ToTk2dTextColorCode(), Color.white.ToTk2dTextColorCode()));
 		fullSetEffectText.SetText(string.Format(
 			Language.Get("ui_popup_crystals_textformat_fullseteffect"), 
@@ -157,8 +156,6 @@ public class CrystalsPopUp : PopUp
 		int setProgress = MonoSingleton<CrystalManager>.Instance.GetCrystalSetCount(crystalType);
 		int crystalBonus = MonoSingleton<CrystalManager>.Instance.GetCrystalBonusDamageStatAmount(crystalType);
 		int setBonus = Mathf.Max(MonoSingleton<CrystalManager>.Instance.GetCrystalSetDamageMultiplier(crystalType), 1);
-		int activeCount = MonoSingleton<CrystalManager>.Instance.GetCrystalSetActiveCount(crystalType);
-		int maxCount = data.Length;
 		setProgressText.SetText(string.Format(Language.Get("ui_popup_crystals_textformat_setprogress"), Language.Get(familyNameKey), setProgress, familyColorCode, MonoSingleton<ColorSettingManager>.Instance.uiStatHighlightColor.ToTk2dTextColorCode(), Color.white.ToTk2dTextColorCode()));
 		setEffectText.SetText(string.Format(
 			Language.Get("ui_popup_crystals_textformat_seteffect"), 
