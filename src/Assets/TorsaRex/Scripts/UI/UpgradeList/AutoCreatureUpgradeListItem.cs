@@ -458,8 +458,6 @@ public class AutoCreatureUpgradeListItem : MonoBehaviour {
 
         int numberOfButtons = 3;
 
-        int maxUpgrade = Mathf.RoundToInt(Mathf.Pow(10f, numberOfButtons));
-
         int[] upgradeLevels = new int[numberOfButtons];
         double[] upgradeCosts = new double[numberOfButtons];
         for (int i = 0; i < numberOfButtons; i++) {
