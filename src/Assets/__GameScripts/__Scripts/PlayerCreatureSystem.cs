@@ -246,9 +246,7 @@ public class PlayerCreatureSystem : CreatureSystem
 
     public GameObject GetCreature(CreatureSlot slot)
     {
-        GameObject creature = ObjectPoolManager.Instance.RequestObject(slot.CreaturePrefabName);
-
-        return creature;
+        return ObjectPoolManager.Instance.RequestObject(slot.CreaturePrefabName);
     }
 
     public GameObject GetRandomShadowCreature()
@@ -289,7 +287,7 @@ public class PlayerCreatureSystem : CreatureSystem
         slot.TriggerStatsRecalculated();
 
         if (OnCreatureSlotStatsRecalculated != null)
-            OnCreatureSlotStatsRecalculated((CreatureSlot)slot);
+            OnCreatureSlotStatsRecalculated(slot);
     }
 
     protected override void CreatureSlotStatsChanged(CreatureSlot slot)
@@ -297,7 +295,7 @@ public class PlayerCreatureSystem : CreatureSystem
         base.CreatureSlotStatsChanged(slot);
 
         if (OnCreatureSlotStatsChanged != null)
-            OnCreatureSlotStatsChanged((CreatureSlot)slot);
+            OnCreatureSlotStatsChanged(slot);
     }
 
     public override void LoadSaveGameData(int versionNumber, string dataString)

@@ -180,8 +180,6 @@ public class CloudSaveManager : MonoSingleton<CloudSaveManager>
         }
 
         IsSyncInProgress = true;
-
-        string saveGameStr = SaveGameSystem.Instance.LastSaveGameData;
     }
 
     public void UploadToCloud(string username, string saveDataString, string playerName)
@@ -822,11 +820,11 @@ public class CloudSaveManager : MonoSingleton<CloudSaveManager>
 
     private IEnumerator LoginWithGooglePlayGamesInternal()
     {
-        var paramaters = new Dictionary<string, object>();
-        paramaters[GOOGLEPLAYID_KEY] = GameAgent.Instance.getAccountId();
+        var parameters = new Dictionary<string, object>();
+        parameters[GOOGLEPLAYID_KEY] = GameAgent.Instance.getAccountId();
 
         Task<Dictionary<string, object>> tskGetLogin = null;
-        tskGetLogin = ParseCloud.CallFunctionAsync<Dictionary<string, object>>("loginGooglePlay", paramaters);
+        tskGetLogin = ParseCloud.CallFunctionAsync<Dictionary<string, object>>("loginGooglePlay", parameters);
         while (!tskGetLogin.IsCompleted)
         {
             yield return null;
@@ -1108,11 +1106,11 @@ public class CloudSaveManager : MonoSingleton<CloudSaveManager>
 
     private IEnumerator LoginWithGameCenterInternal()
     {
-        var paramaters = new Dictionary<string, object>();
-        paramaters[GAMECENTERID_KEY] = GameAgent.Instance.getAccountId();
+        var parameters = new Dictionary<string, object>();
+        parameters[GAMECENTERID_KEY] = GameAgent.Instance.getAccountId();
 
         Task<Dictionary<string, object>> tskGetLogin = null;
-        tskGetLogin = ParseCloud.CallFunctionAsync<Dictionary<string, object>>("loginGameCenter", paramaters);
+        tskGetLogin = ParseCloud.CallFunctionAsync<Dictionary<string, object>>("loginGameCenter", parameters);
         while (!tskGetLogin.IsCompleted)
         {
             yield return null;
@@ -1433,8 +1431,7 @@ public class CloudSaveManager : MonoSingleton<CloudSaveManager>
         }
 
         Dictionary<string, string> saveDataDict = JsonConvert.DeserializeObject<Dictionary<string, string>>(saveDataString);
-        PlayerSystemSaveData playerSaveData = JsonConvert.DeserializeObject<PlayerSystemSaveData>(saveDataDict["Player"]);
-        return playerSaveData;
+        return JsonConvert.DeserializeObject<PlayerSystemSaveData>(saveDataDict["Player"]);
     }
 
     public void GetUserGifts(Action<string, int> callback)
