@@ -44,7 +44,7 @@ public class SaveAndUpgradeTests
 			// The next level costs more than the gold left: neither the button nor the payment behind it upgrades.
 			Assert.True(TestGame.Number(look, Button + "/goldIconText/textMesh") > gold, look);
 			host.Run("click " + Button);
-			UpgradeSystem.UpgradePlayerCreatures(1);
+			UpgradeSystem.UpdatePlayerCreatures(1);
 			host.Run("wait 1");
 			look = host.Run("look UIManager");
 			Assert.Contains("allItemsUpgradeLayout/levelText: Level 2", look);

@@ -230,7 +230,7 @@ public class AllPlayerCreatureUpgradeListItem : MonoBehaviour {
 	}
 
 	private void UpgradeButtonClickHandler(tk2dUIItem uiItem) {
-		UpgradeSystem.UpgradePlayerCreatures(uiItem.GetComponent<UpgradeButton>().upgradeLevels);
+		UpgradeSystem.UpdatePlayerCreatures(uiItem.GetComponent<UpgradeButton>().upgradeLevels);
 		previousUpgradeButtonClickTime = Time.time;
 		playerCreatureUpgradeList.PlayCreatureUpgradeEffects();
 	}

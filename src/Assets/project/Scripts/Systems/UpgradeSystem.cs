@@ -10,7 +10,7 @@ public static class UpgradeSystem
 	}
 
 	// Upgrades every player creature (crab) by the given levels; the crab slot's level sets the price
-	public static void UpgradePlayerCreatures(int upgradeLevels)
+	public static void UpdatePlayerCreatures(int upgradeLevels)
 	{
 		if (upgradeLevels <= 0)
 			return;
